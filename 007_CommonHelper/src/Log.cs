@@ -1,0 +1,20 @@
+using System;
+
+namespace CommonHelper
+{
+    public static class Log
+    {
+        public static void SaveAs(Type type, Object message, Exception ex = null)
+        {
+            log4net.ILog log = log4net.LogManager.GetLogger(type);
+            if (ex == null)
+            {
+                log.Error(message);
+            }
+            else
+            {
+                log.Error(message + ":" + ex);
+            }
+        }
+    }
+}

@@ -1,0 +1,18 @@
+namespace RenbeZo.Models.Enums
+{
+    /// <summary>
+    /// 对话框里结果的状态
+    /// </summary>
+    public enum AnalyseResult
+    {
+        /// <summary>
+        /// 验证成功
+        /// </summary>
+        Valid,
+
+        /// <summary>
+        /// 验证失败
+        /// </summary>
+        Invalid
+    }
+}

@@ -1,0 +1,23 @@
+namespace RenbeZo.Models.Enums
+{
+    /// <summary>
+    /// 排课冲突的类型
+    /// </summary>
+    public enum CourseCollisionType
+    {
+        /// <summary>
+        /// 班级冲突
+        /// </summary>
+        CollisionClass = 0,
+
+        /// <summary>
+        /// 教室冲突
+        /// </summary>
+        CollisionClassRoom = 1,
+
+        /// <summary>
+        /// 教师冲突
+        /// </summary>
+        CollisionTeacher = 2
+    }
+}

@@ -1,0 +1,23 @@
+namespace RenbeZo.Models.Enums
+{
+    /// <summary>
+    /// 禁排类型
+    /// </summary>
+    public enum ElectiveTypeEnum
+    {
+        /// <summary>
+        /// 必修
+        /// </summary>
+        Required = 1,
+
+        /// <summary>
+        /// 指定选修
+        /// </summary>
+        SpecifiedOptional = 2,
+
+        /// <summary>
+        /// 随机选修
+        /// </summary>
+        RandomOptional = 3,
+    }
+}
