@@ -5,7 +5,7 @@ using V8PKLoginTool.IServices;
 using System.Xml;
 using System.IO;
 using V8PKLoginTool.Models;
-using V8PKLoginTool.CommonHelper;
+using CommonHelper;
 
 namespace V8PKLoginTool.Services
 {
@@ -22,7 +22,7 @@ namespace V8PKLoginTool.Services
         {
             try
             {
-                return SearchService();
+                return SearchService().ToList();
             }
             catch (Exception ex)
             {
@@ -138,7 +138,7 @@ namespace V8PKLoginTool.Services
         {
             try
             {
-                return SearchUser();
+                return SearchUser().ToList();
             }
             catch (Exception ex)
             {

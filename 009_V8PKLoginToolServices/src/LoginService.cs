@@ -4,7 +4,7 @@ using GalaSoft.MvvmLight.Ioc;
 using V8PKLoginTool.ServiceClient;
 using System.Collections.ObjectModel;
 using V8PKLoginTool.Models;
-using V8PKLoginTool.CommonHelper;
+using CommonHelper;
 
 namespace V8PKLoginTool.Services
 {

@@ -1,4 +1,5 @@
 using System;
+using CommonHelper;
 using System.Collections.Generic;
 using System.Data.SQLite;
 using System.Linq;

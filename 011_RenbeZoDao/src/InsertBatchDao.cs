@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using RenbeZo.Global;
 using System;
+using CommonHelper;
 using RenbeZo.Dao.Helper;
 using System.Reflection;
 using System.Data.SQLite;

@@ -7,9 +7,7 @@ using System.Linq;
 using RenbeZo.Dao.DBModels;
 using RenbeZo.Global;
 using RenbeZo.Models;
-using RenbeZo.Models.DeleteMiddle;
 using RenbeZo.Models.Enums;
-using RenbeZo.Models.Service;
 
 namespace RenbeZo.Dao
 {

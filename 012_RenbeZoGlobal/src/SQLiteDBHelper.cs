@@ -1,4 +1,5 @@
 using System;
+using CommonHelper;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
@@ -112,7 +113,7 @@ namespace RenbeZo.Global
         /// <param name="sql">要执行的增删改的SQL语句</param>
         /// <param name="parameters">执行增删改语句所需要的参数，参数必须以它们在SQL语句中的顺序为准</param>
         /// <returns></returns>
-        public int ExecuteNonQuery(string sql, SQLiteParameter[] parameters)
+        public int ExecuteNonQuery(string sql, SQLiteParameter[] parameters = null)
         {
             try
             {

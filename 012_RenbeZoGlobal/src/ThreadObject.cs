@@ -1,5 +1,6 @@
 using GalaSoft.MvvmLight.Messaging;
 using System;
+using CommonHelper;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;

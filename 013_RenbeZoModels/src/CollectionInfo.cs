@@ -3,7 +3,6 @@ using System.Windows.Input;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using RenbeZo.Models.Enums;
-using RenbeZo.Models.System;
 
 namespace RenbeZo.Models
 {

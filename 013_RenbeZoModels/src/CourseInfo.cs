@@ -4,7 +4,6 @@ using System.Linq;
 using System.Text;
 using GalaSoft.MvvmLight;
 using RenbeZo.Models.Enums;
-using RenbeZo.Models.SysData;
 using CommonHelper;
 using System.Data;
 

@@ -449,9 +449,7 @@ namespace RenbeZo.Models
             set
             {
                 isPashSelected = value;
-                // Raises PropertyChanging after the field has already been set, and never raises
-                // PropertyChanged. Bindings therefore do not see the new value.
-                RaisePropertyChanging(() => IsPashSelected);
+                RaisePropertyChanged(() => IsPashSelected);
             }
         }
 

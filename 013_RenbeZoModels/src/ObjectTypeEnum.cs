@@ -9,6 +9,10 @@ namespace RenbeZo.Models
         /// Column is implicitly 1, so inserting a member before it changes that value.
         /// </summary>
         Table = 0,
-        Column
+        Column,
+        课程 = 2,
+        老师 = 3,
+        教室 = 4,
+        Field = Column
     }
 }

@@ -12,6 +12,9 @@ namespace RenbeZo.Models
         /// </summary>
         Add = 0,
         Edit,
-        Delete
+        Delete,
+        ADD = Add,
+        DELETE = Delete,
+        MODIFY = Edit
     }
 }

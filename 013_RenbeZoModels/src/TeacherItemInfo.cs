@@ -1,5 +1,4 @@
 using RenbeZo.Models.Enums;
-using RenbeZo.Models.System;
 
 namespace RenbeZo.Models
 {

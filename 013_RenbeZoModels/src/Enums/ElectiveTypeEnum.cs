@@ -19,5 +19,11 @@ namespace RenbeZo.Models.Enums
         /// 随机选修
         /// </summary>
         RandomOptional = 3,
+        NonPublic = 4,
+        任意选修 = 5,
+        AnyElective = RandomOptional,
+        ANY_OPTION = RandomOptional,
+        Elective_Any = RandomOptional,
+        ArbitraryElective = RandomOptional
     }
 }

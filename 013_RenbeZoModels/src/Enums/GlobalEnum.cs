@@ -30,5 +30,12 @@ namespace RenbeZo.Models.Enums
         /// 可执行的字符串数组
         /// </summary>
         ExecuteArraySQL = 5,
+        ExcuteSQL = InsertBySQL,
+        INSERT = InsertByList,
+        DELETE = DeleteCourse,
+        BatchDMLStringSQL = ExecuteArraySQL,
+        BatchExcuteSql = InsertBySQL,
+        InsertCoures = InsertByList,
+        DeleteArrayCourse = ExecuteArraySQL
     }
 }

@@ -18,6 +18,11 @@ namespace RenbeZo.Models.Enums
         /// <summary>
         /// 更新
         /// </summary>
-        Update = 3
+        Update = 3,
+        DeleteSchedule = Delete,
+        ClearScheduleResult = Delete,
+        旧版清除副课 = 4,
+        DELETE = Delete,
+        LockClass = Update
     }
 }

@@ -1,0 +1,13 @@
+using System.Runtime.Caching;
+
+/// <summary>
+/// The client's in-memory cache: the process-wide MemoryCache.Default, which CommonConst's setters
+/// also clear entries from.
+/// </summary>
+public static class MemoryCacheHelper
+{
+    public static MemoryCache Default
+    {
+        get { return MemoryCache.Default; }
+    }
+}
