@@ -57,6 +57,18 @@ namespace RenbeZo.Global
             // The shared static lock object is replaced every time an instance is built. Calls
             // already holding the old object do not block calls that take the new one.
             lockObject = Guid.NewGuid().ToString();
+            // A new install ships only the schema script beside it: the database is made from it.
+            string script = Path.Combine(Path.GetDirectoryName(dbPath), "YNEdut8.sql");
+            if (!bFile && File.Exists(script))
+            {
+                using (SQLiteConnection create = new SQLiteConnection("Data Source=" + dbPath))
+                using (SQLiteCommand command = new SQLiteCommand(File.ReadAllText(script), create))
+                {
+                    create.Open();
+                    command.ExecuteNonQuery();
+                }
+                bFile = true;
+            }
             if (!bFile)
             {
                 throw new ArgumentNullException("数据库文件'" + dbPath + "'不存在，参数错误！！");

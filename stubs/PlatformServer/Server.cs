@@ -18,7 +18,7 @@ namespace PlatformServer
     public class Server : IDisposable
     {
         class Row { public JObject R; public string Term, By; public DateTime Added; public DateTime? Updated, Deleted; }
-        class Upload { public string Id, User, Term, Status; public HashSet<int> Weeks; public List<JObject> Rows; public JArray Conflicts = new JArray(); }
+        class Upload { public string User, Term, Status; public HashSet<int> Weeks; public List<JObject> Rows; public JArray Conflicts = new JArray(); }
         class Waiter { public string User; public DateTime Seen; }
 
         static readonly string[] Ints = { "week", "day", "knob", "timeType", "lockType", "isAuto", "isAdjust" };
@@ -92,7 +92,7 @@ namespace PlatformServer
             var p = new Dictionary<string, string>();
             file = null;
             int i = q.RawUrl.IndexOf('?');
-            if (i >= 0) ParseForm(q.RawUrl.Substring(i + 1), p);
+            if (i >= 0) ParseForm(q.RawUrl.Substring(i + 1).TrimStart('?'), p);
             string body;
             using (var rd = new StreamReader(q.InputStream, Encoding.UTF8)) body = rd.ReadToEnd();
             string ct = q.ContentType ?? "";
@@ -340,7 +340,7 @@ namespace PlatformServer
                         List<JObject> list;
                         try { list = JArray.Parse(file).Cast<JObject>().Select(o => Normalize(new JObject(FileKeys.Where(k => o[k[0]] != null).Select(k => new JProperty(k[1], o[k[0]]))), term, user)).ToList(); }
                         catch (JsonException) { return Env("-1", "文件格式错误", new JArray()); }
-                        u = new Upload { Id = uuid, User = user, Term = term, Status = "0", Weeks = Weeks(P("weeks")), Rows = list };
+                        u = new Upload { User = user, Term = term, Status = "0", Weeks = Weeks(P("weeks")), Rows = list };
                         uploads[uuid] = u;
                         uploadQueue.Add(u);
                         return Env("0", (uploadQueue.Count - 1) + "/" + uploadQueue.Count, new JArray());

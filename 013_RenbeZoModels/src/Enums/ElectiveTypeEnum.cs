@@ -20,7 +20,7 @@ namespace RenbeZo.Models.Enums
         /// </summary>
         RandomOptional = 3,
         NonPublic = 4,
-        任意选修 = 5,
+        任意选修 = RandomOptional,
         AnyElective = RandomOptional,
         ANY_OPTION = RandomOptional,
         Elective_Any = RandomOptional,

@@ -1,0 +1,46 @@
+using GalaSoft.MvvmLight.Ioc;
+using V8PKLoginTool.IServices;
+using V8PKLoginTool.Services;
+using Xunit;
+
+namespace RenbeZo.Tests
+{
+    [Collection("server")]
+    public class LoginToolTests
+    {
+        private readonly ServerFixture server;
+
+        public LoginToolTests(ServerFixture server)
+        {
+            this.server = server;
+            if (!SimpleIoc.Default.IsRegistered<ILoginInfoService>())
+            {
+                SimpleIoc.Default.Register<ILoginInfoService, LoginInfoService>();
+            }
+            CommonHelper.CommonConst.Url = server.Url;
+        }
+
+        [Fact]
+        public void LogsInWithTheRightPasswordOnly()
+        {
+            var service = new LoginService();
+            var wrong = service.Login("jw1", "bad", false, false);
+            Assert.False(wrong.Result);
+            Assert.Null(wrong.User);
+
+            var right = service.Login("jw1", "123456", false, false);
+            Assert.True(right.Result);
+            Assert.Equal("u1", right.User.M_ID);
+            Assert.Equal("jw1", service.SearchHistory()[0].LoginName);
+        }
+
+        [Fact]
+        public void TestedServerAddressIsSavedAndReadBack()
+        {
+            var service = new LoginService();
+            Assert.True(service.CheckLogin(server.Url));
+            Assert.True(service.SaveService(server.Url));
+            Assert.Equal(server.Url, service.SearchLastService());
+        }
+    }
+}

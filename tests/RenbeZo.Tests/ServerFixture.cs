@@ -1,0 +1,38 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using Xunit;
+
+namespace RenbeZo.Tests
+{
+    /// <summary>
+    /// The platform server stand-in on a free 127.0.0.1 port, shared by the tests of a collection.
+    /// </summary>
+    public class ServerFixture : IDisposable
+    {
+        public PlatformServer.Server Server { get; private set; }
+
+        public string Url { get; private set; }
+
+        public ServerFixture()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            Server = new PlatformServer.Server(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data.json"), port);
+            Url = "http://127.0.0.1:" + port;
+        }
+
+        public void Dispose()
+        {
+            Server.Dispose();
+        }
+    }
+
+    [CollectionDefinition("server")]
+    public class ServerCollection : ICollectionFixture<ServerFixture>
+    {
+    }
+}
