@@ -10,7 +10,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Data;
-using Schedule.Common;
+using CommonHelper;
 using RenbeZo.Models;
 using GalaSoft.MvvmLight.Messaging;
 using GalaSoft.MvvmLight.Command;
@@ -807,7 +807,7 @@ namespace Schedule
                         // A JiaoFang-locked course that is not an adjustment and has no teaching
                         // class is treated as a reservation, so position 0 toggles between reserve
                         // and cancel instead of lock and unlock.
-                        if (itemEntity.Courses.FirstOrDefault(M => M.LockType == LockTypeEnum.JiaoFang && M.isAdjust != 1 && string.IsNullOrEmpty(M.TeachClassId)) != null)
+                        if (itemEntity.Courses.FirstOrDefault(M => M.LockType == (int)LockTypeEnum.JiaoFang && M.isAdjust != 1 && string.IsNullOrEmpty(M.TeachClassId)) != null)
                         {
                             goToTeacherMenu.Header = ItemsSource.ViewLock ? "取消预定" : "预定";
                             if (goToTeacherMenu.Header.ToString().Contains("取消预定"))
@@ -1234,7 +1234,7 @@ namespace Schedule
             MenuItem item = new MenuItem();
             // A JiaoFang lock with no teaching class marks a reservation. Such a cell gets the
             // reserve/cancel item, which runs PreLock, instead of lock/unlock, which runs Lock.
-            CourseInfo courseInfo = entity.Courses.FirstOrDefault(M => M.LockType == LockTypeEnum.JiaoFang && M.isAdjust != 1 && string.IsNullOrEmpty(M.TeachClassId));
+            CourseInfo courseInfo = entity.Courses.FirstOrDefault(M => M.LockType == (int)LockTypeEnum.JiaoFang && M.isAdjust != 1 && string.IsNullOrEmpty(M.TeachClassId));
             var inSubNames = entity.Courses.Where(M => CommonDataHelper.IsInDomain(M.TeachClassId)).ToList().Count > 1;
             if (courseInfo != null)
             {

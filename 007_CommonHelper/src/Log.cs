@@ -16,5 +16,10 @@ namespace CommonHelper
                 log.Error(message + ":" + ex);
             }
         }
+
+        public static void SaveLogAndUpload(Type type, Object message, Exception ex = null, string url = null)
+        {
+            SaveAs(type, url == null ? message : message + " Url=" + url, ex);
+        }
     }
 }

@@ -7,10 +7,11 @@ using System.IO;
 using System.Web;
 using System.Collections;
 using System.Xml;
+using System.Threading.Tasks;
 
 namespace CommonHelper
 {
-    public  class WebRequestHelper
+    public static class WebRequestHelper
     {
         #region Query方法
 
@@ -79,7 +80,7 @@ namespace CommonHelper
         /// <param name="fullUrl">请求的全Url</param>
         /// <param name="Pars">参数</param>
         /// <returns></returns>
-        public static string QueryStrGetWebService(string URL, string MethodName, out string fullUrl, Hashtable Pars = null, bool isOnlyGetUrl = false, bool isWriteUrl = true)
+        public static string QueryStrGetWebService(this string URL, string MethodName, out string fullUrl, Hashtable Pars = null, bool isOnlyGetUrl = false, bool isWriteUrl = true)
         {
             var result = "";
             fullUrl = "";
@@ -177,6 +178,23 @@ namespace CommonHelper
                 throw ex;
             }
             return result;
+        }
+
+        public static async Task<string> HttpPost(string URL, string MethodName, Hashtable Pars)
+        {
+            HttpWebRequest request = (HttpWebRequest)HttpWebRequest.Create(URL + "/" + MethodName);
+            request.Method = "POST";
+            request.ContentType = "application/x-www-form-urlencoded";
+            SetWebRequest(request);
+            byte[] data = EncodePars(Pars);
+            using (Stream stream = await request.GetRequestStreamAsync())
+            {
+                await stream.WriteAsync(data, 0, data.Length);
+            }
+            using (WebResponse response = await request.GetResponseAsync())
+            {
+                return ReadStringResponse(response);
+            }
         }
 
         #endregion

@@ -123,7 +123,7 @@ namespace RenbeZo.Dao
             }
             #endregion
         }
-        public void InsertBatch<TEntity>(List<TEntity> lists, bool isDelData)
+        public void InsertBatch<TEntity>(List<TEntity> lists, bool isDelData = false)
         {
             //检测是否清除数据表的数据
             string tableName = "";

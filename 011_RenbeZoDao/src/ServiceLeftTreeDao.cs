@@ -417,6 +417,16 @@ JOIN platform_common_dictionary d ON d.DICT_CODE = r.TYPE AND d.DICT_TYPE_KEY = 
             return dataTable;
         }
 
+        //树左面板--场地类型（有教室的类型）
+        public DataTable GetNodesBuilding()
+        {
+            string sqlStr = @"
+SELECT DISTINCT r.TYPE as Type,d.DICT_NAME as typeName
+FROM platform_sys_class_room r 
+JOIN platform_common_dictionary d ON d.DICT_CODE = r.TYPE AND d.DICT_TYPE_KEY = @typeKey;";
+            return db1.ExecuteDataTable(sqlStr, new SQLiteParameter[] { new SQLiteParameter("@typeKey", "CLASS_ROOM_TYPE") });
+        }
+
         //场地组装
         internal bool isSchedulePlace(string placeId, out bool isOptional)
         {

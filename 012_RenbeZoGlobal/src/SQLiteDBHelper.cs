@@ -53,6 +53,8 @@ namespace RenbeZo.Global
         {
             // A missing file is rejected here rather than letting SQLite create an empty database
             // at that path.
+            // The native library takes the path as it is, so its separators follow the platform.
+            dbPath = dbPath.Replace('\\', Path.DirectorySeparatorChar);
             bool bFile = File.Exists(dbPath);
             // The shared static lock object is replaced every time an instance is built. Calls
             // already holding the old object do not block calls that take the new one.

@@ -121,6 +121,12 @@ namespace RenbeZo.Models
         [DataMember, Description("IS_AUTO")]
         public Int32 isAuto { get; set; }
 
+        /// <summary>
+        /// 1：V8调课
+        /// </summary>
+        [DataMember, Description("IS_ADJUST")]
+        public Int32 isAdjust { get; set; }
+
         [DataMember, Description("PLATFORM_SYS_USER_ID")]
         public String userId { get; set; }
 

@@ -1,5 +1,6 @@
 using System;
 using System.Net;
+using CommonHelper;
 using RenbeZo.Global;
 using RenbeZo.Models;
 using RenbeZo.Models.JsonData;

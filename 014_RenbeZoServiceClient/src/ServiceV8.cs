@@ -527,6 +527,33 @@ namespace RenbeZo.ServiceClient
         }
         #endregion
 
+        #region 获取服务端最后操作数据的时间
+        public string GetLastOperateDate(string termId, string version)
+        {
+            Hashtable hash = new Hashtable();
+            hash["termId"] = termId;
+            hash["version"] = version;
+            hash["access_token"] = CommonConst.Token;
+            string url = "third/pkClient/getLastOperateDate.htm";
+            string responseVal = "";
+            try
+            {
+                var model = SerializeHelper.JsonDeserialize<Json_LastOperateDate>(WebRequestHelper.QueryStrGetWebService(GetServerUrlPrefix(), url, out responseVal, hash));
+                if (model == null || !CheckStatus(model.status))
+                {
+                    Log.SaveLogAndUpload(GetType(), "数据异常(获取最后操作数据的时间)", new Exception("获取最后操作数据的时间数据序列化失败!"), url);
+                    return null;
+                }
+                return model.result;
+            }
+            catch (Exception ex)
+            {
+                Log.SaveLogAndUpload(GetType(), "应用程序异常(获取最后操作数据的时间)", ex, url);
+                return null;
+            }
+        }
+        #endregion
+
         #region 增量上传客户端的排课数据
         /// <summary>
         /// 增量上传客户端的排课数据
@@ -923,7 +950,7 @@ namespace RenbeZo.ServiceClient
         public bool SearchSynHistoryByTermID()
         {
             bool flag = false;
-            var obj = AutoSyncScheduleDao.SearchAutoSyncScheudleRecord(CommonConst.TermId, CommonConst.UserId);
+            var obj = AutoSyncScheduleDao.SearchAutoSyncScheudleRecord(CommonConst.TermId, CommonConst.UserId, 0);
             if (obj != null)
             {
                 flag = true;

@@ -10,7 +10,7 @@ namespace RenbeZo.Tests
         public void WeekPromptNamesTheDayFromWeekDays()
         {
             CommonConst.WeekDays = new Dictionary<int, string> { { 3, "星期三" } };
-            Assert.Equal(DataHelper.GetTimeTypeStr((int)WeekType.Night), "下午");
+            Assert.Equal("下午", DataHelper.GetTimeTypeStr((int)WeekType.Night));
             Assert.Equal("星期三", DataHelper.GetWeekDayStr(3));
         }
     }

@@ -386,6 +386,11 @@ public static class CommonConst
     public static string Version { get; set; }
 
     /// <summary>
+    /// 单位代码（获取版本信息接口返回）
+    /// </summary>
+    public static string Code { get; set; }
+
+    /// <summary>
     /// 循环天数,从0开始
     /// </summary>
     public static int LoopDays { get; set; }

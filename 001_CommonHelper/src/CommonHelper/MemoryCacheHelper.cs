@@ -10,4 +10,9 @@ public static class MemoryCacheHelper
     {
         get { return MemoryCache.Default; }
     }
+
+    public static void Add(this MemoryCache cache, string key, object value)
+    {
+        cache.Set(key, value, null);
+    }
 }

@@ -1,6 +1,6 @@
   using System.Windows;
   using System.Windows.Controls;
-  using V8PKLoginTool.CustomControls;
+  using CustomControls;
   
   namespace V8PKLoginTool
   {

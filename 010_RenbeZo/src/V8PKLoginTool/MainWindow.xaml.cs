@@ -8,7 +8,7 @@
       using System.Windows;
       using System.Windows.Controls;
       using System.Windows.Input;
-      using V8PKLoginTool.CommonWindow;
+      using CommonWindow;
       using V8PKLoginTool.Models.Enums;
   
       /// <summary>

@@ -32,6 +32,9 @@ namespace RenbeZo.Models.JsonData
 
         [DataMember(Name = "deleteStr")]
         public List<string> Delete { get; set; }
+
+        [DataMember(Name = "curTime")]
+        public string curTime { get; set; }
     }
 
     class Json_Activity
