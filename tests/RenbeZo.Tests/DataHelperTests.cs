@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Data;
 using CommonHelper;
 using Xunit;
 
@@ -7,8 +8,26 @@ namespace RenbeZo.Tests
     public class DataHelperTests
     {
         [Fact]
-        public void WeekPromptNamesTheDayFromWeekDays()
+        public void RowsAreGroupedByEqualValuesInSortOrder()
         {
+            var table = new DataTable();
+            table.Columns.Add("A");
+            foreach (var value in new[] { "b", "a", "b" })
+            {
+                table.Rows.Add(value);
+            }
+            var groups = DataHelper.GroupRows(table, new[] { "A" });
+            Assert.Single(groups[0]);
+            Assert.Equal("a", groups[0][0]["A"]);
+            Assert.Equal(2, groups[1].Count);
+            Assert.Null(DataHelper.GroupRows(table, new[] { "Missing" }));
+        }
+
+        [Fact]
+        public void MultiValuesCompareAsSetsAndWeekPromptNamesTheDay()
+        {
+            Assert.True(DataHelper.CompareMultiValues("t1,t2", "t2,t1"));
+            Assert.False(DataHelper.CompareMultiValues("t1", null));
             CommonConst.WeekDays = new Dictionary<int, string> { { 3, "星期三" } };
             Assert.Equal("下午", DataHelper.GetTimeTypeStr((int)WeekType.Night));
             Assert.Equal("星期三", DataHelper.GetWeekDayStr(3));
