@@ -1,5 +1,7 @@
 using UpdateDetection.Model;
 
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("RenbeZo.Tests")]
+
 namespace UpdateDetection
 {
 }

@@ -157,6 +157,13 @@ namespace RenbeZo.Dao
             return SQLiteDBHelper.Instance.SelectList<PkScheduleLimitDistribute>(sql, new[] { new SQLiteParameter("@termId", termId) });
         }
         /// <summary>
+        /// 学期的全部课程小节安排
+        /// </summary>
+        public static IEnumerable<PkSubsection> GetPkSubsectionCourse(string termId)
+        {
+            return GetPkSubsectionCourse(termId, null);
+        }
+        /// <summary>
         /// 获取课程小节安排
         /// </summary>
         public static IEnumerable<PkSubsection> GetPkSubsectionCourse(string termId, string[] lstCourseId)

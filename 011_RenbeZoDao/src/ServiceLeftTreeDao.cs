@@ -408,6 +408,8 @@ JOIN platform_common_dictionary d ON d.DICT_CODE = r.TYPE AND d.DICT_TYPE_KEY = 
             try
             {
                 dataTable = db1.ExecuteDataTable(sqlStr);
+                // The place tree groups rooms by type and building.
+                dataTable.Columns.Add("TypeBuildingID", typeof(string), "Convert(Type, 'System.String') + '_' + bId");
             }
             catch (Exception ex)
             {
@@ -551,6 +553,8 @@ where c.[ID] in({0}) AND c.[TEACH_CLASS_NAME] NOT LIKE '%周课%'";
                 string ids = CommonHelper.DataHelper.ConcatListSQLData(CommonConst.AdminDomainTeachClassId);
 
                 dataTable = db1.ExecuteDataTable(string.Format(sqlStr, ids));
+                // The course tree keys its course nodes by course and elective type.
+                dataTable.Columns.Add("CourseIdAndType", typeof(string), "CourseId + '_' + Convert(ElectiveType, 'System.String')");
             }
             catch (Exception ex)
             {

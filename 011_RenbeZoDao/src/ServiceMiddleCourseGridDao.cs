@@ -216,6 +216,21 @@ from PK_TEACH_CLASS c left join KC_COURSE k on k.ID=c.KC_COURSE_ID");
             }
         }
 
+        /// <summary>
+        /// Sets the rooms and the major teachers of the lessons.
+        /// </summary>
+        public void ChangeClassRoomAndTeacher(List<CourseInfo> courses)
+        {
+            string sql = "update PK_SCHEDULE_RESULTS_CLIENT set CLASS_ROOM_ID_STR=@room, MAJOR_TEA_ID_STR=@teacher, Update_Time=@time where ID=@id";
+            foreach (var c in courses)
+            {
+                foreach (var id in c.AllScheduleResultId)
+                {
+                    db1.ExecuteNonQuery(sql, new[] { P("@room", c.ClassRoomIds), P("@teacher", c.MajorTeacherIds), P("@time", CommonConst.StrTimeNow), P("@id", id) });
+                }
+            }
+        }
+
         public List<ScheduleResult> SearchResultByDateTime(string dateTime)
         {
             return GlobalModule.SearchResultByDateTime(dateTime);

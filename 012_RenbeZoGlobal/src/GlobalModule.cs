@@ -324,6 +324,13 @@ namespace RenbeZo.Global
             return ModifiedMethodResult;
         }
         /// <summary>
+        /// hasGroupNo：结果带教学组号；查询总是读 GroupNo，结果同 QueryMainGridAfterWeek(week, isAfter)
+        /// </summary>
+        public static List<CourseInfo> QueryMainGridAfterWeek(int week, bool isAfter, bool hasGroupNo)
+        {
+            return QueryMainGridAfterWeek(week, isAfter);
+        }
+        /// <summary>
         /// 指定周次，星期，时间段在本地数据库
         /// </summary>
         public static List<CourseInfo> QueryResultOneWeekByLattic(int day, int timetype, int knob, int week= int.MaxValue, bool IsSeleteAll=true)

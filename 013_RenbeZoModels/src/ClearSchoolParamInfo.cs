@@ -23,6 +23,11 @@ namespace RenbeZo.Models
 
         public List<int> ClearWeekItems { set; get; }
 
+        /// <summary>
+        /// 清除的星期（1-7）
+        /// </summary>
+        public List<int> ClearWeekDays { set; get; }
+
     }
 
 }

@@ -897,6 +897,36 @@ namespace RenbeZo.Models
             get;
             set;
         }
+
+        /// <summary>
+        /// 调课数据（1）；本地课表查询不读 IS_ADJUST，读出的课程为 0
+        /// </summary>
+        public int isAdjust { get; set; }
+
+        /// <summary>
+        /// 节次（同 Section）
+        /// </summary>
+        public int Knob { get { return Section; } }
+
+        /// <summary>
+        /// 排课人（同 ScheduleUserId）
+        /// </summary>
+        public string UserId { get { return ScheduleUserId; } }
+
+        public int TeachingWeek { get; set; }
+
+        /// <summary>
+        /// 课程（同 CourseId）
+        /// </summary>
+        public string CourseCode { get { return CourseId; } }
+
+        public string AssoTId { get; set; }
+
+        public string DepartmentSysId { get; set; }
+
+        public string MajorSysId { get; set; }
+
+        public string GradeSysId { get; set; }
         #endregion
         #region 帮助方法
         /// <summary>

@@ -364,6 +364,20 @@ namespace RenbeZo.Models
             set;
         }
         public bool IsLimitBan { get; set; }
+
+        /// <summary>
+        /// 调课数据（1）
+        /// </summary>
+        public int isAdjust { get; set; }
+
+        /// <summary>
+        /// 撤课时按当前用户管辖的非调课课程找头部课程
+        /// </summary>
+        public bool IsCleanLoginUser { get; set; }
+
+        public int KnobRow { get; set; }
+
+        public int KnobRowNumber { get; set; }
         /// <summary>
         /// 课程Id
         /// </summary>

@@ -26,6 +26,11 @@ namespace RenbeZo.Models
         /// 数据正常标记
         /// </summary>
         public int IS_DEL { get; set; }
+
+        /// <summary>
+        /// 同 IS_DEL
+        /// </summary>
+        public int IsDel { get { return IS_DEL; } set { IS_DEL = value; } }
         /// <summary>
         /// 开课学期
         /// </summary>

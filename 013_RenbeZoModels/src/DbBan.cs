@@ -47,6 +47,14 @@ namespace RenbeZo.Models
         /// </summary>
         [Description("PLATFORM_SYS_TERM_ID")]
         public string termId { get; set; }
+        [DataMember]
+        public string chooseType { get; set; }
+        [DataMember]
+        public string chooseTypeNum { get; set; }
+        [DataMember]
+        public string reason { get; set; }
+        [DataMember]
+        public string setType { get; set; }
     }
 
     /// <summary>

@@ -177,6 +177,10 @@ namespace RenbeZo.Models
         [Description("IS_DEL")]
         public int isDel { get; set; }
         /// <summary>
+        /// numTeachClassType 的文本
+        /// </summary>
+        public string teachClassType { get { return numTeachClassType.ToString(); } }
+        /// <summary>
         /// 创建时间
         /// </summary>
         [Description("CREATE_TIME")]

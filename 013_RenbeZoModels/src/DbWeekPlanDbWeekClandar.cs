@@ -43,6 +43,10 @@ namespace RenbeZo.Models
         [DataMember]
         public string morning { get; set; }
         /// <summary>
+        /// 同 morning（上午节数）
+        /// </summary>
+        public string am { get { return morning; } }
+        /// <summary>
         /// The AM column is fed from morning, whose name differs from the column. Renaming one does
         /// not rename the other.
         /// </summary>

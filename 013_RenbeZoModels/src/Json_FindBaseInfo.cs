@@ -353,6 +353,11 @@ namespace RenbeZo.Models
         public int IS_DEL { get; set; }
 
         /// <summary>
+        /// IS_DEL 的文本
+        /// </summary>
+        public string isDelStr { get { return IS_DEL.ToString(); } }
+
+        /// <summary>
         /// 教学总周数
         /// </summary>
         [DataMember,System.ComponentModel.Description("TERM_NUMBER")]

@@ -28,6 +28,11 @@ namespace RenbeZo.Models
         public Dictionary<PkConditionType, List<string>> ScheduleResultIds = new Dictionary<PkConditionType, List<string>>();
         public Dictionary<PkConditionType, string> AllPkConditionTypesString = new Dictionary<PkConditionType, string>();
         public List<string> ResultIds = new List<string>();
+        /// <summary>
+        /// 各条件下的冲突说明，ResultInfo 为其中一条件的说明
+        /// </summary>
+        public Dictionary<PkConditionType, List<string>> ConflictStrs = new Dictionary<PkConditionType, List<string>>();
+        public List<string> ResultInfo { get; set; }
         public PkResultItemModel()
         {
             CourseIds = new List<string>();

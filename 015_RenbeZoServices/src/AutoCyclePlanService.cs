@@ -1,5 +1,6 @@
 #region
 
+using CommonHelper;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -252,7 +252,7 @@ namespace RenbeZo.Services
                                 // Fractions of a second are cut off by the int cast, e.g. 12.9 s
                                 // gives 12.
                                 int timeSeconds = (int)displayEntity.Time.TotalSeconds;
-                                int pkRate = displayEntity.PkRate;
+                                int pkRate = displayEntity.SuccessRate;
                                 this.ActionSaveToDbInject(timeSeconds, pkRate);
                                 isStartProgress = false;
                             }

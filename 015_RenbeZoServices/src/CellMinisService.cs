@@ -1,3 +1,4 @@
+using CommonHelper;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -5,7 +6,6 @@ using System.Linq;
 using RenbeZo.IServices;
 using RenbeZo.Models;
 using RenbeZo.Models.Enums;
-using RenbeZo.Models.Support;
 using RenbeZo.Models.View;
 using RenbeZo.Dao;
 using RenbeZo.Dao.DBModels;
@@ -124,7 +124,7 @@ namespace RenbeZo.Services
                         bool.TryParse(rItem["IS_DEL"].ToString(), out isdel);
                     }
                     tInfo.Dimension = rItem["PLATFORM_SYS_DIMENSION_ID"] != DBNull.Value ? rItem["PLATFORM_SYS_DIMENSION_ID"].ToString() : null;                    
-                    tInfo.IsDel = isdel;
+                    tInfo.IsDel = isdel ? 1 : 0;
                     TeacherInfos.Add(tInfo);
                     if (!dicTea.ContainsKey(tInfo.KeyId))
                         dicTea.Add(tInfo.KeyId, tInfo);

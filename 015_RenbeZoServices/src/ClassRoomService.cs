@@ -88,9 +88,9 @@ namespace RenbeZo.Services
                 if (RemovalTcIds == null)
                     RemovalTcIds = new List<string>();
 
-                // Conflicts are checked one room at a time. Courses is overwritten on each call,
-                // so only the last room's courses survive past the loop.
-                reasons = ManualScheduleService.Instance.SearchReasonsByOneLattice(courseItemEntity, dropitem, week, new List<string>() { item.KeyId}, RemovalTcIds, out Courses);
+                // Conflicts are checked one room at a time. The first call fills Courses with the
+                // cell's rows, and the later calls reuse it as their cache.
+                reasons = ManualScheduleService.Instance.SearchReasonsByOneLattice(courseItemEntity, dropitem, week, new List<string>() { item.KeyId}, RemovalTcIds, ref Courses);
 
                 RemovalTcIds.Clear();
 
@@ -130,6 +130,14 @@ namespace RenbeZo.Services
             }
 
             return list;
+        }
+
+        /// <summary>
+        /// 课程在格子中第一间可用的教室，没有时为 null
+        /// </summary>
+        public ClassRoomShow GetClassRoom(CourseInfo course, CourseItemEntity cell)
+        {
+            return GetClassRoomByCourseInfo(cell, course).FirstOrDefault(m => m.AnalyseResult == AnalyseResult.Normal);
         }
 
         public PlatformSysOrg GetCourseOrg(CourseInfo info)
@@ -330,6 +338,15 @@ namespace RenbeZo.Services
         public void ChangeClassRomm(List<CourseInfo> courses)
         {
             daoMiddleCourse.ChangeClassRomm(courses);
+        }
+
+        /// <summary>
+        /// 更换课程的教室和主讲教师，并记入待上传的修改记录
+        /// </summary>
+        public void ChangeClassRoomAndTeacher(CourseInfo course)
+        {
+            daoMiddleCourse.ChangeClassRoomAndTeacher(new List<CourseInfo> { course });
+            new ScheduleResultDao().CommitScheduleOperate(course.AllScheduleResultId, ScheduleResultOperateType.Update);
         }
 
         #endregion

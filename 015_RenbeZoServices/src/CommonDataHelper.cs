@@ -1,4 +1,5 @@
 #region
+using CommonHelper;
 using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;
@@ -216,7 +217,7 @@ namespace RenbeZo.Services
                     crModel.BuildingId = cr.buildId;
                     var build = baseInfo.result.build.FirstOrDefault(n => n.buildId == cr.buildId);
                     int i = 0;
-                    int.TryParse(cr.isDel, out i);
+                    int.TryParse(cr.isDel.ToString(), out i);
                     crModel.IsDel = i;
                     crModel.BuildingName = build == null ? null : build.buildName;
                     // The display name always has the form building name + ":" + room name. When
@@ -460,7 +461,7 @@ namespace RenbeZo.Services
                         pkTeach.EXECUTE_TERM = cr.executeTerm;
                         pkTeach.ID = cr.teachClassId;
                         pkTeach.IS_CLOSE = cr.isClose;
-                        pkTeach.IS_DEL = cr.isDelStr;
+                        pkTeach.IS_DEL = cr.isDel;
                         pkTeach.IS_LOCK = Convert.ToInt32(cr.isLock);
                         pkTeach.IS_SETTING_OVER = cr.isSettingOver;
                         pkTeach.KC_COURSE_ID = cr.courseId;
@@ -935,7 +936,7 @@ namespace RenbeZo.Services
                 {
                     switch (type)
                     {
-                        case CourseCollisionType.ClassRoom:
+                        case CourseCollisionType.AdminClass:
                             if (!string.IsNullOrEmpty(cs.AdminClassId))
                             {
                                 // A child is added once per matching ID. The Distinct at the end
@@ -1012,7 +1013,7 @@ namespace RenbeZo.Services
                     sule.isAdjust = cs.isAdjust;
                     switch (type)
                     {
-                        case CourseCollisionType.ClassRoom:
+                        case CourseCollisionType.AdminClass:
                             if (!string.IsNullOrEmpty(cs.AdminClassId))
                             {
                                 var ids = cs.AdminClassId.Split(',');
@@ -1080,7 +1081,7 @@ namespace RenbeZo.Services
                 }
                 // Class clashes and all public courses list class names. Non-public courses in
                 // room or teacher clashes leave the class names out.
-                if (type == CourseCollisionType.ClassRoom || model.courseType != ElectiveTypeEnum.NonPublic)
+                if (type == CourseCollisionType.AdminClass || model.courseType != ElectiveTypeEnum.NonPublic)
                 {
                     List<string> lstTeachers = new List<string>();
                     List<string> lstCourse = new List<string>();
@@ -1190,7 +1191,7 @@ namespace RenbeZo.Services
                     }
                     switch (type)
                     {
-                        case CourseCollisionType.ClassRoom:
+                        case CourseCollisionType.AdminClass:
                             lst.Add(string.Format(remarkFormat, string.Join(",", lstClass), string.Join(",", lstCourse), string.Join(",", lstTeachers), string.Join(",", lstRooms)));
                             break;
 
@@ -1341,7 +1342,7 @@ namespace RenbeZo.Services
                     remark1Format = "与调课冲突：" + remark1Format;
                     remark2Format = "与调课冲突：" + remark2Format;
                 }
-                if (type == CourseCollisionType.ClassRoom || model.ELECTIVE_TYPE != ElectiveTypeEnum.NonPublic)
+                if (type == CourseCollisionType.AdminClass || model.ELECTIVE_TYPE != ElectiveTypeEnum.NonPublic)
                 {
                     List<string> lstTeachers = new List<string>();
                     List<string> lstCourse = new List<string>();
@@ -1435,7 +1436,7 @@ namespace RenbeZo.Services
 
                     switch (type)
                     {
-                        case CourseCollisionType.ClassRoom:
+                        case CourseCollisionType.AdminClass:
                             lst.Add(string.Format(remarkFormat, string.Join(",", lstClass), string.Join(",", lstCourse), string.Join(",", lstTeachers), string.Join(",", lstRooms)));
                             break;
 

@@ -1,3 +1,4 @@
+using CommonHelper;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -7,10 +8,8 @@ using System.Linq;
 using RenbeZo.IServices;
 using RenbeZo.Models;
 using RenbeZo.ServiceClient;
-using RenbeZo.Components.Commons;
 using RenbeZo.Dao;
 using RenbeZo.Models.Enums;
-using RenbeZo.ServiceClient.TreeBind;
 using RenbeZo.Dao.DBModels;
 using RenbeZo.Global;
 namespace RenbeZo.Services

@@ -1,12 +1,13 @@
 using CommonHelper;
 using GalaSoft.MvvmLight.Ioc;
 using RenbeZo.Dao;
+using RenbeZo.Global;
 using RenbeZo.IServices;
 using RenbeZo.Models;
 using RenbeZo.Models.Courses;
+using RenbeZo.Models.Enums;
 using RenbeZo.Models.View;
 using RenbeZo.ServiceClient;
-using RenbeZo.Utility;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -173,14 +174,55 @@ namespace RenbeZo.Services
         /// <returns></returns>
         public bool AssighCourseInfo(string termId, string userId, CourseInfo courseInfo, CourseInfoAssign assignInfo)
         {
-            // Always returns false, and no arrangement is made here.
+            // The chosen course goes into courseInfo's cell (week, weekday, section and time type)
+            // through the same insert as a drop from the recycle bin.
             bool result = false;
-            if (courseInfo != null)
+            if (courseInfo != null && assignInfo != null && assignInfo.CourseInfo != null)
             {
-
-
+                CourseInfo course = assignInfo.CourseInfo.Clone();
+                course.WeekDay = courseInfo.WeekDay;
+                course.Section = courseInfo.Section;
+                course.TimeType = courseInfo.TimeType;
+                var cell = new CourseItemEntity { WeekDay = course.WeekDay, Section = course.Section, TimeType = course.TimeType, WeekId = courseInfo.Week, Courses = new List<CourseInfo> { course } };
+                var assign = new AssignCourse { CourseInfo = course, CourseItemEntity = cell, ThisSelectWeek = courseInfo.Week, IsArrangeCourse = true };
+                List<CourseInfo> resultData = new List<CourseInfo>();
+                ManualScheduleService.Instance.InsertCourse(assign, CommonConst.IsAutoCopy, termId, userId, CommonConst.SelectedObjectID, (ViewLevelEnum)CommonConst.ViewLevel, out result, ref resultData);
             }
             return result;
+        }
+
+        /// <summary>
+        /// Teachers to choose for the lesson in courseInfo's cell, with their lessons in that week.
+        /// The lesson's own teacher is Equal; a teacher who already has a lesson in the cell is No.
+        /// </summary>
+        public List<TeacherItemInfo> GetTeacherInfoByCurWeek(string termId, AssignCourse courseInfo)
+        {
+            List<TeacherItemInfo> list = new List<TeacherItemInfo>();
+            CourseItemEntity cell = courseInfo.CourseItemEntity;
+            if (cell == null || CommonDataHelper.DicTeachers == null)
+            {
+                return list;
+            }
+            int week = cell.WeekId == 0 ? courseInfo.ThisSelectWeek : cell.WeekId;
+            var weekCourses = GlobalModule.QueryMainGridAfterWeek(week, false);
+            var current = courseInfo.CourseInfo == null ? new List<string>() : DataHelper.SpliteData(courseInfo.CourseInfo.MajorTeacherIds);
+            foreach (var teacher in CommonDataHelper.DicTeachers.Values)
+            {
+                var lessons = weekCourses.Where(c => c.TeacherId != null && c.TeacherId.Contains(teacher.KeyId)).ToList();
+                var item = new TeacherItemInfo { KeyId = teacher.KeyId, Name = teacher.Name, ScheduleWeekHour = lessons.Count, AnalyseResult = AnalyseResult.Yes, Remark = "可排" };
+                if (current.Contains(teacher.KeyId))
+                {
+                    item.AnalyseResult = AnalyseResult.Equal;
+                    item.Remark = "当前教师";
+                }
+                else if (lessons.Any(c => c.WeekDay == cell.WeekDay && c.Section == cell.Section && c.TimeType == cell.TimeType))
+                {
+                    item.AnalyseResult = AnalyseResult.No;
+                    item.Remark = "该节次已有课";
+                }
+                list.Add(item);
+            }
+            return list;
         }
     }
 }

@@ -3,7 +3,6 @@ using GalaSoft.MvvmLight.Ioc;
 using RenbeZo.Models;
 using RenbeZo.Models.Enums;
 using RenbeZo.Models.View;
-using RenbeZo.Utility;
 using CommonHelper;
 using System;
 using System.Collections.Generic;

@@ -119,7 +119,7 @@ namespace RenbeZo.Services
         /// Groups the in-scope sessions of the selected tree node by teaching class, then by week,
         /// with a lock status per week. termId and adminDomain are not used here.
         /// </summary>
-        public IEnumerable<LockWeekItem> SearchWeekItem(TreeItemType itemType, string itemObjectId, string termId, string[] adminDomain)
+        public IEnumerable<LockWeekItem> SearchWeekItem(TreeItemType itemType, string itemObjectId, string termId, string[] adminDomain, TreeItemType viewType = TreeItemType.None)
         {
             List<LockWeekItem> result = new List<LockWeekItem>();
 
@@ -384,14 +384,15 @@ namespace RenbeZo.Services
         /// <param name="curWeek">截止周</param>
         /// <param name="isLock">是否锁定</param>
         /// <param name="adminDomain">行政域</param>
-        public void BatchLockSchool(string termId, int curWeek, bool isLock, string[] adminDomain)
+        /// <returns>锁定或解锁的课程数</returns>
+        public int BatchLockSchool(string termId, int curWeek, bool isLock, string[] adminDomain)
         {
             // Needs LoadData first, because adminCourseItems is null after ClearData and this line
             // would throw. termId and adminDomain are not used. The scope comes from the loaded
             // list.
             if (!adminCourseItems.Any())
             {
-                return;
+                return 0;
             }
 
             var classIds = new List<string>();
@@ -444,10 +445,10 @@ namespace RenbeZo.Services
             {
                 // 网络断开，所有锁定调整退出
                 if (!CommonConst.NetworkConnectStatus)
-                    return;
+                    return classIds.Count;
                 // 没有修改操作，不走循环
                 if (!CommonConst.IsHaveOpraRecord)
-                    return;
+                    return classIds.Count;
 
                 // 始终循环，退出逻辑在循环里
                 System.Threading.Thread.Sleep(500);
@@ -457,6 +458,7 @@ namespace RenbeZo.Services
                     break;
                 }
             }
+            return classIds.Count;
         }
 
         /// <summary>
@@ -465,11 +467,13 @@ namespace RenbeZo.Services
         /// <param name="lockParm"></param>
         /// <param name="curWeek"></param>
         /// <param name="isLock"></param>
-        public void LockSchool(Dictionary<LockWeekItem, List<int>> lockParm, int curWeek, bool isLock)
+        /// <returns>锁定或解锁的课程数</returns>
+        public int LockSchool(Dictionary<LockWeekItem, List<int>> lockParm, int curWeek, bool isLock)
         {
+            int count = 0;
             if (lockParm == null)
             {
-                return;
+                return count;
             }
             foreach (var parm in lockParm)
             {
@@ -548,9 +552,11 @@ namespace RenbeZo.Services
                         //提交修改记录
                         ScheduleResultDao daoResult = new ScheduleResultDao();
                         daoResult.CommitScheduleOperate(lockIds, ScheduleResultOperateType.Update);
+                        count += lockIds.Count;
                     }
                 }
             }
+            return count;
         }
 
         /// <summary>

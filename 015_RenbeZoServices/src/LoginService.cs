@@ -1,12 +1,11 @@
 using GalaSoft.MvvmLight.Ioc;
-using Log;
+using Log = CommonHelper;
 using System;
 using System.Collections.ObjectModel;
 using RenbeZo.Dao;
 using RenbeZo.IServices;
 using RenbeZo.Models;
 using RenbeZo.ServiceClient;
-using RenbeZo.Ui.Shared;
 
 namespace RenbeZo.Services
 {

@@ -9,7 +9,6 @@ using RenbeZo.Models.View;
 using RenbeZo.Dao.DBModels;
 using RenbeZo.Global.Helper;
 using RenbeZo.ServiceClient;
-using RenbeZo.Models.ParamModels;
 
 namespace RenbeZo.Services
 {

@@ -3,18 +3,12 @@ using System.Linq;
 using System.Collections.Concurrent;
 using RenbeZo.Models;
 using RenbeZo.IServices;
-using RenbeZo.Models.RequestDto;
 using RenbeZo.Dao.DBModels;
 using System.Collections.ObjectModel;
-using RenbeZo.Models.TransactionModel;
 using System.Transactions;
-using System.Data.Entity;
-using RenbeZo.Models.ResponseDto;
 using RenbeZo.Models.Enums;
 using RenbeZo.Models.View;
 using System.Collections;
-using CommonHelper.Context;
-using RenbeZo.Models.HelperModels;
 
 namespace RenbeZo.Services
 {

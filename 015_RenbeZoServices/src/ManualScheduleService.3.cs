@@ -10,7 +10,6 @@ namespace RenbeZo.Services
 {
     public partial class ManualScheduleService : IManualScheduleService
     {
-        private static List<KeyValuePair<int, string>> listPairs;
 
 
         private List<CourseInfo> GetGeneralCourse(List<CourseInfo> listCourse)
@@ -229,7 +228,7 @@ namespace RenbeZo.Services
         /// Arranges optional and teaching-group courses. isMainDisplay picks per-cell bundling (the
         /// main grid) or per group and week-range bundling. General courses are ignored.
         /// </summary>
-        private List<CourseInfo> GetGroupedCourse(List<CourseInfo> listCourseInfos, bool isMainDisplay)
+        private List<CourseInfo> GetGroupedCourse(List<CourseInfo> listCourseInfos, bool isMainDisplay = false)
         {
             List<CourseInfo> listInfos = new List<CourseInfo>();
             if (listCourseInfos == null || listCourseInfos.Count == 0)

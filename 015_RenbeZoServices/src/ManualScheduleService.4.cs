@@ -167,7 +167,7 @@ namespace RenbeZo.Services
                 List<string> delScheduleResultIds = deleteIds.Select(c => c.ScheduleResultId).ToList();
 
                 bool isSuccess = false;
-                isSuccess = DeleteCourseByLits(delScheduleResultIds, true, isDelPreCourse: false);
+                isSuccess = DeleteCourseByLits(delScheduleResultIds, true, false);
                 if (!isSuccess)
                 {
                     Log.SaveAs(this.GetType(), "错误》》》取消预定失败。行1748");

@@ -5,10 +5,7 @@ using RenbeZo.IServices;
 using RenbeZo.Models;
 using RenbeZo.Models.Courses;
 using RenbeZo.Models.Enums;
-using RenbeZo.Models.QueryParams;
-using RenbeZo.Models.SeniorHighSchool;
 using RenbeZo.Models.View;
-using RenbeZo.ServiceClient.Api;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -17,7 +14,6 @@ using System.Linq;
 
 using System.Threading;
 using System.Diagnostics;
-using RenbeZo.ServiceClient.ApiClient.Common;
 using RenbeZo.Dao.DBModels;
 using CommonHelper;
 
@@ -124,7 +120,7 @@ namespace RenbeZo.Services
             Stopwatch sw = new Stopwatch();
             sw.Start();
             // This value is read but not used in the method.
-            int maxSection = PkConditionService.Instance.PkSubsection;
+            var maxSection = PkConditionService.Instance.PkSubsection;
 
             int weekDay1 = entity1.WeekDay, type1 = (int)entity1.TimeType, section1 = entity1.Section,
                 weekDay2 = entity2.WeekDay, type2 = (int)entity2.TimeType, section2 = entity2.Section;

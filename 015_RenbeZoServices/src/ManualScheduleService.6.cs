@@ -1,3 +1,4 @@
+using CommonHelper;
 using System;
 using System.Data;
 using System.Collections.Generic;

@@ -1,3 +1,4 @@
+using CommonHelper;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -10,6 +11,7 @@ using RenbeZo.IServices;
 using RenbeZo.Models;
 using RenbeZo.Models.Enums;
 using RenbeZo.Models.View;
+using TimerTypeEnum = RenbeZo.Models.Enums.TimeTypeEnum;
 
 namespace RenbeZo.Services
 {
@@ -266,7 +268,7 @@ namespace RenbeZo.Services
                                     // Every update writes IS_ADJUST = 0 and the current timestamp.
                                     // Ids are quote-escaped because they are formatted straight
                                     // into the SQL text.
-                                    sqlList.Add(string.Format(strsql_head, week, day1, knob1, timeType1, EscapeSqlLiteral(item), CommonConst.StrTimeNow));
+                                    sqlList.Add(string.Format(strsql_head, week, day2, knob2, timeType2, EscapeSqlLiteral(item), CommonConst.StrTimeNow));
                                     del.Add(item);
                                 }
                             }
@@ -336,12 +338,9 @@ namespace RenbeZo.Services
                             {
                                 foreach (string str in pre)
                                 {
-                                    // Source rows are written with day1/knob1/timeType1 and target
-                                    // rows with day2/knob2/timeType2. The rows keep the slot
-                                    // values of their own cell; only IS_ADJUST and the time
-                                    // change. The swap meaning depends on how the caller built
-                                    // entity1 and entity2.
-                                    sqlList.Add(string.Format(strsql_head, week, day1, knob1, timeType1, EscapeSqlLiteral(str), CommonConst.StrTimeNow));
+                                    // Source rows go to the target cell (day2/knob2/timeType2)
+                                    // and target rows to the source cell.
+                                    sqlList.Add(string.Format(strsql_head, week, day2, knob2, timeType2, EscapeSqlLiteral(str), CommonConst.StrTimeNow));
                                     del.Add(str);
                                 }
                             }
@@ -349,7 +348,7 @@ namespace RenbeZo.Services
                             {
                                 foreach (string str in dragpre)
                                 {
-                                    sqlList.Add(string.Format(strsql_head, week, day2, knob2, timeType2, EscapeSqlLiteral(str), CommonConst.StrTimeNow));
+                                    sqlList.Add(string.Format(strsql_head, week, day1, knob1, timeType1, EscapeSqlLiteral(str), CommonConst.StrTimeNow));
                                     del.Add(str);
                                 }
                             }

@@ -1,4 +1,5 @@
 using GalaSoft.MvvmLight;
+using CommonHelper;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -8,6 +9,7 @@ using RenbeZo.IServices;
 using RenbeZo.Models;
 using RenbeZo.Models.Enums;
 using RenbeZo.Models.View;
+using TCLockEnumerator = RenbeZo.Models.Enums.LockTypeEnum;
 
 namespace RenbeZo.Services
 {

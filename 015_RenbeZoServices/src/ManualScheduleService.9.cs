@@ -11,7 +11,6 @@ using RenbeZo.Dao.DBModels;
 using System.Windows;
 using System.Windows.Controls;
 using CommonHelper;
-using RenbeZo.ServiceClient.PkDataServer;
 using System.Data;
 using System.Linq;
 #region V8PK手动编排

@@ -6,11 +6,12 @@ using RenbeZo.Dao.DBModels;
 using RenbeZo.ServiceClient;
 using RenbeZo.Models;
 using CommonHelper;
-using CommonHelper.CustomException;
 using RenbeZo.Dao;
 using RenbeZo.Models.Enums;
 using System.Data;
 using RenbeZo.Global;
+using LinqKit;
+using DynamicLinqExtention = LinqKit.PredicateBuilder;
 namespace RenbeZo.Services
 {
     /// <summary>

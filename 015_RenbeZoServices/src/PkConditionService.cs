@@ -11,7 +11,6 @@ using RenbeZo.Global;
 using RenbeZo.IServices;
 using CommonHelper;
 using RenbeZo.Models;
-using CommonHelper.Logger;
 
 namespace RenbeZo.Services
 {

@@ -10,7 +10,6 @@ using RenbeZo.Models;
 using RenbeZo.Models.Enums;
 using RenbeZo.Models.System;
 using RenbeZo.ServiceClient;
-using RenbeZo.Services.BaseData;
 
 #endregion
 
@@ -449,10 +448,10 @@ namespace RenbeZo.Services
         }
 
         /// <summary>
-        /// 统计未完成课表的课次
+        /// 统计未完成课表的课次；shortWeeks 不为 null 时按子课次Id记下未排满的周次
         /// </summary>
         /// <returns></returns>
-        public static List<PkSubsection> SearchSubsectionUn(bool isElectives = false)
+        public static List<PkSubsection> SearchSubsectionUn(bool isElectives = false, Dictionary<string, List<int>> shortWeeks = null)
         {
             List<PkSubsection> list = new List<PkSubsection>();
 
@@ -553,6 +552,11 @@ namespace RenbeZo.Services
                         if (items.Count < CalcWeekHoure2(sub))
                         {
                             list.Add(sub);
+                            if (shortWeeks != null)
+                            {
+                                if (!shortWeeks.ContainsKey(sub.ID)) shortWeeks[sub.ID] = new List<int>();
+                                shortWeeks[sub.ID].Add(i);
+                            }
                         }
                     }
                 }

@@ -9,6 +9,8 @@ using RenbeZo.Models;
 using RenbeZo.Models.Enums;
 using RenbeZo.Dao.DBModels;
 using RenbeZo.Models.View;
+using TreeItemEnum = RenbeZo.Models.Enums.TreeItemType;
+using DJLimitTypeEnum = RenbeZo.Models.Enums.RestrictedTypeEnum;
 
 namespace RenbeZo.Services
 {
@@ -483,10 +485,10 @@ namespace RenbeZo.Services
                     // courseName and shown as the owner of the clash.
                     if (!string.IsNullOrEmpty(other.adminClassIdStr))
                     {
-                        string[] academys = other.adminClassIdStr.Split(',');
-                        if (academys != null && academys.Count() > 0)
+                        string[] otherAcademys = other.adminClassIdStr.Split(',');
+                        if (otherAcademys != null && otherAcademys.Count() > 0)
                         {
-                            foreach (var id in academys)
+                            foreach (var id in otherAcademys)
                             {
                                 ClassInfo academy = CommonDataHelper.GetAdminClass(id);
                                 if (academy != null)

@@ -1,3 +1,4 @@
+using CommonHelper;
 using System;
 using RenbeZo.Global;
 using RenbeZo.Dao;

@@ -398,7 +398,7 @@ namespace RenbeZo.Services
             List<string> admids = new List<string>();
             // The class and room trees are read from the cache as they stand, so they must have
             // been loaded by SearchClassInfo and SearchClassRoom beforehand.
-            admids = GetChildMainIds(this.adminClassTree);
+            admids = GetChildMainIds(adminClassTree);
 
             // These allowed-id lists and lookups on ServiceLeftTreeDao2 are all set before
             // PkResultStatusService.Search runs.
@@ -408,7 +408,7 @@ namespace RenbeZo.Services
 
 
             List<string> classroomids = new List<string>();
-            classroomids = GetChildMainIds(this.classRoomTree);
+            classroomids = GetChildMainIds(classRoomTree);
             ServiceLeftTreeDao2.Instance.ListAvailableClassroomids = classroomids;
 
             List<string> teacherids = new List<string>();
@@ -427,7 +427,7 @@ namespace RenbeZo.Services
             // A level not listed below leaves the list empty and yields an empty result.
             if (level == ViewLevelEnum.班级)
             {
-                listTrItems = this.adminClassTree.ToList();
+                listTrItems = adminClassTree.ToList();
             }
             else if (level == ViewLevelEnum.教师)
             {
@@ -435,13 +435,13 @@ namespace RenbeZo.Services
             }
             else if (level == ViewLevelEnum.场地)
             {
-                listTrItems = this.classRoomTree.ToList();
+                listTrItems = classRoomTree.ToList();
             }
             else if (level == ViewLevelEnum.教学班)
             {
                 // The teaching-class level uses mainCourseTree, which SearchMainCourse must have
                 // filled.
-                listTrItems = this.mainCourseTree.ToList();
+                listTrItems = mainCourseTree.ToList();
             }
             // Duplicate ids are removed before the per-node Contains lookups.
             ids = ids.Distinct().ToList();

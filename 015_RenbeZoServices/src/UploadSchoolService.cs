@@ -1,3 +1,4 @@
+using CommonHelper;
 using System;
 using RenbeZo.Models.Enums;
 using RenbeZo.Dao;
@@ -336,7 +337,7 @@ namespace RenbeZo.Services
         public bool GetServiceConflictCat(string termId, string userId)
         {
             ServiceV8 serviceV8 = new ServiceV8();
-            var result = serviceV8.FindServiceConflict(termId, userId, CommonConst.Version);
+            var result = serviceV8.FindServiceConflict(termId, userId, CommonConst.Version, null);
             // A null result from the server also counts as "no conflicts".
             if (result != null && result.Any())
             {

@@ -4,7 +4,7 @@ using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
 using GalaSoft.MvvmLight.Threading;
 using GalaSoft.MvvmLight.Views;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -21,6 +21,7 @@ using RenbeZo.Services;
 using RenbeZo.Dao;
 
 using RenbeZo.Models.Courses;
+using ClassRoom = RenbeZo.Models.ClassRoom;
 
 namespace RenbeZo.ViewModels
 {
@@ -925,7 +926,7 @@ namespace RenbeZo.ViewModels
                 {
                     courseInfo.IsChangeCourseSuccess = false;
                 }
-                Messenger.Default.Send<ViewLevelEnum>(CommonConst.ViewLevel, MessengerTokenEnum.UpperEvent);
+                Messenger.Default.Send<ViewLevelEnum>((ViewLevelEnum)CommonConst.ViewLevel, MessengerTokenEnum.UpperEvent);
             }
             Messenger.Default.Send(isTrue, viewKey);
         }

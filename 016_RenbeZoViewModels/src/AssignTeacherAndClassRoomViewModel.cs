@@ -1,3 +1,4 @@
+using CommonHelper;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -318,7 +319,7 @@ namespace RenbeZo.ViewModels
             {
                 //重排课程
                 new ClassRoomService().ChangeClassRoomAndTeacher(newCourse.CourseInfo);
-                Messenger.Default.Send<ViewLevelEnum>(CommonConst.ViewLevel, MessengerTokenEnum.BackProgressView);
+                Messenger.Default.Send<ViewLevelEnum>((ViewLevelEnum)CommonConst.ViewLevel, MessengerTokenEnum.BackProgressView);
             }
             else
             {
@@ -341,7 +342,7 @@ namespace RenbeZo.ViewModels
                 {
                     _assignCourse.IsChangeCourseSuccess = false;
                 }
-                Messenger.Default.Send<ViewLevelEnum>(CommonConst.ViewLevel, MessengerTokenEnum.BackProgressView);
+                Messenger.Default.Send<ViewLevelEnum>((ViewLevelEnum)CommonConst.ViewLevel, MessengerTokenEnum.BackProgressView);
             }
             Messenger.Default.Send(isTrue, _viewkey);
         }

@@ -1,3 +1,4 @@
+using CommonHelper;
 using System;
 using GalaSoft.MvvmLight;
 using System.Windows;

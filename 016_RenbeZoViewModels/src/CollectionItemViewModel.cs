@@ -1,3 +1,4 @@
+using CommonHelper;
 using System;
 using System.Threading.Tasks;
 using System.Windows.Input;

@@ -1,8 +1,8 @@
+using CommonHelper;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
 using GalaSoft.MvvmLight.Threading;
-using MyCommon;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -14,7 +14,6 @@ using RenbeZo.Models;
 using RenbeZo.Models.Enums;
 using RenbeZo.Services;
 using RenbeZo.ViewModels.Helper;
-using static MyCommon.CommonService;
 
 namespace RenbeZo.ViewModels
 {

@@ -45,7 +45,21 @@ namespace RenbeZo.ViewModels
         }
 
         public void Init()
-        { 
+        {
+            ViewObject.CanCancel = false;
+            ViewObject.CanTryAgain = false;
+            ThreadPool.QueueUserWorkItem(o =>
+            {
+                try
+                {
+                    mDataService.DownLoadData(CommonConst.TermId, CommonConst.UserId, LoadDataComplete);
+                }
+                catch (Exception ex)
+                {
+                    Log.SaveLogAndUpload(GetType(), "应用程序异常(下载所有数据)", ex);
+                    LoadDataComplete(3, false);
+                }
+            });
         }
 
         private void RegisterEvent()

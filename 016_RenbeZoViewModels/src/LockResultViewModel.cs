@@ -81,7 +81,7 @@ namespace RenbeZo.ViewModels
 
         private void Init()
         {
-
+            SetLockWeekItem(lockItem);
         }
 
         /// <summary>
@@ -141,9 +141,9 @@ namespace RenbeZo.ViewModels
                         // Manual wins when lessons are merged: if any duplicate is Manual, the
                         // kept lesson becomes Manual. This changes the first lesson object itself,
                         // which is shared with week.CourseInfos.
-                        if (course.LockType == LockTypeEnum.Manual)
+                        if (course.LockType == (int)LockTypeEnum.Manual)
                         {
-                            item1.LockType = LockTypeEnum.Manual;
+                            item1.LockType = (int)LockTypeEnum.Manual;
                         }
                     }
                     else
@@ -173,7 +173,7 @@ namespace RenbeZo.ViewModels
                         course.Section = k + 1;
                         // Cycles the lock types through raw values 1, 2 and 3 across the
                         // day-section grid.
-                        course.LockType = (LockTypeEnum)Enum.ToObject(typeof(LockTypeEnum), ((j + k) % 3) + 1);
+                        course.LockType = (int)(LockTypeEnum)Enum.ToObject(typeof(LockTypeEnum), ((j + k) % 3) + 1);
                         course.WeekDay = j + 1;
                         courseList.Add(course);
                     }

@@ -1,3 +1,4 @@
+using CommonHelper;
 using RenbeZo.Models.View;
 using RenbeZo.ViewModels.ViewObject;
 using GalaSoft.MvvmLight;

@@ -254,6 +254,7 @@ namespace RenbeZo.ViewModels
         private void TimerOnElapsed(object sender, System.Timers.ElapsedEventArgs elapsedEventArgs)
         {
             CommonConst.DtTimeNow = CommonConst.DtTimeNow.AddSeconds(1);
+            Messenger.Default.Send<string>(null, MessengerTokenEnum.LoadDataCenterTimeCount);
         }
 
         /// <summary>
@@ -549,6 +550,9 @@ namespace RenbeZo.ViewModels
             ViewObject.TryAgainCommand = new RelayCommand(SelectedTermOk);
             ViewObject.RefreshCommand = new RelayCommand(UpdateTrem);
             ViewObject.SelectTremCommand = new RelayCommand(ThisSelectTremChange);
+            ViewObject.OkCommand = new RelayCommand(SelectedTermOk);
+            ViewObject.CancelCommand = new RelayCommand(() => Messenger.Default.Send<string>(null, "CloseSelectTerm"));
+            ViewObject.PageLoadCommand = new RelayCommand(ThisSelectTremIsLoad);
         }
 
         /// <summary>
@@ -612,6 +616,7 @@ namespace RenbeZo.ViewModels
             {
                 CommonConst.IsInitComplete = true;
                 Messenger.Default.Send<string>(termName, "TermSelected");
+                Messenger.Default.Send<string>(termName, MessengerTokenEnum.TermChanged);
                 Messenger.Default.Send<string>(null, "CloseSelectTerm");
                 Messenger.Default.Send<string>(null, "ReadCondition");
                

@@ -11,8 +11,6 @@ using RenbeZo.Models;
 using RenbeZo.IServices;
 using RenbeZo.ViewModels.Helper;
 using RenbeZo.Models.Enums;
-using RenbeZo.Models.Results;
-using RenbeZo.Services.CacheInfo;
 using System.Diagnostics;
 using System.Configuration;
 using CommonHelper;
@@ -23,7 +21,6 @@ using RenbeZo.Global;
 using System.Windows;
 using GalaSoft.MvvmLight.Ioc;
 using RenbeZo.Models.View;
-using RenbeZo.IServices.Web;
 using Schedule;
 using System.Windows.Controls;
 
@@ -681,6 +678,11 @@ namespace RenbeZo.ViewModels
                     }
                 });
             });
+            Messenger.Default.Register<ClearSchoolParamInfo>(this, MessengerTokenEnum.ClearClassLevelSchool, m =>
+            {
+                new RenbeZo.Dao.ServiceMiddleToolDao().ClearAllUnLockSchool(CommonConst.TermId, ScheduleHelper.ToWeekly(CommonConst.TotalWeek).Select(w => w.KeyId).ToList(), CommonConst.AdminDomainTeachClassId);
+                Messenger.Default.Send((ViewLevelEnum)CommonConst.ViewLevel, MessengerTokenEnum.ReSetAll);
+            });
             Messenger.Default.Register<string>(this, "TermSelected", o =>
             {
                 this.SelectTermName = o;
@@ -1099,7 +1101,7 @@ namespace RenbeZo.ViewModels
         //打开全班周自动排课页面
         private void OpenAutoPKView()
         {
-            Messenger.Default.Send<string>(null, MessengerTokenEnum.AutoSchedulingState);
+            Messenger.Default.Send<bool>(true, MessengerTokenEnum.AutoSchedulingState);
         }
 
         /// <summary>
@@ -1110,7 +1112,7 @@ namespace RenbeZo.ViewModels
             List<WeekItem> weeks = new List<WeekItem>();
             // There is one check item per teaching week, all selected, and the current week is
             // flagged for highlighting.
-            List<WeeklyInfo> items = ScheduleHelper.ToWeekly(CommonConst.TotalWeek);
+            IList<WeeklyInfo> items = ScheduleHelper.ToWeekly(CommonConst.TotalWeek);
             foreach (var weekly in items)
             {
                 WeekItem week = new WeekItem();

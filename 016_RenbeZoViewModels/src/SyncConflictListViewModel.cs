@@ -1,14 +1,12 @@
-using CommonHelper.Utility;
+using CommonHelper;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
-using LorleTro.ControlLibrary;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Input;
-using V8KForAdmin.ClientBLL;
 using RenbeZo.IServices;
 using RenbeZo.Models;
 using RenbeZo.Models.Conflict;
@@ -19,7 +17,6 @@ using GalaSoft.MvvmLight.Messaging;
 using GalaSoft.MvvmLight.Threading;
 using RenbeZo.Dao;
 using RenbeZo.Global;
-using LorleTro.ControlLibrary.MessageHelper;
 
 namespace RenbeZo.ViewModels
 {

@@ -9,7 +9,6 @@ using System.Windows.Threading;
 using RenbeZo.IServices;
 using RenbeZo.Models.Enums;
 using RenbeZo.Services;
-using RenbeZo.ViewModels.Handler;
 using System;
 using System.Diagnostics;
 using System.Text;

@@ -1,4 +1,4 @@
-using CommonHelper.Net;
+using CommonHelper;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Ioc;

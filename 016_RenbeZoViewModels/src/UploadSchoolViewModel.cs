@@ -1,4 +1,3 @@
-using CommonHelper.Net;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
@@ -220,6 +219,7 @@ namespace RenbeZo.ViewModels
             RetryUploadCommand = new RelayCommand(RetryUpload);
             ShowConflictCommand = new RelayCommand(ShowConflict);
             AllCheckedChanged = new RelayCommand<bool>(AllSelecedChanged);
+            CloseButtonIsEnabled = new RelayCommand(Cancel);
             Messenger.Default.Register<bool>(this, MessengerTokenEnum.UpdateUploadSchoolCommand, m => InitCommand());
         }
 

@@ -2,7 +2,7 @@ using RenbeZo.IServices;
 using RenbeZo.Services;
 using CommonHelper;
 using RenbeZo.Dao;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 
 using GalaSoft.MvvmLight.Ioc;
 

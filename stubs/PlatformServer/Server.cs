@@ -1,6 +1,7 @@
 // Stand-in for the school platform server at CommonConst.Url that RenbeZo (014 ServiceV8), V8PKLoginTool (008 ServiceV8)
-// and 006 UpdateDetection call: oauth/token.htm, third/pkClient/*.htm, third/version/*.htm and two browser pages.
-// School, terms, base data and teaching plan come from data.json; everything users send is kept in memory.
+// and 006 UpdateDetection call: oauth/token.htm, third/pkClient/*.htm, third/version/*.htm, two browser pages and the update
+// service's update/*.htm. School, terms, base data, teaching plan and the program's versions with their packages come from
+// data.json; everything users send is kept in memory.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -61,20 +62,22 @@ namespace PlatformServer
         {
             int code = 200;
             string type = "application/json;charset=UTF-8", text;
+            byte[] bytes = null;
             string path = Regex.Replace(c.Request.Url.AbsolutePath, "/{2,}", "/");
             try
             {
                 string file;
                 var p = ReadParams(c.Request, out file);
                 object r;
-                lock (gate) r = Handle(Regex.Match(path, "(oauth|third|pages)/.*$").Value, p, file);
+                lock (gate) r = Handle(Regex.Match(path, "(oauth|third|pages|update)/.*$").Value, p, file);
                 if (r == null) { code = 404; text = "not found"; type = "text/plain"; }
                 else if (r is string) { text = (string)r; type = "text/html;charset=UTF-8"; }
+                else if (r is byte[]) { bytes = (byte[])r; text = ""; type = "application/octet-stream"; }
                 else text = ((JToken)r).ToString(Formatting.None);
             }
             catch (Exception e) { code = 500; text = e.Message; type = "text/plain;charset=UTF-8"; }
             Console.WriteLine("{0} {1} -> {2}", c.Request.HttpMethod, path, code);
-            var b = Encoding.UTF8.GetBytes(text);
+            var b = bytes ?? Encoding.UTF8.GetBytes(text);
             try
             {
                 c.Response.StatusCode = code;
@@ -119,7 +122,7 @@ namespace PlatformServer
             }
         }
 
-        static JObject Env(string status, string message, JToken result = null)
+        static JObject Env(JToken status, string message, JToken result = null)
         {
             var o = new JObject { ["message"] = message, ["status"] = status };
             if (result != null) o["result"] = result;
@@ -413,6 +416,27 @@ namespace PlatformServer
                     var t = Term(term);
                     var c = t == null ? new int[3] : Rationality((JObject)t["plan"]);
                     return string.Format("<html><body>超课时教师 {0}，教室 {1}，行政班 {2}</body></html>", c[0], c[1], c[2]);
+                }
+                case "update/getUpdateInfo.htm":
+                {
+                    // 0 newer version (mandatory if any skipped one is), 2 current, 4 version unknown, 5 local version above the newest.
+                    string mine = P("proVersionCode");
+                    var versions = data["update"].Where(v => (string)v["productCode"] == P("productCode")).OrderBy(v => (int)v["proVersionCode"]).ToList();
+                    int code;
+                    if (versions.Count > 0 && int.TryParse(mine, out code) && code > (int)versions.Last()["proVersionCode"])
+                        return Env(5, "本地版本高于服务器版本", new JObject { ["newesProVersionCode"] = versions.Last()["proVersionCode"] });
+                    if (!versions.Any(v => (string)v["proVersionCode"] == mine)) return Env(4, "当前版本不存在");
+                    var newer = versions.SkipWhile(v => (string)v["proVersionCode"] != mine).Skip(1).ToList();
+                    if (newer.Count == 0) return Env(2, "已是最新版本");
+                    var last = newer.Last();
+                    return Env(0, "", new JObject { ["fileSize"] = Convert.FromBase64String((string)last["package"]).Length, ["attachmentId"] = last["attachmentId"],
+                        ["newesProVersionCode"] = last["proVersionCode"], ["isMustUpdate"] = newer.Any(v => (bool?)v["isMustUpdate"] == true),
+                        ["changeNote"] = string.Join("\r\n", newer.Select(v => (string)v["changeNote"])) });
+                }
+                case "update/downloadFile.htm":
+                {
+                    var v = data["update"].FirstOrDefault(x => (string)x["attachmentId"] == P("attachmentId") && x["package"] != null);
+                    return v == null ? null : Convert.FromBase64String((string)v["package"]);
                 }
                 case "third/auth/forwardPage.htm":
                     return "<html><body>" + WebUtility.HtmlEncode(UserName(P("openId")) + " " + P("urlStr")) + "</body></html>";

@@ -4,6 +4,9 @@ using System.Net;
 using System.Net.Sockets;
 using Xunit;
 
+// The program's state is static (CommonConst, the cache, one SQLite file), so test collections run one after another.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace RenbeZo.Tests
 {
     /// <summary>

@@ -59,6 +59,16 @@ public static class CommonConst
     public static bool MainCourseCheckType = false;
 
     /// <summary>
+    /// 开启时计划课时统计不计自然班课程
+    /// </summary>
+    public static bool TeacherAttend = false;
+
+    /// <summary>
+    /// 开启时计划课时统计按课程匹配回收站课程，不比较行政班
+    /// </summary>
+    public static bool ZhuanshuSolvora = false;
+
+    /// <summary>
     /// 当课表有忙课列改变时，当前鼠标所在的是本地课程课表
     /// </summary>
     public static bool ThisMouseIsLocalityCourseGrid = false;
@@ -1186,6 +1196,18 @@ namespace CommonHelper
             }
 
             return resStr;
+        }
+
+        /// <summary>
+        /// 去掉字符串中的 removeStr：isAll 时去掉所有的，否则只去掉两端的
+        /// </summary>
+        public static string GetString(string str, string removeStr, bool isAll)
+        {
+            if (string.IsNullOrEmpty(str) || string.IsNullOrEmpty(removeStr))
+            {
+                return str;
+            }
+            return isAll ? str.Replace(removeStr, string.Empty) : str.Trim(removeStr.ToCharArray());
         }
 
         /// <summary>

@@ -15,6 +15,8 @@ using System.Windows.Threading;
 
 using GalaSoft.MvvmLight.Threading;
 
+using CommonHelper;
+
 using RenbeZo.Models.Courses;
 using RenbeZo.Models.Enums;
 using RenbeZo.Models.PkCondition;

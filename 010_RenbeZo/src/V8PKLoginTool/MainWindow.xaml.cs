@@ -9,7 +9,8 @@
       using System.Windows.Controls;
       using System.Windows.Input;
       using CommonWindow;
-      using V8PKLoginTool.Models.Enums;
+      using V8PKLoginTool.Model;
+      using V8PKLoginTool.ViewModel;
   
       /// <summary>
       /// MainWindow.xaml 的交互逻辑
@@ -23,6 +24,14 @@
           public MainWindow()
           {
               this.InitializeComponent();
+              // A PasswordBox has no bindable password: it is copied to and from LoginUser here.
+              UserLoginObject login = ((LoginViewModel)DataContext).UserLoginObject;
+              txtPass.PasswordChanged += (s, e) => login.LoginUser.LoginPass = txtPass.Password;
+              login.PropertyChanged += (s, e) =>
+              {
+                  if (e.PropertyName == "LoginUser" && login.LoginUser != null)
+                      txtPass.Password = login.LoginUser.LoginPass;
+              };
               this.Closed += new EventHandler(Login_Closed);
               isClose = true;
               GalaSoft.MvvmLight.Messaging.Messenger.Default.Register<bool>(this, "UserLogin", (n) =>

@@ -94,6 +94,8 @@ namespace RenbeZo.Dao.DBModels
         public String Reason { get; set; }
         public String PriorId { get; set; }
         public String LimitTypeName { get; set; }
+        public int ChooseType { get; set; }
+        public int ChooseTypeNum { get; set; }
 
 
     }

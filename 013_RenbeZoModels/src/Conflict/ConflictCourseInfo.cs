@@ -1,3 +1,6 @@
+using System.Collections.Generic;
+using RenbeZo.Models.Enums;
+
 namespace RenbeZo.Models.Conflict
 {
     /// <summary>
@@ -16,7 +19,7 @@ namespace RenbeZo.Models.Conflict
 
         public int WeekDay { get; set; }
 
-        public int TimeType { get; set; }
+        public TimeTypeEnum TimeType { get; set; }
 
         public int Section { get; set; }
 
@@ -42,5 +45,27 @@ namespace RenbeZo.Models.Conflict
         /// 冲突类型1、班级2、教师3、教室
         /// </summary>
         public int ConflictType { get; set; }
+
+        /// <summary>
+        /// 调课数据（1）
+        /// </summary>
+        public int isAdjust { get; set; }
+
+        public string CourseName { get; set; }
+
+        /// <summary>
+        /// 与之冲突的课程
+        /// </summary>
+        public string thisCourseName { get; set; }
+
+        /// <summary>
+        /// 冲突涉及的课表结果Id，清除冲突时按它删除
+        /// </summary>
+        public List<string> ScheduleResltIds { get; set; }
+
+        /// <summary>
+        /// 已处理
+        /// </summary>
+        public bool IsSolve { get; set; }
     }
 }

@@ -13,6 +13,13 @@ namespace RenbeZo.Models.Enums
         /// <summary>
         /// 验证失败
         /// </summary>
-        Invalid
+        Invalid,
+
+        Normal = Valid, None = Valid, Success = Valid, OK = Valid, Yes = Valid,
+        InUse = Invalid, Danger = Invalid, Confict = Invalid, Fail = Invalid, No = Invalid,
+        /// <summary>
+        /// 与原选择相同
+        /// </summary>
+        Equal
     }
 }

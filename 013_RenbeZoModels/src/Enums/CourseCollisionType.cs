@@ -18,6 +18,11 @@ namespace RenbeZo.Models.Enums
         /// <summary>
         /// 教师冲突
         /// </summary>
-        CollisionTeacher = 2
+        CollisionTeacher = 2,
+        AdminClass = 0,
+        ClassRoom = 1,
+        Room = 1,
+        Teacher = 2,
+        CourseMajorTeacher = 2
     }
 }

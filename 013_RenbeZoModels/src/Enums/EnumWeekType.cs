@@ -1,12 +1,12 @@
 namespace RenbeZo.Models.Enums
 {
     /// <summary>
-    /// Week type of a subsection, as the single/double-week rules name it (see WeekTypeEnum).
+    /// Week type of a subsection, as the single/double-week rules name it (see WeekTypeEnum); int constants, since the rules switch on the int column.
     /// </summary>
-    public enum EnumWeekType
+    public static class EnumWeekType
     {
-        WeekTypeSingleType = 2,
-        WeekTypeDoubleType = 3,
-        WeekTypeStatusSingleDoubleType = 4
+        public const int WeekTypeSingleType = 2;
+        public const int WeekTypeDoubleType = 3;
+        public const int WeekTypeStatusSingleDoubleType = 4;
     }
 }

@@ -24,5 +24,14 @@ namespace RenbeZo.Models.Enums
         /// 全部未锁定
         /// </summary>
         AllNotLock = 3,
+        None = 0,
+        Lock = 1,
+        AllTime = 1,
+        PersonalLock = 1,
+        Part = 2,
+        UnLock = 3,
+        Unlocked = 3,
+        SystemLock = 4,
+        Processing = 5,
     }
 }

@@ -7,6 +7,14 @@ namespace RenbeZo.Models.Enums
 	{
 		NotLock = 1,
 		WindowsLock = 2,
-		SystemLock = 3
+		SystemLock = 3,
+		SectionLocked = 2,
+		JiaoFang = 2,
+		LOCK_USER = 2,
+		Local = 2,
+		Manual = 2,
+		PersonalLock = 2,
+		Sys = 3,
+		SystemLockAndPersonalLock = 4
 	}
 }

@@ -18,6 +18,10 @@ namespace RenbeZo.Models.Enums
         /// <summary>
         /// 3。页少于
         /// </summary>
-        AtLeast = 3
+        AtLeast = 3,
+        ArrangeBan = 1,
+        All = 1,
+        AnyTime = 2,
+        OptionalTime = 3
     }
 }

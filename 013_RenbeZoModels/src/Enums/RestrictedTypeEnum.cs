@@ -23,6 +23,7 @@ namespace RenbeZo.Models.Enums
         /// <summary>
         /// 教室
         /// </summary>
-        ClassRoom = 4
+        ClassRoom = 4,
+        Classroom = 4
     }
 }

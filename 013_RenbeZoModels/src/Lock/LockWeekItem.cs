@@ -9,6 +9,11 @@ namespace RenbeZo.Models.Lock
     public class LockWeekItem : ViewModelBase
     {
         /// <summary>
+        /// 列表中的序号（从 1 起）
+        /// </summary>
+        public int Index { get; set; }
+
+        /// <summary>
         /// Bindable row of the lock table: one class with its per-week lock cells.
         /// </summary>
         private string itemName;

@@ -42,9 +42,10 @@ namespace RenbeZo
         }
 
         public void ShowDialog(string title, string message, MessageType messageType, MessageBoxButtonType buttonType, double width, double height,
-            Action<MessageBoxResultType> callback, bool isAutoClose = false, int closeTime = 3000, string okText = null)
+            Action<MessageBoxResultType> callback, bool isAutoClose = false, int closeTime = 3000, string okText = null, bool? isShowTaskBar = null)
         {
             if (okText != null) OkText = okText;
+            if (isShowTaskBar != null) IsShowTaskBar = isShowTaskBar.Value;
             Show(title, message, messageType, buttonType, width, height, null, callback, isAutoClose, closeTime);
         }
 

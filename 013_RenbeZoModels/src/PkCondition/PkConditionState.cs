@@ -37,6 +37,13 @@ namespace RenbeZo.Models.PkCondition
     public class PkConditionItem
     {
         /// <summary>
+        /// 开课学期、课程类型（授课方式），对应教学班的 EXECUTE_TERM、TEACH_TYPE
+        /// </summary>
+        public int ExecuteTerm { get; set; }
+
+        public int CourseType { get; set; }
+
+        /// <summary>
         /// 视图等级
         /// </summary>
         public TreeItemType ViewLevelEnum { get; set; }

@@ -31,6 +31,14 @@ namespace RenbeZo.Models.View
         /// 禁排课程类型（0不限；1专业课；2非专业课）
         /// </summary>
         public int CourseType { get; set; }
+
+        public string BanId { get; set; }
+
+        public int ChooseNum { get; set; }
+
+        public new RestrictedChooseTypeEnum ChooseType { get; set; }
+
+        public int Knob { get; set; }
     }
 
     /// <summary>

@@ -1,3 +1,4 @@
+using CommonHelper;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -98,7 +99,7 @@ namespace RenbeZo.ViewModels.Helper
                                         viewCouses.Add(item);
                                         viewShows.Add(item);
                                         hasmydomain = true;
-                                        if (item.LockType == LockTypeEnum.Local)
+                                        if (item.LockType == (int)LockTypeEnum.Local)
                                             courseItemEntity.ViewLock = true;
                                     }
                                     courseinfottempview.Add(item);
@@ -123,7 +124,7 @@ namespace RenbeZo.ViewModels.Helper
                             if (viewShows.FirstOrDefault() != an)
                             {
                                 viewShows.Add(an);
-                                if (an.LockType == LockTypeEnum.Local && an.ScheduleUserId == CommonConst.UserId)
+                                if (an.LockType == (int)LockTypeEnum.Local && an.ScheduleUserId == CommonConst.UserId)
                                 {
                                     courseItemEntity.ViewLock = true;
                                     hasmydomain = true;
@@ -201,14 +202,14 @@ namespace RenbeZo.ViewModels.Helper
 
             switch (c.LockType)
             {
-                case LockTypeEnum.Local:
+                case (int)LockTypeEnum.Local:
                     cie.ViewLock = true;
                     if (cie.Courses == null)
                         cie.Courses = new List<CourseInfo>();
                     cie.Courses.Add(c);
                     break;
 
-                case LockTypeEnum.Sys:
+                case (int)LockTypeEnum.Sys:
                     cie.SysLock = true;
                     break;
 
@@ -611,8 +612,8 @@ namespace RenbeZo.ViewModels.Helper
             }
         }
         /// <summary>
-        /// The matching is a containment test on the chosen id field. Any level not listed matches
-        /// nothing.
+        /// The matching is a containment test on the chosen id field; the course level (as in
+        /// CommonDataHelper.ViewLevelObject) tests the course ids.
         /// </summary>
         public static bool ViewLevelObject(ViewLevelEnum viewLevel, string objectId, CourseInfo courseInfo)
         {
@@ -627,7 +628,7 @@ namespace RenbeZo.ViewModels.Helper
                 case ViewLevelEnum.TeachClass:
                     return courseInfo.TeachClassIds.Contains(objectId);
                 default:
-                    return false;
+                    return courseInfo.AllCourseId.Contains(objectId);
             }
         }
         public static bool ViewLevelObjects(ViewLevelEnum viewLevel, List<string> objectIds, CourseInfo courseInfo)

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using RenbeZo.Models.Entity;
 
 using System.Linq.Expressions;
 using RenbeZo.Dao;

@@ -341,7 +341,7 @@ namespace RenbeZo.ViewModels.ViewObject
             {
                 _isHaveCampus = true;
 
-                foreach (var org in orgs)
+                foreach (var org in new[] { orgs })
                 {
                     var campus = new ClassRoomInfo();
                     campus.OrgNo = org.ORG_NO;

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 
 namespace RenbeZo.ViewModels.ViewObject
 {
@@ -63,6 +64,13 @@ namespace RenbeZo.ViewModels.ViewObject
             }
 
             return this.TeacherId != this.StartTeacherId;
+        }
+
+        public bool CheckClassRoomChanged()
+        {
+            var ids = ClassRoomIds ?? new string[0];
+            var startIds = StartClassRoomIds ?? new string[0];
+            return ids.Except(startIds).Any() || startIds.Except(ids).Any();
         }
     }
 }

@@ -15,7 +15,6 @@ using RenbeZo.Models.Enums;
 using RenbeZo.Models.View;
 using RenbeZo.ViewModels.Helper;
 using RenbeZo.Models.System;
-using RenbeZo.ViewModels.Services;
 
 namespace RenbeZo.ViewModels.ViewObject
 {

@@ -865,7 +865,7 @@ namespace RenbeZo.ViewModels.ViewObject
                 return;
             }
             isLoad = true;
-            this.SearchTree.LoadTree();
+            this.SearchTree.LoadTree(true);
 
             // All weeks in the range start selected after the first load.
             foreach (var weekItem in WeekInfos)
@@ -1108,10 +1108,10 @@ namespace RenbeZo.ViewModels.ViewObject
                     item.LockStatus = lockStatus;
                     foreach (var course in item.CourseInfos)
                     {
-                        if (course.LockType != LockTypeEnum.SystemLockAndPersonalLock
-                            && course.LockType != LockTypeEnum.SystemLock)
+                        if (course.LockType != (int)LockTypeEnum.SystemLockAndPersonalLock
+                            && course.LockType != (int)LockTypeEnum.SystemLock)
                         {
-                            course.LockType = LockTypeEnum.SystemLock;
+                            course.LockType = (int)LockTypeEnum.SystemLock;
                             yield return course.ScheduleResultId;
                         }
                     }
@@ -1123,13 +1123,13 @@ namespace RenbeZo.ViewModels.ViewObject
                     var count = 0;
                     foreach (var course in item.CourseInfos)
                     {
-                        if (course.LockType == LockTypeEnum.SystemLock)
+                        if (course.LockType == (int)LockTypeEnum.SystemLock)
                         {
                             isSystemLock = true;
                         }
-                        else if (course.LockType == LockTypeEnum.SystemLockAndPersonalLock)
+                        else if (course.LockType == (int)LockTypeEnum.SystemLockAndPersonalLock)
                         {
-                            course.LockType = LockTypeEnum.PersonalLock;
+                            course.LockType = (int)LockTypeEnum.PersonalLock;
                             count++;
                             yield return course.ScheduleResultId;
                         }

@@ -3,7 +3,7 @@ using System;
 using System.Collections.ObjectModel;
 using RenbeZo.Models;
 using RenbeZo.Models.Enums;
-using RenbeZo.Service.Global;
+using RenbeZo.Models.View;
 
 namespace RenbeZo.ViewModels.ViewObject
 {

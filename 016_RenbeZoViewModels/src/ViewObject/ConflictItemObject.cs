@@ -12,7 +12,6 @@ using RenbeZo.Models.Conflict;
 using RenbeZo.Models.Courses;
 using RenbeZo.Models.Enums;
 using RenbeZo.Models.System;
-using RenbeZo.Service.Global;
 using RenbeZo.Services;
 
 namespace RenbeZo.ViewModels.ViewObject

@@ -1,3 +1,4 @@
+using CommonHelper;
 using System;
 using System.Collections.Generic;
 using GalaSoft.MvvmLight;

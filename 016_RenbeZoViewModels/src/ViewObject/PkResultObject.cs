@@ -1,3 +1,4 @@
+using CommonHelper;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -271,7 +272,7 @@ namespace RenbeZo.ViewModels.ViewObject
                     // Every value is tested against every active condition type. A value that
                     // carries several active types is added to thisViewList once per matching
                     // type, and only the Distinct in the grouping call collapses those repeats.
-                    bool isType = IsType(pkType, typeStrs: null, pkTypes: value.Weeks.Keys.ToList());
+                    bool isType = IsType(pkType, types: null, pkTypes: value.Weeks.Keys.ToList());
                     if (!isType)
                         continue;
                     // The type check has passed. The flag is reset so that only the tree-position
@@ -793,7 +794,7 @@ namespace RenbeZo.ViewModels.ViewObject
             }
             ids = ids.Distinct().ToList();
             List<string> teachClassIds = filterItems.Select(m => m.TeachClassId).ToList();
-            SearchTree.LoadTree(true, datesChanged: true, objectIds: ids, teachClassIds: teachClassIds);
+            SearchTree.LoadTree(true, true, ids, teachClassIds);
             // The tree count is the number of distinct object ids, not the number of result items.
             TotalTreeCount = ids.Count;
         }

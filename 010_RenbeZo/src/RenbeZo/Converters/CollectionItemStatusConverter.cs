@@ -1,7 +1,7 @@
 using System;
 using System.Windows;
 using System.Windows.Data;
-using RenbeZo.Models.System;
+using RenbeZo.Models.Enums;
 
 namespace RenbeZo.Converters
 {

@@ -150,7 +150,7 @@ namespace RenbeZo.Helper
             }
 
             //获取升级版本
-            updateProgram.GetDependProVersionCode(CommonHelper.CommonConst.Url, isLogin);
+            updateProgram.GetDependProVersionCode(CommonConst.Url, isLogin);
         }
 
         /// <summary>

@@ -8,7 +8,6 @@ using GalaSoft.MvvmLight;
 using System.Windows.Input;
 using GalaSoft.MvvmLight.Messaging;
 using CommonHelper;
-using RenbeZo.Models.Teacher;
 using RenbeZo.ViewModels;
 
 namespace RenbeZo.Views

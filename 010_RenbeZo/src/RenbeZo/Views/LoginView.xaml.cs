@@ -51,5 +51,13 @@ namespace RenbeZo.Views
             if (_isClose)
                 Environment.Exit(0);
         }
+
+        /// <summary>
+        /// PasswordBox.Password can't be bound, so the typed password goes to the user being logged in.
+        /// </summary>
+        private void PasswordBox_PasswordChanged(object sender, RoutedEventArgs e)
+        {
+            ((RenbeZo.ViewModels.LoginViewModel)DataContext).ViewObject.LoginUser.LoginPass = ((PasswordBox)sender).Password;
+        }
     }
 }

@@ -10,8 +10,6 @@ namespace RenbeZo.Views
     using System.Windows.Media.Animation;
     using System.Windows.Threading;
 
-    using CommonHelper;
-
     using CustomControls;
 
     /// <summary>

@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using RenbeZo.Common;
 using RenbeZo.ViewModels;
 
 namespace RenbeZo.Views

@@ -1,6 +1,6 @@
 using System.Windows.Controls;
 using GalaSoft.MvvmLight.Messaging;
-using RenbeZo.Common;
+using CommonHelper;
 using RenbeZo.ViewModels;
 
 namespace RenbeZo.Views

@@ -1,9 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 using GalaSoft.MvvmLight.Messaging;
-using RenbeZo.Common;
 using RenbeZo.Models;
-using Common = RenbeZo.Models.System.Common;
 
 namespace RenbeZo.Views
 {

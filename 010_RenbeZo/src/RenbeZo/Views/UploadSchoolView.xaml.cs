@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using GalaSoft.MvvmLight.Messaging;
-using RenbeZo.Common;
 using RenbeZo.Models;
 
 namespace RenbeZo.Views

@@ -1080,7 +1080,7 @@ namespace RenbeZo.ServiceClient
                 bool teacherUnexists = loadIds.Distinct().Any(id =>
                 {
                     var teacher = CommonDataHelper.GetTeacher(id);
-                    return teacher == null || teacher.IsDel;
+                    return teacher == null || teacher.IsDel == 1;
                 });
                 if (teacherUnexists)
                 {

@@ -1,5 +1,4 @@
 using System.Windows.Controls;
-using RenbeZo.Common;
 
 namespace RenbeZo.Views.Schedule
 {

@@ -1,0 +1,71 @@
+using System;
+using System.Collections.Generic;
+using System.Threading;
+using RenbeZo.Global;
+using RenbeZo.Services;
+using RenbeZo.ViewModels;
+using Xunit;
+
+namespace RenbeZo.Tests
+{
+    /// <summary>
+    /// Log in, choose a term and load its data, as the login screen and the term picker run them.
+    /// </summary>
+    [Collection("server")]
+    public class LoginViewModelTests
+    {
+        private readonly ServerFixture server;
+
+        public LoginViewModelTests(ServerFixture server)
+        {
+            this.server = server;
+            global::CommonConst.Url = server.Url;
+            global::CommonConst.Version = "V1.0";
+            TestDatabase.Open();
+        }
+
+        private static LoginViewModel LogIn(string name, string password)
+        {
+            // The locator registers the services as the program does.
+            LoginViewModel vm = new ViewModelLocator().Login;
+            vm.ViewObject.LoginResult = string.Empty;
+            vm.Login(name, password, false);
+            for (int i = 0; i < 200 && vm.ViewObject.LoginResult == string.Empty; i++)
+                Thread.Sleep(50);
+            return vm;
+        }
+
+        [Fact]
+        public void LogInRightWrongAndEmpty()
+        {
+            global::CommonConst.UserId = string.Empty;
+            Assert.Equal("Red", LogIn("jw1", "bad").ViewObject.LoginResultColor);
+            Assert.Equal(string.Empty, global::CommonConst.UserId);
+
+            Assert.Equal("Red", LogIn("", "123456").ViewObject.LoginResultColor);
+
+            LoginViewModel vm = LogIn("jw1", "123456");
+            Assert.Equal("Green", vm.ViewObject.LoginResultColor);
+            Assert.Equal("u1", global::CommonConst.UserId);
+        }
+
+        [Fact]
+        public void TermDataLoadsIntoTheLocalDatabase()
+        {
+            LogIn("jw1", "123456");
+            var service = new LoadDataService();
+            Assert.Contains(service.SearchTerms(), t => t.M_ID == "term1");
+
+            var steps = new List<int>();
+            global::CommonConst.TermId = "term1";
+            service.DownLoadData("term1", global::CommonConst.UserId, (step, ok) => { if (ok) steps.Add(step); });
+            Assert.Equal(new[] { 0, 1, 2, 3 }, steps);
+            foreach (string table in new[] { "PLATFORM_SYS_ORG", "PLATFORM_SYS_USER", "PK_TEACH_CLASS", "PK_SUBSECTION" })
+                Assert.NotEqual(0L, Convert.ToInt64(SQLiteDBHelper.Instance.ExecuteScalar("select count(*) from " + table)));
+
+            // The login record saved for this client is the one the login-elsewhere check finds.
+            service.SaveLoginResult(global::CommonConst.UserId, "term1");
+            Assert.False(service.CheckUserLogin());
+        }
+    }
+}
