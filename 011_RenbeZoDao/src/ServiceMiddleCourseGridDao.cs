@@ -196,9 +196,17 @@ from PK_TEACH_CLASS c left join KC_COURSE k on k.ID=c.KC_COURSE_ID");
             return ScheduleResultDao.QueryTeachClass(teachClassId);
         }
 
+        /// <summary>
+        /// The nearest org at or above orgNo that holds buildings: the school (campus) whose rooms the org uses.
+        /// </summary>
         public PlatformSysOrg GetSchoolOrgBy(string orgNo)
         {
-            return db1.SelectList<PlatformSysOrg>("select * from PLATFORM_SYS_ORG where ORG_NO=@orgNo", new[] { P("@orgNo", orgNo) }).FirstOrDefault();
+            string sql = @"with recursive up(no, parent, depth) as (
+select ORG_NO, PARENT_NO, 0 from PLATFORM_SYS_ORG where ORG_NO=@orgNo
+union all select o.ORG_NO, o.PARENT_NO, up.depth + 1 from PLATFORM_SYS_ORG o join up on o.ORG_NO = up.parent)
+select o.* from up join PLATFORM_SYS_ORG o on o.ORG_NO = up.no
+where exists (select 1 from PLATFORM_SYS_BUILDING b where b.PLATFORM_SYS_ORG_ORG_NO = up.no) order by up.depth limit 1";
+            return db1.SelectList<PlatformSysOrg>(sql, new[] { P("@orgNo", orgNo) }).FirstOrDefault();
         }
 
         /// <summary>

@@ -79,6 +79,15 @@ namespace RenbeZo.ViewModels
             {
                 if (o == Level) Search();
             });
+
+            // 同步、更新、清除、复制之后刷新课表
+            Messenger.Default.Register<int>(this, MessengerTokenEnum.RefreshMainSchedule, o => { if (o == (int)Level) Search(); });
+            foreach (var token in new[] { MessengerTokenEnum.LoadSchedule, MessengerTokenEnum.ReSetAll })
+                Messenger.Default.Register<ViewLevelEnum>(this, token, o => { if (o == Level) Search(); });
+            Messenger.Default.Register<string>(this, MessengerTokenEnum.UpdateMainCourse, o => Search());
+            Messenger.Default.Register<bool>(this, MessengerTokenEnum.InitMainCurriculumGridEx, o => Search());
+            foreach (var token in new[] { MessengerTokenEnum.IsReLoadCopySchoolByWeek, MessengerTokenEnum.NotifyCopyScheduled })
+                Messenger.Default.Register<System.Collections.Generic.List<int>>(this, token, o => Search());
         }
 
         /// <summary>

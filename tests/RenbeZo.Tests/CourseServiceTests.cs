@@ -71,6 +71,9 @@ namespace RenbeZo.Tests
             Assert.Equal(AnalyseResult.Yes, teachers.Single(t => t.KeyId == "t3").AnalyseResult);
             Assert.Equal(1, teachers.Single(t => t.KeyId == "t1").ScheduleWeekHour);
 
+            var rooms = new ClassRoomService().GetClassRoomByCourseInfo(cell, lesson);
+            // The class's grade org (0101) uses the rooms of the school's (01) buildings.
+            Assert.Equal(new[] { "r101", "r102" }, rooms.Select(r => r.KeyId).OrderBy(r => r));
             lesson.MajorTeacherIds = "t3";
             lesson.ClassRoomIds = "r102";
             new ClassRoomService().ChangeClassRoomAndTeacher(lesson);
