@@ -99,7 +99,7 @@ namespace RenbeZo.Models.Enums
         RefreshShellUpload = 72,
         AutoSchedulingState = 73,
         LoadConflict = 74,
-        BatchLockPreView = 75,
+        BatchLockPreView = 3,
         ShowUpload = 76,
         ClearClassLevelSchool = 77,
         RightTeacherSyncConflict = 78,
