@@ -249,7 +249,8 @@ where exists (select 1 from PLATFORM_SYS_BUILDING b where b.PLATFORM_SYS_ORG_ORG
         /// </summary>
         public void RemovePkRecord(List<string> recordIds)
         {
-            db1.ExecuteNonQuery(string.Format("delete from PK_SCHEDULE_RESULTS_CLIENT_OPERATE_RECORD where ID in ({0})", DataHelper.ConcatListSQLData(recordIds)));
+            var ps = recordIds.Select((id, i) => P("@id" + i, id)).ToArray();
+            db1.ExecuteNonQuery("delete from PK_SCHEDULE_RESULTS_CLIENT_OPERATE_RECORD where ID in (" + string.Join(",", ps.Select(p => p.ParameterName)) + ")", ps);
         }
 
         public void ClearPkRecord()

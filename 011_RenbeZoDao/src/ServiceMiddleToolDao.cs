@@ -12,6 +12,8 @@ namespace RenbeZo.Dao
     /// <summary>
     /// Queues lesson inserts, bookings and lock changes of PK_SCHEDULE_RESULTS_CLIENT as SQL text
     /// (GetCopySQL) and runs them as one batch through GlobalModule; clears unlocked lessons.
+    /// The local writer's batch (GlobalModule.BatchExcuteSql) takes SQL text only, so queued values
+    /// are quoted by Q; the statements run directly here take parameters.
     /// </summary>
     public class ServiceMiddleToolDao
     {
@@ -104,9 +106,12 @@ values({0},{1},{2},{3},{4},{5},{6},{7},{8},{9},{10},{11},{12},{13},{14},{15},{16
         /// </summary>
         public void ClearAllUnLockSchool(string termId, List<int> weeks, string[] adminDomain)
         {
+            var ps = new List<SQLiteParameter> { new SQLiteParameter("@termId", termId) };
+            ps.AddRange(weeks.Select((w, i) => new SQLiteParameter("@w" + i, w)));
+            ps.AddRange(adminDomain.Select((id, i) => new SQLiteParameter("@tc" + i, id)));
             string sql = string.Format("select ID from PK_SCHEDULE_RESULTS_CLIENT where PLATFORM_SYS_TERM_ID=@termId and IFNULL(LOCK_TYPE,1)<>2 and WEEK in ({0}) and PK_TEACH_CLASS_ID in ({1})",
-                string.Join(",", weeks), DataHelper.ConcatListSQLData(adminDomain));
-            DataTable dt = SQLiteDBHelper.Instance.ExecuteDataTable(sql, new[] { new SQLiteParameter("@termId", termId) });
+                string.Join(",", ps.Skip(1).Take(weeks.Count).Select(p => p.ParameterName)), string.Join(",", ps.Skip(1 + weeks.Count).Select(p => p.ParameterName)));
+            DataTable dt = SQLiteDBHelper.Instance.ExecuteDataTable(sql, ps.ToArray());
             GlobalModule.DeleteCourseByLits(dt.Rows.Cast<DataRow>().Select(r => r["ID"].ToString()).ToList());
         }
     }
