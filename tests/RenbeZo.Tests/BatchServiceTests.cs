@@ -47,6 +47,23 @@ namespace RenbeZo.Tests
         }
 
         [Fact]
+        public void OneKeyClearRemovesTheDomainsUnlockedLessonsOnly()
+        {
+            ServiceWorld.Lesson("tc1", 3, 1, 3, "ac1", "t1", "r101");
+            ServiceWorld.Lesson("tc4", 3, 2, 3, "ac2", "t1", "r102");
+            string locked = ServiceWorld.Lesson("tc2", 4, 1, 3, "ac1", "t2", "r101");
+            var tool = new RenbeZo.Dao.ServiceMiddleToolDao();
+            tool.UpdateLockCourse(locked, true);
+            tool.BackSQLResult(string.Empty, true);
+
+            // As the Shell's one-key clear calls it: all weeks, the login's domain (jw1: tc1-tc3).
+            tool.ClearAllUnLockSchool(ServiceWorld.Term, Enumerable.Range(1, 18).ToList(), global::CommonConst.AdminDomainTeachClassId);
+
+            Assert.Equal("tc4", ServiceWorld.Week(3).Single().TeachClassId);
+            Assert.Equal(locked, ServiceWorld.Week(4).Single().ScheduleResultId);
+        }
+
+        [Fact]
         public void CopyingAClassWeekFillsTheOtherWeeksWhereTheCellIsFree()
         {
             ServiceWorld.Lesson("tc1", 3, 1, 3, "ac1", "t1", "r101");
