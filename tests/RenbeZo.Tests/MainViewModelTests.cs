@@ -23,9 +23,6 @@ namespace RenbeZo.Tests
         public MainViewModelTests(ServerFixture server)
         {
             ServiceWorld.Load(server);
-            // The rooms of the term as SearchBaseData reads them; CreateBaseData and SearchBaseData stop earlier, at
-            // the room tree (ServiceLeftTree.GetNodesByPlace reads a TypeBuildingID column its query lacks).
-            CommonDataHelper.SearchClassRoom();
             service = new ManualScheduleService();
         }
 
