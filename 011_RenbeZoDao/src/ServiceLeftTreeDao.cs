@@ -237,6 +237,8 @@ s.ID as SpecialityId /*所属专业ID*/
             try
             {
                 dataTable = db1.ExecuteDataTable(sqlStr);
+                // The class tree groups its second level by speciality and grade.
+                dataTable.Columns.Add("SpecialAndGradeID", typeof(string), "SpecialityId + '_' + GradeId");
             }
             catch (Exception ex)
             {
