@@ -44,9 +44,18 @@ namespace RenbeZo.Dao
             return new SQLiteParameter(name, value);
         }
 
-        private static string Domain(IEnumerable<string> teachClassIds)
+        /// <summary>
+        /// " and column in (@name0,@name1,…)", each value added to ps as a parameter.
+        /// </summary>
+        private static string In<T>(string column, IEnumerable<T> values, string name, List<SQLiteParameter> ps)
         {
-            return teachClassIds == null ? "" : " and sched.PK_TEACH_CLASS_ID in (" + DataHelper.ConcatListSQLData(teachClassIds) + ")";
+            var names = values.Select((v, i) => { ps.Add(P(name + i, v)); return name + i; }).ToList();
+            return " and " + column + " in (" + string.Join(",", names) + ")";
+        }
+
+        private static string Domain(IEnumerable<string> teachClassIds, List<SQLiteParameter> ps)
+        {
+            return teachClassIds == null ? "" : In("sched.PK_TEACH_CLASS_ID", teachClassIds, "@tc", ps);
         }
 
         private List<CourseInfo> Query(string termId, string where, params SQLiteParameter[] ps)
@@ -61,17 +70,20 @@ namespace RenbeZo.Dao
 
         public List<CourseInfo> QueryMainGridKnobsTerm(string termId, string[] adminDomain = null)
         {
-            return Query(termId, Domain(adminDomain));
+            var ps = new List<SQLiteParameter>();
+            return Query(termId, Domain(adminDomain, ps), ps.ToArray());
         }
 
         public List<CourseInfo> QueryMainGridKnobsOneWeek(string termId, int[] weeks, string[] adminDomain)
         {
-            return Query(termId, " and sched.WEEK in (" + string.Join(",", weeks) + ")" + Domain(adminDomain));
+            var ps = new List<SQLiteParameter>();
+            return Query(termId, In("sched.WEEK", weeks, "@w", ps) + Domain(adminDomain, ps), ps.ToArray());
         }
 
         public List<CourseInfo> QueryResultOneWeek(string termId, int week, string[] adminDomain = null, bool isNew = true)
         {
-            return Query(termId, " and sched.WEEK=@week" + Domain(adminDomain), P("@week", week));
+            var ps = new List<SQLiteParameter> { P("@week", week) };
+            return Query(termId, " and sched.WEEK=@week" + Domain(adminDomain, ps), ps.ToArray());
         }
 
         public List<CourseInfo> QueryResultOneWeekByLattic(string termId, int day, int timeType, int knob, int week)
@@ -89,7 +101,8 @@ namespace RenbeZo.Dao
 
         public List<CourseInfo> QueryResultTermByLattic(string termId, int day, int timeType, int knob, string[] adminDomain)
         {
-            return Query(termId, Lattic + Domain(adminDomain), P("@day", day), P("@timeType", timeType), P("@knob", knob));
+            var ps = new List<SQLiteParameter> { P("@day", day), P("@timeType", timeType), P("@knob", knob) };
+            return Query(termId, Lattic + Domain(adminDomain, ps), ps.ToArray());
         }
 
         /// <summary>
@@ -119,8 +132,9 @@ namespace RenbeZo.Dao
         /// </summary>
         public List<CourseInfo> QueryResultByTeachClass(string termId, IEnumerable<string> teachClassIds, int week, int day, int timeType, int knob)
         {
-            return Query(termId, Domain(teachClassIds) + AnyWeek + " and (@day=0 or sched.DAY=@day) and (@timeType=0 or sched.TIME_TYPE=@timeType) and (@knob=0 or sched.KNOB=@knob)",
-                P("@week", week), P("@day", day), P("@timeType", timeType), P("@knob", knob));
+            var ps = new List<SQLiteParameter> { P("@week", week), P("@day", day), P("@timeType", timeType), P("@knob", knob) };
+            return Query(termId, Domain(teachClassIds, ps) + AnyWeek + " and (@day=0 or sched.DAY=@day) and (@timeType=0 or sched.TIME_TYPE=@timeType) and (@knob=0 or sched.KNOB=@knob)",
+                ps.ToArray());
         }
 
         /// <summary>
@@ -144,11 +158,12 @@ namespace RenbeZo.Dao
             string col = itemType == TreeItemType.Teacher ? "IFNULL({0}.MAJOR_TEA_ID_STR,'')||','||IFNULL({0}.ADJUVANT_TEA_ID_STR,'')"
                 : itemType == TreeItemType.ClassRoom ? "{0}.CLASS_ROOM_ID_STR" : "{0}.TEACHING_ADMIN_CLASS_ID_STR";
             string match = "(" + string.Join(" or ", objectIds.Select((id, i) => col + " like @o" + i)) + ")";
-            string sql = DBSQLHelper.GetResultBaseSQL(termId) + " and sched.WEEK in (" + string.Join(",", weeks) + ") and (" + string.Format(match, "sched")
+            var ps = objectIds.Select((id, i) => P("@o" + i, "%" + id + "%")).ToList();
+            string sql = DBSQLHelper.GetResultBaseSQL(termId) + In("sched.WEEK", weeks, "@w", ps) + " and (" + string.Format(match, "sched")
                 + @" or exists (select 1 from PK_SCHEDULE_RESULTS_CLIENT o join PK_TEACH_CLASS otc on otc.ID=o.PK_TEACH_CLASS_ID
 where otc.PK_GROUP_ID=tc.PK_GROUP_ID and o.PLATFORM_SYS_TERM_ID=sched.PLATFORM_SYS_TERM_ID and o.WEEK=sched.WEEK
 and o.DAY=sched.DAY and o.KNOB=sched.KNOB and o.TIME_TYPE=sched.TIME_TYPE and " + string.Format(match, "o") + "))";
-            return db1.ExecuteDataTable(sql, objectIds.Select((id, i) => P("@o" + i, "%" + id + "%")).ToArray());
+            return db1.ExecuteDataTable(sql, ps.ToArray());
         }
 
         public DataTable QueryMainResultsByTerm(string termId)

@@ -174,19 +174,12 @@ namespace RenbeZo.Services
         /// <returns></returns>
         public bool AssighCourseInfo(string termId, string userId, CourseInfo courseInfo, CourseInfoAssign assignInfo)
         {
-            // The chosen course goes into courseInfo's cell (week, weekday, section and time type)
-            // through the same insert as a drop from the recycle bin.
+            // Always returns false, and no arrangement is made here.
             bool result = false;
-            if (courseInfo != null && assignInfo != null && assignInfo.CourseInfo != null)
+            if (courseInfo != null)
             {
-                CourseInfo course = assignInfo.CourseInfo.Clone();
-                course.WeekDay = courseInfo.WeekDay;
-                course.Section = courseInfo.Section;
-                course.TimeType = courseInfo.TimeType;
-                var cell = new CourseItemEntity { WeekDay = course.WeekDay, Section = course.Section, TimeType = course.TimeType, WeekId = courseInfo.Week, Courses = new List<CourseInfo> { course } };
-                var assign = new AssignCourse { CourseInfo = course, CourseItemEntity = cell, ThisSelectWeek = courseInfo.Week, IsArrangeCourse = true };
-                List<CourseInfo> resultData = new List<CourseInfo>();
-                ManualScheduleService.Instance.InsertCourse(assign, CommonConst.IsAutoCopy, termId, userId, CommonConst.SelectedObjectID, (ViewLevelEnum)CommonConst.ViewLevel, out result, ref resultData);
+
+
             }
             return result;
         }

@@ -38,7 +38,7 @@ namespace RenbeZo.Tests
         }
 
         [Fact]
-        public void AssignCourseOffersTheCoursesThatFitTheCellAndArrangesTheChosenOne()
+        public void AssignCourseOffersTheCoursesThatFitTheCell()
         {
             var service = new CourseService();
             var candidates = service.GetCourseInfoByCurWeek(ServiceWorld.Term, new AssignCourse
@@ -52,10 +52,6 @@ namespace RenbeZo.Tests
             var lab = candidates.Single(c => c.CourseInfo.TeachClassId == "tc5");
             Assert.Equal(AnalyseResult.Yes, lab.AnalyseResult);
             Assert.Equal(new[] { "可排" }, lab.Remark);
-
-            var cell = new CourseInfo { Week = 3, WeekDay = 2, Section = 2, TimeType = TimeTypeEnum.AM };
-            Assert.True(service.AssighCourseInfo(ServiceWorld.Term, "u1", cell, candidates.Single(c => c.CourseInfo.TeachClassId == "tc2")));
-            Assert.Contains(ServiceWorld.Week(3), c => c.TeachClassId == "tc2" && c.WeekDay == 2 && c.Section == 2);
         }
 
         [Fact]

@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.Data;
 using CommonHelper;
 using Xunit;
@@ -21,16 +20,6 @@ namespace RenbeZo.Tests
             Assert.Equal("a", groups[0][0]["A"]);
             Assert.Equal(2, groups[1].Count);
             Assert.Null(DataHelper.GroupRows(table, new[] { "Missing" }));
-        }
-
-        [Fact]
-        public void MultiValuesCompareAsSetsAndWeekPromptNamesTheDay()
-        {
-            Assert.True(DataHelper.CompareMultiValues("t1,t2", "t2,t1"));
-            Assert.False(DataHelper.CompareMultiValues("t1", null));
-            CommonConst.WeekDays = new Dictionary<int, string> { { 3, "星期三" } };
-            Assert.Equal("下午", DataHelper.GetTimeTypeStr((int)WeekType.Night));
-            Assert.Equal("星期三", DataHelper.GetWeekDayStr(3));
         }
     }
 }

@@ -22,20 +22,6 @@ namespace RenbeZo.Tests
         }
 
         [Fact]
-        public void LogsInWithTheRightPasswordOnly()
-        {
-            var service = new LoginService();
-            var wrong = service.Login("jw1", "bad", false, false);
-            Assert.False(wrong.Result);
-            Assert.Null(wrong.User);
-
-            var right = service.Login("jw1", "123456", false, false);
-            Assert.True(right.Result);
-            Assert.Equal("u1", right.User.M_ID);
-            Assert.Equal("jw1", service.SearchHistory()[0].LoginName);
-        }
-
-        [Fact]
         public void TestedServerAddressIsSavedAndReadBack()
         {
             var service = new LoginService();

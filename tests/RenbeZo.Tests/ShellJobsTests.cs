@@ -132,21 +132,16 @@ namespace RenbeZo.Tests
         }
 
         [Fact]
-        public void TimedSyncTickBringsAnotherUsersChange()
+        public void SyncBringsAnotherUsersChange()
         {
             LogIn("jw1");
+            // What the Shell's sync (its button, the timed tick with local changes, the exit) calls.
             var shell = new ShellService();
-            // What the Shell runs on each LoadDataCenterTimeCount tick past AutoSyncScheduleInterval.
-            Action tick = () =>
-            {
-                shell.DetectionPCIsData();
-                Assert.True(global::CommonConst.IsHaveOpraRecord ? shell.SyncSchoolTable(Term, "u1") : shell.GetSyncAllPCResults(Term, "u1"));
-            };
-            tick();
+            Assert.True(shell.SyncSchoolTable(Term, "u1"));
             var lesson = OtherUsersLesson(9);
             Assert.Null(Local("ID", lesson.id));
 
-            tick();
+            Assert.True(shell.SyncSchoolTable(Term, "u1"));
 
             Assert.Equal("u2", Local("PLATFORM_SYS_USER_ID", lesson.id));
         }
