@@ -147,6 +147,22 @@ namespace RenbeZo.Tests
         }
 
         [Fact]
+        public void ClearUploadedTakesTheWeekOffTheServer()
+        {
+            LogIn("jw1");
+            string since = DateTime.Now.AddMinutes(-1).ToString("yyyy-MM-dd HH:mm:ss");
+            var lesson = Lesson("u1", 12, "tc1", "t4");
+            var service = new ServiceV8(SQLiteDBHelper.Instance);
+            Assert.True(service.SyncUploadScheduleResults(Term, "u1", "V1.0", SerializeHelper.JsonSerialize(new List<ScheduleResult> { lesson }), "[]", ""));
+
+            Assert.True(new ShellService().ClearUploadedSchool(Term, "u1", new List<int> { 12 }));
+
+            JsonSyncGetScheduleResults_Result deleted = null;
+            Assert.True(service.SyncGetScheduleResults(Term, "u2", 2, 0, 5000, since, "V1.0", global::CommonConst.Token, 1, ref deleted));
+            Assert.Contains(lesson.id, deleted.Delete);
+        }
+
+        [Fact]
         public void UpdateFromTheServerLoadsTheTermsTimetable()
         {
             LogIn("jw1");
