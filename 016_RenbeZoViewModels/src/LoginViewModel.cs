@@ -117,7 +117,15 @@ namespace RenbeZo.ViewModels
                 ViewObject.CanLogin = true;
                 ShowLoginResult(result.Reason, result.Result);
                 if (!result.Result)
+                {
+                    // 外部启动登录失败：结束外部启动，显示隐藏的登录界面与失败原因
+                    if (CommonConst.IsExternalStartEXE)
+                    {
+                        CommonConst.IsExternalStartEXE = false;
+                        Messenger.Default.Send(true, "ShowLoginView");
+                    }
                     return;
+                }
                 CommonConst.UserId = result.User.M_ID;
                 MemoryCacheHelper.Default.Add("user", result.User);
                 DispatcherHelper.CheckBeginInvokeOnUI(() =>
@@ -167,6 +175,7 @@ namespace RenbeZo.ViewModels
             CommonConst.Url = ViewObject.ServiceUrl;
             ViewObject.ServiceHistory = mLoginService.SearchServiceHistory();
             ShowService(false);
+            Messenger.Default.Send(true, MessengerTokenEnum.DetectionUpdate);
         }
     }
 }

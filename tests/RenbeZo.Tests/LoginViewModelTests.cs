@@ -1,7 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Threading;
+using GalaSoft.MvvmLight.Ioc;
+using GalaSoft.MvvmLight.Messaging;
 using RenbeZo.Global;
+using RenbeZo.IServices;
+using RenbeZo.Models.Enums;
 using RenbeZo.Services;
 using RenbeZo.ViewModels;
 using Xunit;
@@ -47,6 +51,60 @@ namespace RenbeZo.Tests
             LoginViewModel vm = LogIn("jw1", "123456");
             Assert.Equal("Green", vm.ViewObject.LoginResultColor);
             Assert.Equal("u1", global::CommonConst.UserId);
+        }
+
+        [Fact]
+        public void SavingAReachableAddressAfterAFirstRunEnablesLogin()
+        {
+            new ViewModelLocator();
+            // A first run's login view: with no address the login-time check failed, so 登录 is disabled.
+            var vm = new LoginViewModel(SimpleIoc.Default.GetInstance<ILoginService>(), SimpleIoc.Default.GetInstance<ILoginInfoService>());
+            // App hands DetectionUpdate to UpdateHelper, which Mono can't load; a login-time check answers as it does
+            // against the stand-in (null: passed).
+            Messenger.Default.Register<bool>(this, MessengerTokenEnum.DetectionUpdate, isLogin =>
+            {
+                if (isLogin)
+                    Messenger.Default.Send((string)null, MessengerTokenEnum.DORMERIX_UpdateLoginButton);
+            });
+            try
+            {
+                Assert.False(vm.ViewObject.CanLogin);
+                vm.ViewObject.ServiceUrl = server.Url;
+                vm.ViewObject.SaveCommand.Execute(null);
+                Assert.True(vm.ViewObject.CanLogin);
+            }
+            finally
+            {
+                Messenger.Default.Unregister(this);
+                vm.Cleanup();
+            }
+        }
+
+        [Fact]
+        public void ExternalStartWithAWrongPasswordShowsTheLoginForm()
+        {
+            LoginViewModel vm = new ViewModelLocator().Login;
+            vm.ViewObject.LoginResult = string.Empty;
+            var shown = new ManualResetEventSlim();
+            Messenger.Default.Register<bool>(this, "ShowLoginView", b => shown.Set());
+            // As App.OnStartup reads "jw1,bad,url,version".
+            global::CommonConst.IsExternalStartEXE = true;
+            global::CommonConst.ExternalLoginName = "jw1";
+            global::CommonConst.ExternalLoginPassWord = "bad";
+            try
+            {
+                // The login-time check passes and the hidden login view logs in with the given account.
+                Messenger.Default.Send((string)null, MessengerTokenEnum.DORMERIX_UpdateLoginButton);
+                Assert.True(shown.Wait(TimeSpan.FromSeconds(10)));
+                Assert.NotEqual(string.Empty, vm.ViewObject.LoginResult);
+                Assert.Equal("Red", vm.ViewObject.LoginResultColor);
+                Assert.True(vm.ViewObject.IsShowLogin);
+            }
+            finally
+            {
+                global::CommonConst.IsExternalStartEXE = false;
+                Messenger.Default.Unregister(this);
+            }
         }
 
         [Fact]

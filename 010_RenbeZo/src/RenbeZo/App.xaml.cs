@@ -262,6 +262,8 @@ namespace RenbeZo
                     else
                     {
                         p.Start();//启动程序
+                        // That is the login tool (see README); this session ends through the exit path, which syncs first.
+                        Messenger.Default.Send<string>(null, MessengerTokenEnum.SystemExit);
                     }
                 }
                 catch (Exception ex)

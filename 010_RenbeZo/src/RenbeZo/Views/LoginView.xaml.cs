@@ -31,6 +31,8 @@ namespace RenbeZo.Views
                 this.Close();
                 Messenger.Default.Send<Window>(this, "LoadCompleted");
             });
+            // A failed external login shows the hidden window; sent from the login's worker thread.
+            Messenger.Default.Register<bool>(this, "ShowLoginView", n => Dispatcher.BeginInvoke(new Action(Show)));
         }
 
  

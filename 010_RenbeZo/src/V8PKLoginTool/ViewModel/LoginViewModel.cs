@@ -44,10 +44,12 @@ namespace V8PKLoginTool.ViewModel
             {
                 if (m != null)
                 {
+                    UserLoginObject.CanLogin = false;
                     ShowLoginResult(m, false);
                     return;
                 }
                 UserLoginObject.CanLogin = true;
+                UserLoginObject.LoginResult = string.Empty;
                 if (UserLoginObject.LoginUser.IsAutoLogin)
                     Login();
             });
@@ -123,11 +125,11 @@ namespace V8PKLoginTool.ViewModel
         }
 
         /// <summary>
-        /// 启动上一级目录的RenbeZo.exe并关闭登录窗口
+        /// 启动子目录App下的RenbeZo.exe并关闭登录窗口
         /// </summary>
         private void StartRenbeZo(string args)
         {
-            string dir = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, ".."));
+            string dir = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "App"));
             try
             {
                 Process.Start(new ProcessStartInfo(Path.Combine(dir, "RenbeZo.exe"), "\"" + args + "\"") { WorkingDirectory = dir });
