@@ -19,8 +19,8 @@ namespace RenbeZo.ViewModels
         }
 
         /// <summary>
-        /// The setter raises no change notification, so a bound grid keeps showing the old
-        /// collection after a replacement; add rows to the existing instance instead.
+        /// The view model replaces this collection on each load; the setter notifies, so a bound
+        /// grid shows the new one.
         /// </summary>
         public ObservableCollection<PkConditionItem> PkConditionDataGrid
         {
@@ -32,7 +32,7 @@ namespace RenbeZo.ViewModels
                     return;
                 }
                 this.pkConditionDataGrid = value;
-
+                this.RaisePropertyChanged(() => PkConditionDataGrid);
             }
         }
 
