@@ -683,7 +683,7 @@ namespace RenbeZo.ServiceClient
                     {
                         ValueTermId(termId, findServiceConflicatResult.result);
                     }
-                    insertBatch.InsertBatch(findServiceConflicatResult.result);
+                    insertBatch.InsertBatch(findServiceConflicatResult.result, true);
                     return findServiceConflicatResult.result;
                     #endregion
                 }

@@ -17,12 +17,12 @@ namespace RenbeZo.Services
     public class ConflictService : IConflictService
     {
         /// <summary>
-        /// 服务器冲突课程；weeks 为 null 时不限周次，isShowAdjust 为 false 时不含调课数据
+        /// 服务器冲突课程；weeks 为 null 或空时不限周次，isShowAdjust 为 false 时不含调课数据
         /// </summary>
         public IEnumerable<ConflictCourseInfo> SearchServerConfliCatByTermId(string termId, bool isShowAdjust, List<string> weeks)
         {
             var list = PkConditionDao.SearchServerConfliCatByTermId(termId)
-                .Where(c => (weeks == null || weeks.Contains(c.Week.ToString())) && (isShowAdjust || c.IS_ADJUST != "1")).ToList();
+                .Where(c => (weeks == null || weeks.Count == 0 || weeks.Contains(c.Week.ToString())) && (isShowAdjust || c.IS_ADJUST != "1")).ToList();
             foreach (var c in list)
             {
                 c.isAdjust = c.IS_ADJUST == "1" ? 1 : 0;

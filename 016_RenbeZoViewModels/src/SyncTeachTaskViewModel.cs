@@ -473,7 +473,7 @@ namespace RenbeZo.ViewModels
             string sql = "update pk_schedule_results_client set Update_Time='{0}',PK_SUBSECTION_ID='{1}'";
 
             StringBuilder sb = new StringBuilder();
-            sb.Append(string.Format(sql, CommonConst.DtTimeNow, SqlText(newsub.ID)));
+            sb.Append(string.Format(sql, CommonConst.StrTimeNow, SqlText(newsub.ID)));
             if (teacherchange)
             {
                 sql = " ,MAJOR_TEA_ID_STR ='{0}', ADJUVANT_TEA_ID_STR='{1}'";

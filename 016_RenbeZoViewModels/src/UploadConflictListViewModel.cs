@@ -82,13 +82,12 @@ namespace RenbeZo.ViewModels
         private void ClearAdjectCourse()
         {
             // This runs only when the user confirms. The query passes true for the adjust-course
-            // flag, so the clear covers rescheduling conflicts even when UploadIsShowAdjustCourse
-            // is off.
+            // flag and keeps the adjusted lessons only, even when UploadIsShowAdjustCourse is off.
             MessageBoxExControl.Default.ShowDialog("提示", "清除调课冲突的节次，只会清除自己有排课权限的课程。", MessageType.提示, MessageBoxButtonType.Ok_Cancel, 350, 200, delegate (MessageBoxResultType result)
             {
                 if (result == MessageBoxResultType.Ok)
                 {
-                    IEnumerable<ConflictCourseInfo> thisOrAllAdjustCourse = cs.SearchServerConfliCatByTermId(CommonConst.TermId, true, ConflictWeeks);
+                    IEnumerable<ConflictCourseInfo> thisOrAllAdjustCourse = cs.SearchServerConfliCatByTermId(CommonConst.TermId, true, ConflictWeeks).Where(c => c.isAdjust == 1);
                     // When nothing is found, nothing is cleaned and neither the list nor the main
                     // schedule is refreshed.
                     if (thisOrAllAdjustCourse.Count() > 0)

@@ -6,6 +6,7 @@ using RenbeZo.Models;
 using RenbeZo.Models.Enums;
 using RenbeZo.ServiceClient;
 using RenbeZo.Services;
+using RenbeZo.ViewModels;
 using Xunit;
 
 namespace RenbeZo.Tests
@@ -55,22 +56,31 @@ namespace RenbeZo.Tests
         }
 
         [Fact]
-        public void ServerConflictOfAnUploadedLessonIsListedAndCleaned()
+        public void ServerConflictsAreListedWithNoWeekChosenAndTheAdjustedOnesCleared()
         {
-            // jw2 has put 高一(1)班 into Monday's first section of week 9 on the server; jw1 uploads a lesson there too.
+            // jw2 has put 高一(1)班 into Monday's first section of week 9 on the server; jw1 uploads two lessons there too,
+            // one of them (tc2) adjusted on the platform side (IS_ADJUST 1).
             var other = new ServiceDataSync(SQLiteDBHelper.Instance).GetLoginInfo("jw2", "123456", "V1.0");
             Assert.True(Upload("u2", "tc4", Lesson(System.Guid.NewGuid().ToString("N"))));
             ServiceWorld.Load(server);
             string mine = ServiceWorld.Lesson("tc1", 9, 1, 1, "ac1", "t1", "r101");
-            Assert.True(Upload("u1", "tc1", Lesson(mine)));
+            string adjusted = ServiceWorld.Lesson("tc2", 9, 1, 1, "ac1", "t2", "r101");
+            SQLiteDBHelper.Instance.ExecuteNonQuery("update PK_SCHEDULE_RESULTS_CLIENT set IS_ADJUST=1 where ID=@id", new[] { new System.Data.SQLite.SQLiteParameter("@id", adjusted) });
+            Assert.True(Upload("u1", "tc1", Lesson(mine)) && Upload("u1", "tc2", Lesson(adjusted)));
 
-            Assert.True(new UploadSchoolService().GetServiceConflictCat(ServiceWorld.Term, "u1"));
+            // The panel pulls the server's conflicts each time it opens, with no week chosen (the Shell sends an empty list).
+            Assert.True(new UploadSchoolService().GetServiceConflictCat(ServiceWorld.Term, "u1") && new UploadSchoolService().GetServiceConflictCat(ServiceWorld.Term, "u1"));
             var service = new ConflictService();
-            var conflict = service.SearchServerConfliCatByTermId(ServiceWorld.Term, false, new List<string> { "9" }).Single();
+            var conflict = service.SearchServerConfliCatByTermId(ServiceWorld.Term, false, new List<string>()).Single();
             Assert.Equal(mine, conflict.ScheduleResultId);
             Assert.Equal((int)ScheduleConflictTypeEnum.教班, conflict.ConflictType);
             Assert.Equal("ac1", conflict.ConflictId);
             Assert.Empty(service.SearchServerConfliCatByTermId(ServiceWorld.Term, false, new List<string> { "8" }));
+
+            // 清除调课, confirmed, removes the adjusted lesson only.
+            new UploadConflictListViewModel().UploadClearAdjectCourseCommand.Execute(null);
+            MessageBoxExControl.Default.CallbackByPar(MessageBoxResultType.Ok);
+            Assert.Equal(new[] { mine }, ServiceWorld.Week(9).Select(c => c.ScheduleResultId));
 
             Assert.True(service.CleanCourseByConflictInfo(conflict.ScheduleResltIds));
             Assert.Empty(ServiceWorld.Week(9));

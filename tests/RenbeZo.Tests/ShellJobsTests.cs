@@ -131,22 +131,23 @@ namespace RenbeZo.Tests
             Assert.Equal(chosen.Select(l => l.id).OrderBy(i => i), onServer.ResultStr.Select(r => r.id).Intersect(chosen.Concat(new[] { left }).Select(l => l.id)).OrderBy(i => i));
         }
 
+        /// <summary>What the Shell runs on each LoadDataCenterTimeCount tick past AutoSyncScheduleInterval.</summary>
+        private static void Tick()
+        {
+            var shell = new ShellService();
+            shell.DetectionPCIsData();
+            Assert.True(global::CommonConst.IsHaveOpraRecord ? shell.SyncSchoolTable(Term, "u1") : shell.GetSyncAllPCResults(Term, "u1"));
+        }
+
         [Fact]
         public void TimedSyncTickBringsAnotherUsersChange()
         {
             LogIn("jw1");
-            var shell = new ShellService();
-            // What the Shell runs on each LoadDataCenterTimeCount tick past AutoSyncScheduleInterval.
-            Action tick = () =>
-            {
-                shell.DetectionPCIsData();
-                Assert.True(global::CommonConst.IsHaveOpraRecord ? shell.SyncSchoolTable(Term, "u1") : shell.GetSyncAllPCResults(Term, "u1"));
-            };
-            tick();
+            Tick();
             var lesson = OtherUsersLesson(9);
             Assert.Null(Local("ID", lesson.id));
 
-            tick();
+            Tick();
 
             Assert.Equal("u2", Local("PLATFORM_SYS_USER_ID", lesson.id));
         }
@@ -166,9 +167,10 @@ namespace RenbeZo.Tests
         }
 
         [Fact]
-        public void TeachingTaskSyncRewritesTheTeacherOfScheduledLessons()
+        public void TeachingTaskSyncRewritesTheTeacherOfScheduledLessonsAndSendsThemOnce()
         {
             LogIn("jw1");
+            Tick();
             CommonDataHelper.SearchSubsection();
             var sub = CommonDataHelper.Subsections.First(s => s.PK_TEACH_CLASS_ID == "tc1");
             string teacher = sub.MAJOR_TEA_ID_STR;
@@ -179,6 +181,14 @@ namespace RenbeZo.Tests
             new SyncTeachTaskViewModel("syncTeachTask").StartSyncCommand.Execute(null);
 
             WaitFor(() => teacher.Equals(Local("MAJOR_TEA_ID_STR", lesson.id)));
+            // By the next tick the program's clock (SelectTermViewModel's timer) is past the upload's two-minute overlap.
+            global::CommonConst.DtTimeNow = global::CommonConst.DtTimeNow.AddMinutes(3);
+            Tick();
+            JsonSyncGetScheduleResults_Result onServer = null;
+            Assert.True(new ServiceV8(SQLiteDBHelper.Instance).SyncGetScheduleResults(Term, "u2", 1, 0, 5000, DateTime.Now.AddMinutes(-5).ToString("yyyy-MM-dd HH:mm:ss"), "V1.0", global::CommonConst.Token, 1, ref onServer));
+            Assert.Equal(teacher, onServer.ResultStr.Single(r => r.id == lesson.id).majorTeaIdStr);
+            new ShellService().DetectionPCIsData();
+            Assert.False(global::CommonConst.IsHaveOpraRecord);
         }
 
         [Fact]
