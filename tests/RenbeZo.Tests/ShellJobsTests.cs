@@ -177,9 +177,13 @@ namespace RenbeZo.Tests
         }
 
         [Fact]
-        public void TeachingTaskSyncRewritesTheTeacherOfScheduledLessons()
+        public void TeachingTaskSyncRewritesTheTeacherOfScheduledLessonsAndSendsThemOnce()
         {
             LogIn("jw1");
+            // The program's clock as the term window's timer keeps it, and the Shell's first tick, which records the sync time.
+            global::CommonConst.DtTimeNow = DateTime.Now;
+            var shell = new ShellService();
+            shell.DetectionPCIsData();
             CommonDataHelper.SearchSubsection();
             var sub = CommonDataHelper.Subsections.First(s => s.PK_TEACH_CLASS_ID == "tc1");
             string teacher = sub.MAJOR_TEA_ID_STR;
@@ -190,6 +194,17 @@ namespace RenbeZo.Tests
             new SyncTeachTaskViewModel("syncTeachTask").StartSyncCommand.Execute(null);
 
             WaitFor(() => teacher.Equals(Local("MAJOR_TEA_ID_STR", lesson.id)));
+            // The rewritten lesson is pending: the timed tick (ShellViewModel) syncs only then.
+            shell.DetectionPCIsData();
+            Assert.True(global::CommonConst.IsHaveOpraRecord);
+            // By the next sync the program's clock (SelectTermViewModel's timer) is past the upload's two-minute overlap.
+            global::CommonConst.DtTimeNow = global::CommonConst.DtTimeNow.AddMinutes(3);
+            Assert.True(shell.SyncSchoolTable(Term, "u1"));
+            JsonSyncGetScheduleResults_Result onServer = null;
+            Assert.True(new ServiceV8(SQLiteDBHelper.Instance).SyncGetScheduleResults(Term, "u2", 1, 0, 5000, DateTime.Now.AddMinutes(-5).ToString("yyyy-MM-dd HH:mm:ss"), "V1.0", global::CommonConst.Token, 1, ref onServer));
+            Assert.Equal(teacher, onServer.ResultStr.Single(r => r.id == lesson.id).majorTeaIdStr);
+            shell.DetectionPCIsData();
+            Assert.False(global::CommonConst.IsHaveOpraRecord);
         }
 
         [Fact]
