@@ -96,9 +96,12 @@ values({0},{1},{2},{3},{4},{5},{6},{7},{8},{9},{10},{11},{12},{13},{14},{15},{16
             return result;
         }
 
+        /// <summary>
+        /// Runs the queued statements and waits for them, so a refresh after it shows them.
+        /// </summary>
         public void EndCopyArrangesOneWeek(string errorMsg)
         {
-            BackSQLResult(errorMsg, false);
+            BackSQLResult(errorMsg, true);
         }
 
         /// <summary>

@@ -388,10 +388,14 @@ namespace RenbeZo.Services
                 {
                     week = weekIndex;
                 }
+                // The later weeks it is copied into are only those where the target cell has no clash.
+                var copyWeeks = week <= weekIndex ? new List<int>() : SearchReasonsValidWeeksAutoCopy(GlobalModule.QueryMainGridAfterWeek(weekIndex + 1),
+                    assignedCourse, (ViewLevelEnum)CommonConst.ViewLevel, Enumerable.Range(weekIndex + 1, week - weekIndex).ToList());
 
                 for (var i = weekIndex; i <= week; i = i + 1)
                 {
                     var weekIndex1 = i;
+                    if (weekIndex1 != weekIndex && !copyWeeks.Contains(weekIndex1)) continue;
                     List<CourseInfo> addCoures = null;
 
                     List<CourseInfo> weekAllCourses = allCourses.Where(n => n.Week == weekIndex1)

@@ -179,6 +179,8 @@ namespace RenbeZo.Services
             Dictionary<string, int> returnDictionary = new Dictionary<string, int>();
             int planCount = 0;
             int week = CommonConst.SelectWeek;
+            // As in SearchRecycleBin, a RecycleBin nothing has filled yet is filled first.
+            if (CommonDataHelper.RecycleBin == null) SearchRecycleBinAll(CommonConst.TermId);
             /// 已排课程数和计划教师课程数
             var scheduledCourses = CommonDataHelper.RecycleBin.Where(n => CommonDataHelper.ViewLevelObject(objectId, viewLevel, n) && n.WeekBegin <= week && n.WeekEnd >= week && (n.Week_Type == 1 || (n.Week_Type == 2 && week % 2 == 1) || (n.Week_Type == 3 && week % 2 == 0) || n.Week_Type == 4) && n.isAdjust != 1).ToList();
             List<CourseInfo> scheduledClone = new List<CourseInfo>();

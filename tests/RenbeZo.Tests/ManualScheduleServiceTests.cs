@@ -215,6 +215,29 @@ namespace RenbeZo.Tests
             Assert.Single(ServiceWorld.Week(5));
         }
 
+        /// <summary>
+        /// 自动复制 on: math (高一(1)班) put in week 8 is not copied into week 9, where the class has English in that cell.
+        /// </summary>
+        [Fact]
+        public void AutoCopySkipsAWeekWhereTheCellClashes()
+        {
+            ServiceWorld.Select(ViewLevelEnum.Teacher, "t2", 8);
+            ServiceWorld.Lesson("tc3", 9, 1, 1, "ac1", "t3", "lab1");
+            service.SearchCourse(ServiceWorld.Term, 8, "t2", ViewLevelEnum.Teacher);
+            var math = service.SearchNotScheduleCourse(ServiceWorld.Term, "8", "t2", ViewLevelEnum.Teacher).Single(c => c.TeachClassId == "tc2");
+            math.WeekDay = 1; math.Section = 1; math.TimeType = TimeTypeEnum.AM;
+            bool result;
+            var changed = new List<CourseInfo>();
+            global::CommonConst.IsAutoCopy = true;
+            service.InsertCourse(new AssignCourse { CourseItemEntity = Cell(8, 1, 1, math), ThisSelectWeek = 8 }, true, ServiceWorld.Term, "u1", "t2", ViewLevelEnum.Teacher, out result, ref changed);
+            global::CommonConst.IsAutoCopy = false;
+
+            Assert.True(result);
+            Assert.Contains(ServiceWorld.Week(8), c => c.TeachClassId == "tc2");
+            Assert.Equal(new[] { "tc3" }, ServiceWorld.Week(9).Select(c => c.TeachClassId));
+            Assert.Contains(ServiceWorld.Week(10), c => c.TeachClassId == "tc2");
+        }
+
         [Fact]
         public void LessonDoesNotMoveOntoALockedLesson()
         {
