@@ -115,6 +115,8 @@ namespace RenbeZo.ViewModels
             ClassRoomViewModel = new CollectionItemViewModel(ViewLevelEnum.Classroom, "收藏的教室课表");
             CourseViewModel = new CollectionItemViewModel(ViewLevelEnum.Course, "收藏的课程课表");
             RegisterEvent();
+            // 课表里加／删了收藏，重新加载收藏夹
+            Messenger.Default.Register<string>(this, MessengerTokenEnum.CollectionChanged, o => Search());
         }
 
         private void RegisterEvent()

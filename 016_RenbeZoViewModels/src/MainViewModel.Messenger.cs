@@ -85,6 +85,12 @@ namespace RenbeZo.ViewModels
             foreach (var token in new[] { MessengerTokenEnum.LoadSchedule, MessengerTokenEnum.ReSetAll })
                 Messenger.Default.Register<ViewLevelEnum>(this, token, o => { if (o == Level) Search(); });
             Messenger.Default.Register<string>(this, MessengerTokenEnum.UpdateMainCourse, o => Search());
+            // 收藏夹里删了收藏：收藏框跟着
+            Messenger.Default.Register<string>(this, MessengerTokenEnum.CollectionChanged, o =>
+            {
+                ViewObject.CollectionId = CollectionService.Search(Level, ViewObject.ObjectId) ?? string.Empty;
+                ViewObject.IsCollection = !string.IsNullOrEmpty(ViewObject.CollectionId);
+            });
             Messenger.Default.Register<bool>(this, MessengerTokenEnum.InitMainCurriculumGridEx, o => Search());
             foreach (var token in new[] { MessengerTokenEnum.IsReLoadCopySchoolByWeek, MessengerTokenEnum.NotifyCopyScheduled })
                 Messenger.Default.Register<System.Collections.Generic.List<int>>(this, token, o => Search());

@@ -66,6 +66,23 @@ namespace RenbeZo.ViewModels
         {
             mScheduleService = scheduleService;
             RegisterCommand();
+            // Shell 先于学期加载打开：学期加载后按学期重建周次；班级树不随 TermChanged 重建，在这里重建
+            Messenger.Default.Register<string>(this, "TermSelected", o =>
+            {
+                SearchWeekly();
+                if (Level == ViewLevelEnum.Class && ViewObject.TreeVm != null) ViewObject.TreeVm.SearchTree();
+            });
+        }
+
+        /// <summary>
+        /// 周次：学期已加载时按学期和校历建（同时定 CommonConst.TotalWeek、CurWeek），选中当前周
+        /// </summary>
+        private void SearchWeekly()
+        {
+            var term = MemoryCacheHelper.Default.Get("term") as TermInfo;
+            var calendar = term == null ? null : mScheduleService.SearchWeekCalendar(term.M_ID);
+            ViewObject.Weeklys = calendar == null ? ScheduleHelper.ToWeekly(CommonConst.TotalWeek) : ScheduleHelper.ToWeekly(null, term, calendar);
+            ViewObject.SelectedWeeklyInfo = ViewObject.Weeklys.FirstOrDefault(n => n.KeyId == CommonConst.CurWeek) ?? ViewObject.Weeklys.FirstOrDefault();
         }
 
         private void RegisterCommand()
@@ -138,6 +155,7 @@ namespace RenbeZo.ViewModels
                     ViewObject.CollectionId = string.Empty;
                 }
                 ViewObject.IsCollection = !string.IsNullOrEmpty(ViewObject.CollectionId);
+                Messenger.Default.Send(ViewObject.ObjectId, MessengerTokenEnum.CollectionChanged);
             });
             ViewObject.MouseEnterCommand = new RelayCommand(() => CommonConst.ThisMouseIsLocalityCourseGrid = true);
             ViewObject.MouseLeaveCommand = new RelayCommand(() => CommonConst.ThisMouseIsLocalityCourseGrid = false);
@@ -162,8 +180,7 @@ namespace RenbeZo.ViewModels
                 .Select((name, i) => new KeyValueEntity { KeyId = i.ToString(), DisplayName = name }));
             ViewObject.LockSource = new ObservableCollection<KeyValueEntity>(new[] { "锁定本周", "锁定所有周", "解锁本周", "解锁所有周" }
                 .Select((name, i) => new KeyValueEntity { KeyId = i.ToString(), DisplayName = name }));
-            ViewObject.Weeklys = ScheduleHelper.ToWeekly(CommonConst.TotalWeek);
-            ViewObject.SelectedWeeklyInfo = ViewObject.Weeklys.FirstOrDefault(n => n.KeyId == CommonConst.CurWeek) ?? ViewObject.Weeklys.FirstOrDefault();
+            SearchWeekly();
 
             ViewObject.TreeVm = new TreeViewModel(viewLevel, toKen);
             ViewObject.TreeVm.SelectedChangedEvent += TreeSelected;
@@ -202,7 +219,7 @@ namespace RenbeZo.ViewModels
         private void Prepare()
         {
             if (ViewObject.SelectedWeeklyInfo != null) CommonConst.SelectWeek = ViewObject.SelectedWeeklyInfo.KeyId;
-            CommonConst.SelectedObjectID = ViewObject.ObjectId;
+            CommonConst.SelectedObjectID = ViewObject.ObjectId ?? string.Empty;
             CommonConst.IsAutoCopy = ViewObject.IsAutoCopy;
         }
 

@@ -1,10 +1,12 @@
 using System.Collections.Generic;
 using System.Linq;
+using GalaSoft.MvvmLight.Messaging;
 using RenbeZo.Global;
 using RenbeZo.Models;
 using RenbeZo.Models.Courses;
 using RenbeZo.Models.Enums;
 using RenbeZo.Services;
+using RenbeZo.ViewModels;
 using RenbeZo.ViewModels.Helper;
 using Xunit;
 
@@ -13,7 +15,7 @@ namespace RenbeZo.Tests
     /// <summary>
     /// The class timetable of MainViewModel, through the services in the order it calls them (its loading builds
     /// NotScheduleCourseObject, which holds a WPF Grid, and the grid's SectionInfo holds a Thickness: neither type
-    /// loads under Mono). Week 3 of the term ServiceWorld loads.
+    /// loads under Mono); its constructor runs, so the weeks after a term load go through it. Week 3 of the term ServiceWorld loads.
     /// </summary>
     [Collection("server")]
     public class MainViewModelTests
@@ -60,6 +62,61 @@ namespace RenbeZo.Tests
         private static void Settle()
         {
             GlobalModule.BatchExcuteSql(new List<string> { "select 1" }, "", true);
+        }
+
+        /// <summary>
+        /// The term picker's LoadSuccess as it leaves the program: the term cached, the clock on the server's time,
+        /// TermSelected sent. The grid (opened before) then offers the term's 20 teaching weeks with today's chosen.
+        /// </summary>
+        [Fact]
+        public void AfterATermLoadTheWeeksAreTheTermsAndTheCurrentWeekIsChosen()
+        {
+            var load = new LoadDataService();
+            var vm = new MainViewModel(service);
+            var now = global::CommonConst.DtTimeNow;
+            try
+            {
+                global::CommonConst.DtTimeNow = load.GetServerTime();
+                var term = load.SearchTerms().Single(t => t.M_ID == ServiceWorld.Term);
+                MemoryCacheHelper.Default.Add("term", term, null, null);
+                Messenger.Default.Send(term.M_Name, "TermSelected");
+
+                Assert.Equal(Enumerable.Range(1, 20), vm.ViewObject.Weeklys.Select(w => w.KeyId));
+                Assert.Equal(20, global::CommonConst.TotalWeek);
+                Assert.Equal((global::CommonConst.DtTimeNow.Date - term.M_TeachingPeriodBeginDate.Date).Days / 7 + 1, vm.ViewObject.SelectedWeeklyInfo.KeyId);
+            }
+            finally
+            {
+                MemoryCacheHelper.Default.Remove("term");
+                global::CommonConst.DtTimeNow = now;
+                global::CommonConst.TotalWeek = 18;
+                global::CommonConst.CurWeek = 1;
+            }
+        }
+
+        /// <summary>
+        /// RelationCourseViewModel.SearchCellByClassId for the class of a lesson picked in 李娜 t2's grid, up to
+        /// the cell object (it holds a Thickness): the class's timetable with its other lessons, and its lesson count.
+        /// </summary>
+        [Fact]
+        public void RelatedTimetableOfALessonListsTheClassesOtherLessons()
+        {
+            ServiceWorld.Lesson("tc2", 3, 2, 3, "ac1", "t2", "r101");
+            ServiceWorld.Lesson("tc3", 3, 4, 1, "ac1", "t3", "lab1");
+            ServiceWorld.Lesson("tc4", 3, 4, 2, "ac2", "t1", "r102");
+            Timetable(ViewLevelEnum.Teacher, "t2");
+
+            var cells = ScheduleHelper.ToCourseItemEntity(CommonDataHelper.Courses, CommonDataHelper.WeekCalendarBans, CommonDataHelper.WeekCalendar, "u1",
+                CommonDataHelper.GetLimitBan("ac1", ViewLevelEnum.Class), ViewLevelEnum.Class, "ac1").ToList();
+            ScheduleHelper.RefreshConflict(cells, service.SearchReasons(CommonDataHelper.Courses, ViewLevelEnum.Class, "ac1"));
+            var courses = CommonDataHelper.Courses.Where(n => ScheduleHelper.ViewLevelObject(ViewLevelEnum.Class, "ac1", n)).ToList();
+            ScheduleHelper.CourseItemEntityRefresh(cells, service.SearchInvalid(courses, "ac1", CommonDataHelper.Courses.ToList()).Where(n => n.Week == 3), true);
+            var count = service.SearchNotCount("ac1", ViewLevelEnum.Class);
+
+            Assert.Equal("tc2", Cell(cells, 2, 3).Courses.Single().TeachClassId);
+            Assert.Equal("tc3", Cell(cells, 4, 1).Courses.Single().TeachClassId);
+            Assert.Empty(Cell(cells, 4, 2).Courses);
+            Assert.True(count.ContainsKey("scheduledCounr") && count["planCount"] > 0);
         }
 
         [Fact]
