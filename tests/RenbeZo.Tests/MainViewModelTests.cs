@@ -1,4 +1,6 @@
 using System.Linq;
+using GalaSoft.MvvmLight.Messaging;
+using RenbeZo.Global;
 using RenbeZo.Models;
 using RenbeZo.Models.Enums;
 using RenbeZo.Services;
@@ -9,9 +11,10 @@ using Xunit;
 namespace RenbeZo.Tests
 {
     /// <summary>
-    /// The class timetable of MainViewModel in week 3 of the term ServiceWorld loads. Its Search runs here up to the
-    /// grid's cells (ViewObject.CourseSource); the cell object after them holds WPF types (SectionInfo's Thickness),
-    /// which don't load under Mono, and Search logs that and ends.
+    /// The class timetable of MainViewModel in week 3 of the term ServiceWorld loads. Its constructor and Search run
+    /// here, Search up to the grid's cells (ViewObject.CourseSource); the cell object after them holds WPF types
+    /// (SectionInfo's Thickness), which don't load under Mono, and Search logs that and ends. Its ViewLoad builds
+    /// NotScheduleCourseObject, which holds a WPF Grid, and doesn't run here.
     /// </summary>
     [Collection("server")]
     public class MainViewModelTests
@@ -19,6 +22,51 @@ namespace RenbeZo.Tests
         public MainViewModelTests(ServerFixture server)
         {
             ServiceWorld.Load(server);
+        }
+
+        /// <summary>
+        /// The term picker's LoadSuccess as it leaves the program: the term cached, the clock on the server's time,
+        /// TermSelected sent. The grid (opened before) then offers the term's 20 teaching weeks with today's chosen.
+        /// </summary>
+        [Fact]
+        public void AfterATermLoadTheWeeksAreTheTermsAndTheCurrentWeekIsChosen()
+        {
+            var load = new LoadDataService();
+            var vm = new MainViewModel(new ManualScheduleService());
+            var now = global::CommonConst.DtTimeNow;
+            try
+            {
+                global::CommonConst.DtTimeNow = load.GetServerTime();
+                var term = load.SearchTerms().Single(t => t.M_ID == ServiceWorld.Term);
+                MemoryCacheHelper.Default.Add("term", term, null, null);
+                Messenger.Default.Send(term.M_Name, "TermSelected");
+
+                Assert.Equal(Enumerable.Range(1, 20), vm.ViewObject.Weeklys.Select(w => w.KeyId));
+                Assert.Equal(20, global::CommonConst.TotalWeek);
+                Assert.Equal((global::CommonConst.DtTimeNow.Date - term.M_TeachingPeriodBeginDate.Date).Days / 7 + 1, vm.ViewObject.SelectedWeeklyInfo.KeyId);
+            }
+            finally
+            {
+                MemoryCacheHelper.Default.Remove("term");
+                global::CommonConst.DtTimeNow = now;
+                global::CommonConst.TotalWeek = 18;
+                global::CommonConst.CurWeek = 1;
+            }
+        }
+
+        /// <summary>
+        /// The related timetables (RelationCourseViewModel) count a class's lessons through SearchNotCount, which reads
+        /// the recycle bin; at start and after a teaching-task sync nothing has read it yet.
+        /// </summary>
+        [Fact]
+        public void RelatedTimetableCountsAClassesLessonsBeforeTheRecycleBinIsRead()
+        {
+            ServiceWorld.Select(ViewLevelEnum.Teacher, "t2", 3);
+            CommonDataHelper.RecycleBin = null;
+
+            var count = new ManualScheduleService().SearchNotCount("ac1", ViewLevelEnum.Class);
+
+            Assert.True(count["planCount"] > 0);
         }
 
         [Fact]
