@@ -604,6 +604,8 @@ END AS TeachName
             try
             {
                 dataTable = db1.ExecuteDataTable(sqlStr);
+                // The course nodes of the tree group the teaching classes by course.
+                dataTable.Columns.Add("GroupKeyID", typeof(string), "CourseId");
             }
             catch (Exception ex)
             {

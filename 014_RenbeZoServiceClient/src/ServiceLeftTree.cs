@@ -573,6 +573,7 @@ namespace RenbeZo.ServiceClient
                                                               "GroupKeyID",
                                                               "CourseName"
                                                               );
+                    teachNode.SubNodes = courseNodes;
                      
                     foreach (var ditem in tmp3)
                     {
