@@ -612,8 +612,8 @@ namespace RenbeZo.ViewModels.Helper
             }
         }
         /// <summary>
-        /// The matching is a containment test on the chosen id field; the course level (as in
-        /// CommonDataHelper.ViewLevelObject) tests the course ids.
+        /// The matching is a containment test on the chosen id field. Any level not listed matches
+        /// nothing.
         /// </summary>
         public static bool ViewLevelObject(ViewLevelEnum viewLevel, string objectId, CourseInfo courseInfo)
         {
@@ -628,7 +628,7 @@ namespace RenbeZo.ViewModels.Helper
                 case ViewLevelEnum.TeachClass:
                     return courseInfo.TeachClassIds.Contains(objectId);
                 default:
-                    return courseInfo.AllCourseId.Contains(objectId);
+                    return false;
             }
         }
         public static bool ViewLevelObjects(ViewLevelEnum viewLevel, List<string> objectIds, CourseInfo courseInfo)
