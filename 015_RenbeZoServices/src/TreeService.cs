@@ -104,6 +104,7 @@ namespace RenbeZo.Services
             {
                 TNode node;
                 DataRow dr;
+                var middle = PkConditionDao.GetPkClassMiddle().ToList();
                 foreach (TreeItem ni in nodes)
                 {
                     node = ni.TagTNode as CommonHelper.TNode;
@@ -116,6 +117,8 @@ namespace RenbeZo.Services
                         {
                             ni.GradeId = dr["GradeId"].ToString();
                             ni.TreeItemType = TreeItemType.班级;
+                            // The class's teaching classes, which the batch windows read.
+                            ni.TeachClassIds = middle.Where(m => m.COURSE_PLAN_TEACHING_ADMIN_CLASS_ID == ni.ObjectId).Select(m => m.PK_TEACH_CLASS_ID).ToList();
                         }
                     }
                 }
