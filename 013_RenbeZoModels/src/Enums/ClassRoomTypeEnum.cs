@@ -28,8 +28,8 @@ namespace RenbeZo.Models.Enums
         // 调用方的别名；Experiment 以后的名称不对应库中的类型
         Normal = 1, Customize = 1, CtlslType = 1,
         Fixed = 2, Certain = 2, UnCtlslType = 2,
-        MatchType = 3, Flexibled = 3, Review = 3, 不限 = 3,
+        MatchType = 3, Flexibled = 3, Review = 3, 不限 = 3, ExternalVenue = 3,
         NoClassRoom = 4, NotReqired = 4,
-        Experiment = 5, LargeLecture = 6, ExternalVenue = 7, InBasket = 8, 线上 = 9
+        Experiment = 5, LargeLecture = 6, InBasket = 8, 线上 = 9
     }
 }

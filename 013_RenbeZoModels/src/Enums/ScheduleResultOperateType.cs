@@ -21,7 +21,7 @@ namespace RenbeZo.Models.Enums
         Update = 3,
         DeleteSchedule = Delete,
         ClearScheduleResult = Delete,
-        旧版清除副课 = 4,
+        旧版清除副课 = Delete,
         DELETE = Delete,
         LockClass = Update
     }
