@@ -54,12 +54,13 @@ namespace RenbeZo.Tests
                 (TreeItemState)Convert.ToInt32(tab.SelecCourseDimensionInfo.Id), "1", (TreeItemState)Convert.ToInt32(tab.SelectedStatus.KeyId));
 
             Assert.Contains(items.SelectItemExtend(n => n.ObjectId == "tc3"), n => n.TreeItemType == TreeItemType.教学班);
-            // MainViewModel.Search's lessons and cells.
-            var service = new ManualScheduleService();
-            var courses = service.SearchCourse(ServiceWorld.Term, 11, "tc3", ViewLevelEnum.teachTaskLevel).ToList();
-            var cells = ScheduleHelper.ToCourseItemEntity(courses, service.SearchWeekCalendarBan(ServiceWorld.Term), service.SearchWeekCalendar(ServiceWorld.Term),
-                "u1", service.SearchScheduleLimitBan(ServiceWorld.Term, "tc3", ViewLevelEnum.teachTaskLevel), ViewLevelEnum.teachTaskLevel, "tc3").ToList();
-            Assert.Equal("tc3", cells.Single(c => c.WeekDay == 2 && c.Section == 2 && c.TimeType == TimeTypeEnum.AM).Courses.Single().TeachClassId);
+            // The course tab's grid.
+            var vm = new MainViewModel(new ManualScheduleService());
+            vm.ViewObject.ViewLevel = ViewLevelEnum.teachTaskLevel;
+            vm.ViewObject.ObjectId = "tc3";
+            vm.ViewObject.SelectedWeeklyInfo = ScheduleHelper.ToWeekly(18).Single(w => w.KeyId == 11);
+            vm.Search();
+            Assert.Equal("tc3", vm.ViewObject.CourseSource.Items.Single(c => c.WeekDay == 2 && c.Section == 2 && c.TimeType == TimeTypeEnum.AM).Courses.Single().TeachClassId);
         }
     }
 
