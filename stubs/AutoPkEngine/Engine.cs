@@ -1,7 +1,8 @@
 // Stand-in for the separate scheduling engine (the timetable jar in RenbeZo's AutoPkJar folder), which is not rebuilt.
 // AutoSchedulingService starts it with start.bat and calls http://localhost:{server.port}/timetable: allocateCourse
 // (termId, weeks, userId, nowDate, sessionId), then outPutMessage (sessionId). It places no lessons: it counts the
-// term's teaching classes (teaclassIds) in the database of druid.datasource.url and those with lessons in the weeks.
+// term's teaching classes (teaclassIds) and those with lessons in the weeks, in the client's own database
+// (YNEdut8.db in the folder of druid.datasource.url, which names SQLiteDB\ZenmeDor.db beside it).
 using System;
 using System.Collections.Generic;
 using System.Data.SQLite;
@@ -27,7 +28,7 @@ namespace AutoPkEngine
             foreach (var line in File.ReadAllLines(propertiesPath).Where(l => l.IndexOf('=') > 0 && !l.StartsWith("#")))
                 p[line.Substring(0, line.IndexOf('=')).Trim()] = line.Substring(line.IndexOf('=') + 1).Trim();
             string url = p["druid.datasource.url"].Substring("jdbc:sqlite://".Length);
-            db = OnDisk(Path.Combine(Path.GetDirectoryName(Path.GetFullPath(propertiesPath)), url));
+            db = Path.Combine(Path.GetDirectoryName(OnDisk(Path.Combine(Path.GetDirectoryName(Path.GetFullPath(propertiesPath)), url))), "YNEdut8.db");
             string ids;
             classIds = p.TryGetValue("teaclassIds", out ids) ? ids.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries) : new string[0];
             listener.Prefixes.Add("http://localhost:" + p["server.port"] + "/");
@@ -122,14 +123,10 @@ namespace AutoPkEngine
             }
         }
 
-        // Made from the schema script beside it on first open, as the client makes its own database.
         SQLiteConnection Open()
         {
-            string script = Path.Combine(Path.GetDirectoryName(db), "YNEdut8.sql");
-            bool make = !File.Exists(db) && File.Exists(script);
             var c = new SQLiteConnection("Data Source=" + db);
             c.Open();
-            if (make) using (var cmd = new SQLiteCommand(File.ReadAllText(script), c)) cmd.ExecuteNonQuery();
             return c;
         }
 

@@ -19,9 +19,12 @@ namespace RenbeZo.Tests
 {
     /// <summary>
     /// Auto-scheduling as AutoCyclePlanViewModel starts it (AutoCyclePlanService.StartAutoPk, then
-    /// AutoSchedulingService), with the platform stand-in and the engine stand-in (stubs/AutoPkEngine) on 127.0.0.1.
+    /// AutoSchedulingService), with the platform stand-in and the engine stand-in (stubs/AutoPkEngine) on 127.0.0.1,
+    /// on the term as the program loads it. The view model's Process can't run under Mono (its DispatcherHelper posts
+    /// from a worker thread), so the statuses are read as Process reads them.
     /// The service looks for AutoPkJar and SQLiteDB at BaseDirectory + name; the test host's base directory has no
-    /// trailing separator, so the shipped AutoPkJar folder is laid out at that path. start.bat and stop.bat are
+    /// trailing separator, so the shipped AutoPkJar folder is laid out at that path, and the program's own SQLiteDB
+    /// folder is linked there for the engine, which reads the program's database. start.bat and stop.bat are
     /// Windows batch files that cannot run on Linux (marked executable, Mono's start of them fails at once), so the
     /// test starts the engine stand-in itself on the port the service chose and wrote to application.properties.
     /// </summary>
@@ -39,13 +42,7 @@ namespace RenbeZo.Tests
 
         public AutoSchedulingTests(ServerFixture server)
         {
-            global::CommonConst.Url = server.Url;
-            global::CommonConst.Version = "V1.0";
-            TestDatabase.Open();
-            var login = new ServiceDataSync(SQLiteDBHelper.Instance).GetLoginInfo("jw1", "123456", "V1.0");
-            global::CommonConst.UserId = login.result.loginInfo.userId;
-            global::CommonConst.TermId = "term1";
-            global::CommonConst.AdminDomainTeachClassId = new[] { "tc1", "tc2", "tc3" };
+            ServiceWorld.Load(server);
             // The program reads it from its App.config (milliseconds).
             new ConfigService().AddSetting("AutoPlanCouseTime", "60000");
             string shipped = AppDomain.CurrentDomain.BaseDirectory;
@@ -58,25 +55,11 @@ namespace RenbeZo.Tests
                 if (file.EndsWith(".bat") && Path.DirectorySeparatorChar == '/')
                     Process.Start("chmod", "+x \"" + Path.Combine(Jar, Path.GetFileName(file)) + "\"").WaitForExit();
             }
-        }
-
-        /// <summary>
-        /// The engine's database (SQLiteDB\ZenmeDor.db, made from the shipped schema) holds two of the user's
-        /// teaching classes, one with a lesson in the chosen weeks.
-        /// </summary>
-        private static void EngineDatabase()
-        {
-            string dir = AppDomain.CurrentDomain.BaseDirectory + "SQLiteDB";
-            Directory.CreateDirectory(dir);
-            string db = Path.Combine(dir, "ZenmeDor.db");
-            File.Delete(db);
-            using (var c = new SQLiteConnection("Data Source=" + db))
+            string engineDb = AppDomain.CurrentDomain.BaseDirectory + "SQLiteDB", programDb = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SQLiteDB");
+            if (engineDb != programDb)
             {
-                c.Open();
-                string schema = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SQLiteDB", "YNEdut8.sql"));
-                new SQLiteCommand(schema + @"
-insert into PK_TEACH_CLASS(ID, PLATFORM_SYS_TERM_ID) values('tc1', 'term1'), ('tc2', 'term1');
-insert into PK_SCHEDULE_RESULTS_CLIENT(ID, WEEK, PLATFORM_SYS_TERM_ID, PK_TEACH_CLASS_ID, LOCK_TYPE) values('r1', 3, 'term1', 'tc1', 2);", c).ExecuteNonQuery();
+                Process.Start("rm", "-rf \"" + engineDb + "\"").WaitForExit();
+                Process.Start("ln", "-s \"" + programDb + "\" \"" + engineDb + "\"").WaitForExit();
             }
         }
 
@@ -103,7 +86,7 @@ insert into PK_SCHEDULE_RESULTS_CLIENT(ID, WEEK, PLATFORM_SYS_TERM_ID, PK_TEACH_
             while (reported.TryTake(out r, TimeSpan.FromSeconds(90)))
             {
                 seen.Add(r);
-                if (r.Status == AutoCyclePlanStatus.End) break;
+                if (r.Status == AutoCyclePlanStatus.流程结束) break;
             }
             return seen;
         }
@@ -115,30 +98,33 @@ insert into PK_SCHEDULE_RESULTS_CLIENT(ID, WEEK, PLATFORM_SYS_TERM_ID, PK_TEACH_
         }
 
         [Fact]
-        public void AutoSchedulingRunQueuesReachesStatusFiveAndRecordsRateAndTime()
+        public void AutoSchedulingRunEndsWithTheRateOfTheClientsLessons()
         {
-            EngineDatabase();
+            // jw1's teaching classes are tc1, tc2 and tc3; two of them have lessons in the chosen weeks.
+            ServiceWorld.Lesson("tc1", 11, 1, 3, "ac1", "t1", "r101");
+            ServiceWorld.Lesson("tc2", 12, 2, 3, "ac1", "t2", "r101");
             var engine = EngineWhenStarted();
             List<AutoCyclePlanResult> seen;
             try
             {
-                seen = Run(new List<int> { 3, 4 }, true);
+                seen = Run(new List<int> { 11, 12 }, false);
             }
             finally
             {
                 engine.Result.Dispose();
             }
 
-            Assert.Equal(new[] { AutoCyclePlanStatus.LineUp, AutoCyclePlanStatus.SuccessEnd, AutoCyclePlanStatus.DataExhuastNotCompleteFinifsh,
-                AutoCyclePlanStatus.Over, AutoCyclePlanStatus.End }, seen.Select(r => r.Status).ToArray());
+            // Process's steps: start, queue done, writing, the statistics, the end.
+            Assert.Equal(new[] { AutoCyclePlanStatus.启动成功, AutoCyclePlanStatus.数据同步, AutoCyclePlanStatus.执行成功,
+                AutoCyclePlanStatus.数据保存成功, AutoCyclePlanStatus.流程结束 }, seen.Select(r => r.Status).ToArray());
             var over = seen[3];
-            Assert.Equal(2, over.ClassCount);
-            Assert.Equal(50, over.SuccessRate);
+            Assert.Equal(3, over.ClassCount);
+            Assert.Equal(66, over.SuccessRate);
             var row = SQLiteDBHelper.Instance.ExecuteDataTable("select PkTime, SuccessRate, Weeks from AutoPkResult where UserNo=@u order by id desc limit 1",
                 new[] { new SQLiteParameter("@u", global::CommonConst.UserId) }).Rows[0];
             Assert.Equal((long)over.Time.TotalSeconds, Convert.ToInt64(row["PkTime"]));
-            Assert.Equal(50L, Convert.ToInt64(row["SuccessRate"]));
-            Assert.Equal("3,4", row["Weeks"]);
+            Assert.Equal(66L, Convert.ToInt64(row["SuccessRate"]));
+            Assert.Equal("11,12", row["Weeks"]);
             DateTime last;
             Assert.False(new AutoCyclePlanService().IsFirstAutoPk(global::CommonConst.UserId, out last));
         }

@@ -19,16 +19,16 @@ namespace RenbeZo.Models.Enums
         是否继续排课 = 11,
         检测失败 = 12,
         检测学时超标 = 13,
-        数据保存成功 = 14,
-        未知异常 = 15,
-        启动成功 = 16,
-        启动失败 = 17,
-        获取数据成功 = 18,
-        数据同步 = 19,
-        获取数据失败 = 20,
-        执行成功 = 21,
-        流程结束 = 22,
-        执行超时 = 23,
-        排课已取消 = 24
+        数据保存成功 = Over,
+        未知异常 = Exception,
+        启动成功 = LineUp,
+        启动失败 = LineUpCleared,
+        获取数据成功 = ExistDataConflict,
+        数据同步 = SuccessEnd,
+        获取数据失败 = TimeLimitConflict,
+        执行成功 = DataExhuastNotCompleteFinifsh,
+        流程结束 = End,
+        执行超时 = Timeout,
+        排课已取消 = Cancel
     }
 }
