@@ -71,7 +71,7 @@ namespace RenbeZo.Models.Enums
         UpperEvent = 44,
         BackProgressView = 45,
         AssignCourseToClassRoom = 46,
-        排课检查结果视图 = 47,
+        排课检查结果视图 = 4,
         排课日志清除 = 13,
         NotifyCopyScheduled = 49,
         OpenAlllockViewToken = 50,
