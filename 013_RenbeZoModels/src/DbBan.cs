@@ -48,6 +48,7 @@ namespace RenbeZo.Models
         [Description("PLATFORM_SYS_TERM_ID")]
         public string termId { get; set; }
         [DataMember]
+        [Description("CHOOSE_TYPE")]
         public string chooseType { get; set; }
         [DataMember]
         public string chooseTypeNum { get; set; }

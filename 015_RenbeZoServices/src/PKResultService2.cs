@@ -314,6 +314,8 @@ namespace RenbeZo.Services
             {
                 model.ScheduleResultIds.Add(ctype, allScheduleIds);
             }
+            if (!model.ConflictStrs.ContainsKey(ctype)) model.ConflictStrs.Add(ctype, new List<string>());
+            model.ConflictStrs[ctype].Add(sreason);
 
 
             InvalidResultReason ir;

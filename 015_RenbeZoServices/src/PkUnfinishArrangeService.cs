@@ -1,5 +1,8 @@
 using System.Collections.Generic;
+using System.Data;
+using System.Data.SQLite;
 using System.Linq;
+using RenbeZo.Global;
 using RenbeZo.Models.View;
 
 namespace RenbeZo.Services
@@ -34,7 +37,11 @@ namespace RenbeZo.Services
                     AdjId = sub.ADJUVANT_TEA_ID_STR,
                     ClassroomId = sub.CLASS_ROOM_ID_STR,
                     Weeks = subWeeks,
-                    WeekNumber = subWeeks.Count
+                    WeekNumber = subWeeks.Count,
+                    // 该子课次在这些周已排的课，清除时删除
+                    ResultIds = SQLiteDBHelper.Instance.ExecuteDataTable("select ID, WEEK from PK_SCHEDULE_RESULTS_CLIENT where PK_SUBSECTION_ID=@s and PLATFORM_SYS_TERM_ID=@t",
+                        new[] { new SQLiteParameter("@s", sub.ID), new SQLiteParameter("@t", CommonConst.TermId) }).Rows.Cast<DataRow>()
+                        .Where(r => subWeeks.Contains(System.Convert.ToInt32(r["WEEK"]))).Select(r => System.Convert.ToString(r["ID"])).ToList()
                 });
             }
             return list;

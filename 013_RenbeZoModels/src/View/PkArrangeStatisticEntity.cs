@@ -80,5 +80,10 @@ namespace RenbeZo.Models.View
         /// 课程起始周次（课程实体WeekHourInfo.WeekBeginNumber）
         /// </summary>
         public int StartArrangeWeek { get; set; }
+
+        /// <summary>
+        /// 这些周次已排课的结果ID
+        /// </summary>
+        public List<string> ResultIds { get; set; }
     }
 }

@@ -622,6 +622,8 @@ namespace RenbeZo.ViewModels.ViewObject
             {
                 model = new PkResultItemModel();
                 model.TeachClassId = statisItem.TeachClassId;
+                model.Weeks.Add(PkConditionType.PkConditionTypeUnfinished, statisItem.Weeks);
+                model.ResultIds.AddRange(statisItem.ResultIds);
                 model.TeachingClassName = CommonDataHelper.GetTeachClassName(statisItem.TeachClassId);
                 model.CourseIds = new List<string>();
                 var courseArr = DataHelper.SpliteData(statisItem.CourseId);

@@ -1,0 +1,65 @@
+using System.Collections.Generic;
+using System.Linq;
+using GalaSoft.MvvmLight.Messaging;
+using RenbeZo.Models.Courses;
+using RenbeZo.Models.Enums;
+using RenbeZo.Services;
+using RenbeZo.ViewModels.ViewObject;
+using Xunit;
+
+namespace RenbeZo.Tests
+{
+    /// <summary>
+    /// The lists of the PK results and unfinished-arrangement windows (PkResultObject, PkUnfinishResultObject) as their
+    /// view models fill them, on jw1's timetable of the term as the program loads it. The view models themselves post
+    /// from worker threads (DispatcherHelper), so their steps are called in their order.
+    /// </summary>
+    [Collection("server")]
+    public class PkResultWindowsTests
+    {
+        public PkResultWindowsTests(ServerFixture server)
+        {
+            ServiceWorld.Load(server);
+        }
+
+        [Fact]
+        public void PkResultsListALessonInATeachersBanAndGroupTheUselessOnes()
+        {
+            // 张伟 (t1) is banned on Monday's first two morning sections; 王芳 (t3), not 李娜 (t2), teaches 英语 (tc3).
+            ServiceWorld.Lesson("tc1", 13, 1, 1, "ac1", "t1", "r101");
+            ServiceWorld.Lesson("tc3", 13, 2, 2, "ac1", "t2", "r101");
+            new PKResultService2().Clear();
+            var results = new PkResultObject(TreeItemType.Teacher, null);
+            results.GetData(false);
+
+            Assert.Contains(results.ConditionTree, m => m.TeachClassId == "tc1" && m.Weeks.ContainsKey(PkConditionType.禁排老师));
+            // 无用结果: the reason chosen, the rows a click on a tree node groups.
+            var useless = results.RequestTree.Single(m => m.TeachClassId == "tc3");
+            results.SelectedWeek = "全部";
+            results.SelectedCommand.Execute(useless.PkConditionType);
+            results.ResultThisLoadPKType(true);
+            results.GetViewLevelGroup(results.RequestTree.ToList(), true);
+            Assert.Contains(results.Collection.SelectMany(g => g.CollectionItems), m => m.TeachClassId == "tc3" && m.ResultInfo.Any());
+        }
+
+        [Fact]
+        public void UnfinishedRowsCarryTheirWeeksAndLessons()
+        {
+            // 英语 (tc3) needs 4 lessons a week: week 13 has one.
+            string lesson = ServiceWorld.Lesson("tc3", 13, 1, 1, "ac1", "t3", "r101");
+            var unfinished = new PkUnfinishResultObject(TreeItemType.Teacher, null);
+            unfinished.Clear();
+            unfinished.GetData(TreeItemType.Teacher, null, false, new List<string> { "13" });
+
+            var english = unfinished.unarrangeStatistics.Single(m => m.TeachClassId == "tc3");
+            Assert.Equal(new[] { 13 }, english.Weeks.Values.Single());
+            Assert.Equal(new[] { lesson }, english.ResultIds);
+            // 查看 goes to the row's first week.
+            CourseItemGoToParm shown = null;
+            Messenger.Default.Register<CourseItemGoToParm>(this, MessengerTokenEnum.CourseItemGoTo, p => shown = p);
+            unfinished.ItemShowCommand.Execute(english);
+            Messenger.Default.Unregister(this);
+            Assert.Equal(13, shown.Week);
+        }
+    }
+}
