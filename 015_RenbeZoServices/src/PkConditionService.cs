@@ -616,11 +616,15 @@ namespace RenbeZo.Services
                             // Several plan rows of one course can overlap, so repeated weeks are
                             // removed, while the first-seen order is kept.
                             weekList = weekList.Distinct().ToList();
+                            // 开课学期和授课方式取该课程的教学班，课程页按教学班的这两项筛选
+                            var teachClass = CommonDataHelper.GetTheacherClassIDS(g.Key).Select(id => id.GetTeachClass()).First();
                             foreach (var obj in lstResponse.Where(m => m.ViewLevelEnum == TreeItemType.Course && m.ViewObjectId == g.Key))
                             {
                                 // Every course condition of one course shares the same week list
                                 // instance.
                                 obj.WeekItems = weekList;
+                                obj.ExecuteTerm = teachClass.EXECUTE_TERM;
+                                obj.CourseType = teachClass.TEACH_TYPE;
                             }
                         }
 
