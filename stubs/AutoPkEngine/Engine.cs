@@ -75,6 +75,8 @@ namespace AutoPkEngine
             catch (Exception e) { code = 500; text = e.Message; }
             var b = Encoding.UTF8.GetBytes(text);
             c.Response.StatusCode = code;
+            // No connection is kept for a next request, which a stopped engine would still answer.
+            c.Response.KeepAlive = false;
             c.Response.ContentType = "application/json;charset=UTF-8";
             c.Response.ContentLength64 = b.Length;
             c.Response.OutputStream.Write(b, 0, b.Length);
