@@ -1,8 +1,6 @@
 using System.Collections.Generic;
-using System.Data;
-using System.Data.SQLite;
 using System.Linq;
-using RenbeZo.Global;
+using RenbeZo.Dao;
 using RenbeZo.Models.View;
 
 namespace RenbeZo.Services
@@ -39,9 +37,8 @@ namespace RenbeZo.Services
                     Weeks = subWeeks,
                     WeekNumber = subWeeks.Count,
                     // 该子课次在这些周已排的课，清除时删除
-                    ResultIds = SQLiteDBHelper.Instance.ExecuteDataTable("select ID, WEEK from PK_SCHEDULE_RESULTS_CLIENT where PK_SUBSECTION_ID=@s and PLATFORM_SYS_TERM_ID=@t",
-                        new[] { new SQLiteParameter("@s", sub.ID), new SQLiteParameter("@t", CommonConst.TermId) }).Rows.Cast<DataRow>()
-                        .Where(r => subWeeks.Contains(System.Convert.ToInt32(r["WEEK"]))).Select(r => System.Convert.ToString(r["ID"])).ToList()
+                    ResultIds = new ServiceMiddleCourseGridDao().QueryResultByTeachClass(CommonConst.TermId, new[] { sub.PK_TEACH_CLASS_ID }, int.MaxValue, 0, 0, 0)
+                        .Where(c => c.SubSectionId == sub.ID && subWeeks.Contains(c.Week)).Select(c => c.ScheduleResultId).ToList()
                 });
             }
             return list;
