@@ -90,9 +90,6 @@ namespace RenbeZo.Services
             int copyCons = 0;
             foreach (string tcid in tacrhItems)
             {
-                // The source list is not filtered by tcid, so every pass of this loop uses the
-                // same source rows and differs only in the tcid passed to the search; repeats are
-                // held back by the dedup cache.
                 if (_srcCourseList != null && _srcCourseList.Count() >= 1)
                 {
                     foreach (int itW in toWeekItems)
@@ -106,10 +103,10 @@ namespace RenbeZo.Services
                             _ori = _dictCourseArrange[W];
                         }
                         //获取所有的要复制班级的行  
-                        List<CourseInfo> _listBusy = _srcCourseList.Where(n => tacrhItems.Contains(n.TeachClassId)).ToList();
+                        List<CourseInfo> _listBusy = _srcCourseList.Where(n => n.TeachClassId == tcid).ToList();
                         if (_listBusy.Count >= 1)
                         {
-                            _listBusy = FilterCourseInfoByTcIds(_listBusy, tacrhItems);
+                            _listBusy = FilterCourseInfoByTcIds(_listBusy, new List<string> { tcid });
 
                             // This is called on a copy of the list because the filter removes
                             // items from whatever list it is given.

@@ -225,7 +225,12 @@ namespace RenbeZo.Services
                             result.Add(item);
                             adminResult = true;
                         }
-                        else if (viewLevel == ViewLevelEnum.班级 && item.TeachClassIds.Contains(objectId))
+                        else if (viewLevel == ViewLevelEnum.班级 && item.AdminClassIds.Contains(objectId))
+                        {
+                            result.Add(item);
+                            adminResult = true;
+                        }
+                        else if (viewLevel == ViewLevelEnum.课程 && item.TeachClassIds.Contains(objectId))
                         {
                             result.Add(item);
                             adminResult = true;
@@ -252,7 +257,11 @@ namespace RenbeZo.Services
                         {
                             generalGroupNos.Add(item.GroupNo);
                         }
-                        else if (viewLevel == ViewLevelEnum.班级 && item.TeachClassId.Contains(objectId))
+                        else if (viewLevel == ViewLevelEnum.班级 && item.AdminClassIds.Contains(objectId))
+                        {
+                            generalGroupNos.Add(item.GroupNo);
+                        }
+                        else if (viewLevel == ViewLevelEnum.课程 && item.TeachClassIds.Contains(objectId))
                         {
                             generalGroupNos.Add(item.GroupNo);
                         }

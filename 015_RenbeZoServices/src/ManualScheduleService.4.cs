@@ -115,11 +115,10 @@ namespace RenbeZo.Services
                         #endregion
                 
                         #region 无课节次
-                        if (viewLevel == ViewLevelEnum.v1_班级)
                         {
                             // Existing reservations are rows with no course, made by the current
                             // user and not adjusted data; only these are collected for release,
-                            // and only in the class view.
+                            // at every level that offers a reservation.
                             var conflictDataNoCourse = listSearched.Where(c => string.IsNullOrEmpty(c.TeachClassId) && CommonConst.UserId == c.ScheduleUserId && c.isAdjust != 1);
 
                             if (conflictDataNoCourse != null && conflictDataNoCourse.Count() > 0)

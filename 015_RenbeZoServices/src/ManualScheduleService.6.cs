@@ -18,9 +18,9 @@ namespace RenbeZo.Services
         #region 辅助方法
         /// <summary>
         /// Returns null, not an empty list, on null or empty input. Keys are joined into one string
-        /// and tested with string.Contains, so this match is substring-based. Only the teacher and
-        /// classroom views are handled. Any other view leaves the key empty, and then only an empty
-        /// dimensionId matches.
+        /// and tested with string.Contains, so this match is substring-based. The keys are those of
+        /// FilterRowsByTCDimensionId2 (admin-class ids at class level, teaching-class ids at course
+        /// level). Any other view leaves the key empty, and then only an empty dimensionId matches.
         /// </summary>
         private List<CourseInfo> FilterRowsByTCDimensionId(List<CourseInfo> dt, ViewLevelEnum viewEnum, string dimensionId)
         {
@@ -45,6 +45,14 @@ namespace RenbeZo.Services
                 else if (viewEnum == ViewLevelEnum.GV_ClassRoom)
                 {
                     teacherKeyName = row.ClassRoomIds;
+                }
+                else if (viewEnum == ViewLevelEnum.GV_Class)
+                {
+                    teacherKeyName = string.Join(",", row.AdminClassIds);
+                }
+                else if (viewEnum == ViewLevelEnum.GV_TeachClass)
+                {
+                    teacherKeyName = string.Join(",", row.TeachClassIds);
                 }
                 if (teacherKeyName.Contains(dimensionId))
                 {

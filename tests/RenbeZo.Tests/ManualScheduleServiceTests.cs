@@ -20,18 +20,18 @@ namespace RenbeZo.Tests
     {
         public const string Term = "term1";
 
-        public static void Load(ServerFixture server)
+        public static void Load(ServerFixture server, string account = "jw1")
         {
             global::CommonConst.Url = server.Url;
             global::CommonConst.Version = "V1.0";
             TestDatabase.Open();
             // The program keeps the user's teaching classes in Config\DomainTeachClass.txt beside itself.
             System.IO.Directory.CreateDirectory(System.AppDomain.CurrentDomain.BaseDirectory + "Config");
-            var login = new ServiceDataSync(SQLiteDBHelper.Instance).GetLoginInfo("jw1", "123456", "V1.0");
+            var login = new ServiceDataSync(SQLiteDBHelper.Instance).GetLoginInfo(account, "123456", "V1.0");
             global::CommonConst.UserId = login.result.loginInfo.userId;
             global::CommonConst.TermId = Term;
             global::CommonConst.DomainDic.Clear();
-            new LoadDataService().DownLoadData(Term, "u1", (step, ok) => { });
+            new LoadDataService().DownLoadData(Term, global::CommonConst.UserId, (step, ok) => { });
             SQLiteDBHelper.Instance.ExecuteNonQuery("delete from PK_SCHEDULE_RESULTS_CLIENT where PLATFORM_SYS_TERM_ID=@t", new[] { new SQLiteParameter("@t", Term) });
             global::CommonConst.IsAutoCopy = false;
             global::CommonConst.TotalWeek = 18;
