@@ -515,7 +515,7 @@ teacherObject.TotalCount, ClassObject.TotalTreeCount, teacherObject.TotalTreeCou
         private string textSummary = "";
         private bool isCancelDetect;
 
-        private PkConditionType pkConditionType;
+        private PkConditionType pkConditionType = PkConditionType.SELECT_ALL;
 
         private PkUnfinishResultObject classObject;
 

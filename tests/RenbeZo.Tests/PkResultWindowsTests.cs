@@ -1,9 +1,11 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using GalaSoft.MvvmLight.Messaging;
 using RenbeZo.Models.Courses;
 using RenbeZo.Models.Enums;
 using RenbeZo.Services;
+using RenbeZo.ViewModels;
 using RenbeZo.ViewModels.ViewObject;
 using Xunit;
 
@@ -60,6 +62,36 @@ namespace RenbeZo.Tests
             unfinished.ItemShowCommand.Execute(english);
             Messenger.Default.Unregister(this);
             Assert.Equal(13, shown.Week);
+        }
+
+        /// <summary>
+        /// 排课条件 takes teaching-class rows (TreeItemType.TeachClass) apart from course rows (CourseInfo); the term's
+        /// course condition (数学上午优先, course c2) is a course row, which the course tab matches by its course id.
+        /// </summary>
+        [Fact]
+        public void PkConditionsOfTheTermAreCourseRowsNotTeachingClassRows()
+        {
+            var conditions = PkConditionService.Instance.GetPkCondition(ServiceWorld.Term).ToList();
+
+            Assert.Equal(TreeItemType.CourseInfo, conditions.Single(c => c.ViewObjectId == "c2").ViewLevelEnum);
+            Assert.DoesNotContain(conditions, c => c.ViewLevelEnum == TreeItemType.TeachClass);
+        }
+
+        /// <summary>
+        /// The window's first load (its class list first, with 所有班级 chosen) refreshes each list with the filter it
+        /// holds before ConditionChanged(1) runs.
+        /// </summary>
+        [Fact]
+        public void UnfinishedWindowsFirstLoadListsTheRows()
+        {
+            ServiceWorld.Lesson("tc3", 13, 1, 1, "ac1", "t3", "r101");
+            var window = new PkUnfinishArrangeViewModel();
+            var filter = (PkConditionType)typeof(PkUnfinishArrangeViewModel).GetField("pkConditionType", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(window);
+            var classes = window.ClassObject;
+            classes.GetData(TreeItemType.CLASS, null, false, new List<string> { "13" });
+
+            classes.RefreshResult(classes.unarrangeStatistics, filter);
+            Assert.Contains(classes.Collection, m => m.TeachClassId == "tc3");
         }
     }
 }

@@ -52,7 +52,7 @@ namespace RenbeZo.Models.Enums
         LimitBanTeacher = 14,
         LimitBanElctivebatch = 15,
         LimitBanClass = 16,
-        TeachClass = Course,
+        TeachClass = 17,
         班级 = Class,
         教师 = Teacher,
         场地 = ClassRoom,

@@ -199,7 +199,7 @@ namespace RenbeZo.ViewModels.ViewObject
                 case TreeItemType.Teacher:
                     ViewContentStringFormat = "共有{0}个教师";
                     break;
-                case TreeItemType.TeachClass:
+                case TreeItemType.Course:
                     ViewContentStringFormat = "共有{0}教学班";
                     break;
                 case TreeItemType.Classroom:
@@ -382,7 +382,7 @@ namespace RenbeZo.ViewModels.ViewObject
                                 }
 
                                 break;
-                            case TreeItemType.TeachClass:
+                            case TreeItemType.Course:
                                 eumViewLevel = ViewLevelEnum.TeachClass;
                                 if (item.CourseInfo.TeachClassIds != null && item.CourseInfo.TeachClassIds.Count > 0)
                                 {
@@ -523,7 +523,7 @@ namespace RenbeZo.ViewModels.ViewObject
                             this.collection.Add(dissatisfy);
                         }
                         break;
-                    case TreeItemType.TeachClass:
+                    case TreeItemType.Course:
                         foreach (var group in resultlist.GroupBy(M => M.CourseName))
                         {
                             List<PkResultItemModel> list = SearchThisTypeReslut(group);
@@ -635,7 +635,7 @@ namespace RenbeZo.ViewModels.ViewObject
         private bool CheckObject(TreeItem treeItem, string treeObjects, string classId)
         {
             bool isType = false;
-            if (type == TreeItemType.TeachClass)
+            if (type == TreeItemType.Course)
             {
                 // In the teaching-class tree the ObjectId must contain "_", and the part before
                 // the first "_" is matched against the item's object ids. With no "_", IndexOf
@@ -705,7 +705,7 @@ namespace RenbeZo.ViewModels.ViewObject
                         viewObjId = info.TeacherIds.FirstOrDefault();
                     }
                     break;
-                case TreeItemType.TeachClass:
+                case TreeItemType.Course:
                     eumViewLevel = ViewLevelEnum.TeachClass;
                     // Teaching-class rows always jump by the course's class id and ignore the tree
                     // selection.
@@ -785,7 +785,7 @@ namespace RenbeZo.ViewModels.ViewObject
                             case TreeItemType.Classroom:
                                 ids.AddRange(item.ClassRoomIds);
                                 break;
-                            case TreeItemType.TeachClass:
+                            case TreeItemType.Course:
                                 ids.AddRange(item.CourseIds);
                                 break;
                         }
@@ -919,7 +919,7 @@ namespace RenbeZo.ViewModels.ViewObject
                         pkConditionTypes.AddRange(teacher);
                         break;
 
-                    case TreeItemType.TeachClass:
+                    case TreeItemType.Course:
                         var teachclass = new List<PkConditionType>();
                         if (pkSelectedTypes == PkConditionType.Stu || pkSelectedTypes == PkConditionType.StuCourse)
                         {
@@ -1139,7 +1139,7 @@ namespace RenbeZo.ViewModels.ViewObject
                             case TreeItemType.Teacher:
                                 tmepList = curResultItems.Where(M => M.TeacherName == info.TeacherName).ToList();
                                 break;
-                            case TreeItemType.TeachClass:
+                            case TreeItemType.Course:
                                 tmepList = curResultItems.Where(M => M.CourseName == info.CourseName).ToList();
                                 break;
                             case TreeItemType.Classroom:
@@ -1208,7 +1208,7 @@ namespace RenbeZo.ViewModels.ViewObject
                                 case TreeItemType.Teacher:
                                     selectClasses1.AddRange(curResultItems.Where(M => M.TeacherName == item.ViewLevelName).ToList());
                                     break;
-                                case TreeItemType.TeachClass:
+                                case TreeItemType.Course:
                                     selectClasses1.AddRange(curResultItems.Where(M => M.CourseName == item.ViewLevelName).ToList());
                                     break;
                                 case TreeItemType.Classroom:
