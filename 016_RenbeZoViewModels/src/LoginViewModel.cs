@@ -44,10 +44,15 @@ namespace RenbeZo.ViewModels
             {
                 if (m != null)
                 {
+                    // 不能登录：登录按钮不可用（文字仍为登录），外部启动的隐藏登录界面带原因显示
+                    ViewObject.CanLogin = false;
+                    ViewObject.LoginText = "登  录";
                     ShowLoginResult(m, false);
+                    EndExternalStart();
                     return;
                 }
                 ViewObject.CanLogin = true;
+                ViewObject.LoginResult = string.Empty;
                 if (CommonConst.IsExternalStartEXE)
                     Login(CommonConst.ExternalLoginName, CommonConst.ExternalLoginPassWord, false);
                 else if (ViewObject.LoginUser.IsAutoLogin)
@@ -118,12 +123,7 @@ namespace RenbeZo.ViewModels
                 ShowLoginResult(result.Reason, result.Result);
                 if (!result.Result)
                 {
-                    // 外部启动登录失败：结束外部启动，显示隐藏的登录界面与失败原因
-                    if (CommonConst.IsExternalStartEXE)
-                    {
-                        CommonConst.IsExternalStartEXE = false;
-                        Messenger.Default.Send(true, "ShowLoginView");
-                    }
+                    EndExternalStart();
                     return;
                 }
                 CommonConst.UserId = result.User.M_ID;
@@ -134,6 +134,17 @@ namespace RenbeZo.ViewModels
                     Messenger.Default.Send<string>(null, "OpenTermSelect");
                 });
             });
+        }
+
+        /// <summary>
+        /// 外部启动未能登录：结束外部启动，显示隐藏的登录界面与原因
+        /// </summary>
+        private static void EndExternalStart()
+        {
+            if (!CommonConst.IsExternalStartEXE)
+                return;
+            CommonConst.IsExternalStartEXE = false;
+            Messenger.Default.Send(true, "ShowLoginView");
         }
 
         private void ShowLoginResult(string reason, bool result)

@@ -107,6 +107,42 @@ namespace RenbeZo.Tests
             }
         }
 
+        /// <summary>
+        /// The login-time check's answers: a failing one disables 登录 (label 登  录) and shows the hidden view of an
+        /// external start with the reason; a passing one enables it and clears the reason.
+        /// </summary>
+        [Fact]
+        public void FailingCheckDisablesLoginAndEndsAnExternalStartAndAPassingOneClearsTheReason()
+        {
+            new ViewModelLocator();
+            var vm = new LoginViewModel(SimpleIoc.Default.GetInstance<ILoginService>(), SimpleIoc.Default.GetInstance<ILoginInfoService>());
+            bool shown = false;
+            Messenger.Default.Register<bool>(this, "ShowLoginView", b => shown = true);
+            try
+            {
+                Messenger.Default.Send((string)null, MessengerTokenEnum.DORMERIX_UpdateLoginButton);
+                Assert.True(vm.ViewObject.CanLogin);
+
+                global::CommonConst.IsExternalStartEXE = true;
+                Messenger.Default.Send("无法连接升级服务", MessengerTokenEnum.DORMERIX_UpdateLoginButton);
+                Assert.False(vm.ViewObject.CanLogin);
+                Assert.Equal("登  录", vm.ViewObject.LoginText);
+                Assert.Equal("无法连接升级服务", vm.ViewObject.LoginResult);
+                Assert.True(shown);
+                Assert.False(global::CommonConst.IsExternalStartEXE);
+
+                Messenger.Default.Send((string)null, MessengerTokenEnum.DORMERIX_UpdateLoginButton);
+                Assert.True(vm.ViewObject.CanLogin);
+                Assert.Equal(string.Empty, vm.ViewObject.LoginResult);
+            }
+            finally
+            {
+                global::CommonConst.IsExternalStartEXE = false;
+                Messenger.Default.Unregister(this);
+                vm.Cleanup();
+            }
+        }
+
         [Fact]
         public void TermDataLoadsIntoTheLocalDatabase()
         {

@@ -21,6 +21,7 @@ namespace V8PKLoginTool.ViewModel
     public class LoginViewModel : ViewModelBase
     {
         private readonly ILoginService mLoginService;
+        private readonly ILoginInfoService mLoginInfoService;
 
         private UserLoginObject mUserLoginObject = new UserLoginObject();
         public UserLoginObject UserLoginObject
@@ -35,9 +36,10 @@ namespace V8PKLoginTool.ViewModel
             }
         }
 
-        public LoginViewModel(ILoginService loginService)
+        public LoginViewModel(ILoginService loginService, ILoginInfoService loginInfoService)
         {
             mLoginService = loginService;
+            mLoginInfoService = loginInfoService;
             RegisterEvent();
             // The login-time update check answers here: null lets the login go on, a string tells why not.
             Messenger.Default.Register<string>(this, MessengerTokenEnum.DORMERIX_UpdateLoginButton, m =>
@@ -45,6 +47,8 @@ namespace V8PKLoginTool.ViewModel
                 if (m != null)
                 {
                     UserLoginObject.CanLogin = false;
+                    // Disabled, not logging in: the label stays the one the window starts with.
+                    UserLoginObject.LoginText = "登  录";
                     ShowLoginResult(m, false);
                     return;
                 }
@@ -77,6 +81,9 @@ namespace V8PKLoginTool.ViewModel
         /// </summary>
         private void Init()
         {
+            // Started with False (注销 in RenbeZo): the last user is filled in, not logged in again.
+            if (CommonHelper.CommonConst.IsExternalStartEXE && !CommonHelper.CommonConst.ExternalSelectedType)
+                mLoginInfoService.CancelAutoLogin();
             UserLoginObject.UserLoginHistory = mLoginService.SearchHistory();
             UserLoginObject.ServiceHistory = mLoginService.SearchServiceHistory();
             UserLoginObject.ServiceUrl = CommonHelper.CommonConst.Url = mLoginService.SearchLastService();
