@@ -362,11 +362,10 @@ public static class CommonConst
             }
             return mDomainDic;
         }
-        // The assigned value is discarded. Any assignment only replaces the map with a new empty
-        // one, which amounts to a reset.
+        // The assigned value is stored. Assigning null makes the getter create a new empty map.
         set
         {
-            mDomainDic = new Dictionary<string, string>();
+            mDomainDic = value;
         }
     }
 
@@ -529,10 +528,8 @@ namespace CommonHelper
                 foreach (string field in groupedFields)
                 {
                     string tempFieldValue = field;
-                    // The "as string" cast gives null for columns that are not strings. All values
-                    // of such a column then compare equal, and that column has no effect on
-                    // grouping.
-                    string tempValue = fDataRow[tempFieldValue] as string;
+                    // Values are compared as text, so columns of any type take part in grouping.
+                    string tempValue = CellText(fDataRow[tempFieldValue]);
                     ht.Add(tempFieldValue, tempValue);
                 }
 
@@ -577,7 +574,7 @@ namespace CommonHelper
             foreach (string groupField in groupedFields)
             {
                 htValue = ht[groupField] as string;
-                rValue = r[groupField] as string;
+                rValue = CellText(r[groupField]);
 
                 if (htValue != rValue)
                 {
@@ -596,7 +593,7 @@ namespace CommonHelper
                 foreach (string groupField in groupedFields)
                 {
                     k = groupField;
-                    v = r[k] as string;
+                    v = CellText(r[k]);
                     ht[k] = v;
                 }
             }
@@ -606,6 +603,11 @@ namespace CommonHelper
             }
 
             return isEqual;
+        }
+
+        private static string CellText(object cell)
+        {
+            return cell == null || cell == DBNull.Value ? null : cell.ToString();
         }
 
         #region 反射读取属性值(目前有用上的地方)
@@ -658,7 +660,7 @@ namespace CommonHelper
                         throw new ArgumentException(string.Format("类型'{0}'中不存在属性'{1}'", typeof(TEntity).Name, groupedFields[i]));
                     }
                     //根据实体属性模型，获取该实体中当前属性的属性值
-                    string value = pi.GetValue(item, null).ToString();
+                    string value = Convert.ToString(pi.GetValue(item, null));
 
                     sbProperty.Append("," + value);
                 }
@@ -719,11 +721,11 @@ namespace CommonHelper
 
                 object valueObj = pi.GetValue(entity, null);
 
-                // A field that is null on the first item is left out of comparison for the whole
-                // list.
+                // A field that is null on the first item starts as "", matching how null is read
+                // during comparison.
                 if (valueObj == null)
                 {
-                    continue;
+                    valueObj = "";
                 }
 
                 string sValue = valueObj.ToString();
