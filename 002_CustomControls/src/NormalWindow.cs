@@ -102,8 +102,7 @@ namespace CustomControls
         {
             var wb = d as NormalWindow;
             // Before the template parts are found the button is still null. The value is stored
-            // anyway but not applied to the button, because RegisterEvent does not read
-            // IsCloseEnable.
+            // anyway and RegisterEvent applies it to the button once the parts are found.
             if (wb.mCloseButton != null)
             {
                 wb.mCloseButton.IsEnabled = (bool)e.NewValue;
@@ -218,6 +217,10 @@ namespace CustomControls
             if (mCloseButton != null)
             {
                 mCloseButton.Visibility = (CanClose) ? Visibility.Visible : Visibility.Collapsed;
+                if (DependencyPropertyHelper.GetValueSource(this, IsCloseEnableProperty).BaseValueSource != BaseValueSource.Default)
+                {
+                    mCloseButton.IsEnabled = IsCloseEnable;
+                }
                 mCloseButton.Click += mCloseButton_Click;
             }
 
@@ -303,9 +306,13 @@ namespace CustomControls
             {
                 // Close raises Closed, which already calls Dispose, so Dispose runs twice. That is
                 // harmless because UnloadEvent null-checks each part and clears it after
-                // unhooking.
+                // unhooking. When the close is cancelled the window stays open and keeps its
+                // handlers.
                 Close();
-                Dispose();
+                if (!IsVisible)
+                {
+                    Dispose();
+                }
             }
         }
 
@@ -366,10 +373,15 @@ namespace CustomControls
             {
                 case WM_NCHITTEST:
                     // lParam packs the cursor position in screen coordinates, low 16 bits X and
-                    // high 16 bits Y. The low word is masked but the high word is only shifted, so
-                    // each coordinate is compared against Left and Top as a raw screen value.
-                    mMousePoint.X = lParam.ToInt32() & 0xffff;
-                    mMousePoint.Y = lParam.ToInt32() >> 16;
+                    // high 16 bits Y, each a signed value. The position is converted from device
+                    // pixels to device-independent units before comparing against Left and Top.
+                    mMousePoint.X = (short)(lParam.ToInt64() & 0xffff);
+                    mMousePoint.Y = (short)((lParam.ToInt64() >> 16) & 0xffff);
+                    var source = PresentationSource.FromVisual(this);
+                    if (source != null && source.CompositionTarget != null)
+                    {
+                        mMousePoint = source.CompositionTarget.TransformFromDevice.Transform(mMousePoint);
+                    }
                     handled = true;
 
                     // The corner tests run before the edge tests, so a point near a corner resizes
