@@ -35,17 +35,22 @@ namespace UpdateDepend.Common
             var procs = Process.GetProcesses();
             foreach (Process item in procs)
             {
+                var matched = false;
                 try
                 {
                     if (item.MainModule.FileName == fileName)
                     {
+                        matched = true;
                         item.Kill();
                         result = item.WaitForExit(5000);
                     }
                 }
                 catch
                 { 
-                    result=false;
+                    if (matched)
+                    {
+                        result=false;
+                    }
                 }
             }
             return result;
