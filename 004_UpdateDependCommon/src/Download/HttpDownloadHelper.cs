@@ -161,7 +161,9 @@ namespace UpdateDepend.Common.Download
                 bufferSize = length;
             }
                 HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);
-                Stream stream = request.GetResponse().GetResponseStream();
+                using (WebResponse response = request.GetResponse())
+                using (Stream stream = response.GetResponseStream())
+                {
                 int readLen = 0;
                 while (bufferSize > 0)
                 {
@@ -226,6 +228,7 @@ namespace UpdateDepend.Common.Download
                     {
                         bufferSize = 0;
                     }
+                }
                 }
         }
 
