@@ -85,7 +85,7 @@ namespace UpdateDepend.Common.Download
             }
             else
             {
-                return string.Format("{0:00}:{1:00}:{2:00}", time.Hours, time.Minutes, time.Seconds);
+                return string.Format("{0:00}:{1:00}:{2:00}", (int)time.TotalHours, time.Minutes, time.Seconds);
             }
         }
 
