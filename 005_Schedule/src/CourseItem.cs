@@ -735,9 +735,8 @@ namespace Schedule
                 bool isCreate = itemEntity.Courses == null || itemEntity.Courses.Count < 1 || string.IsNullOrEmpty(itemEntity.Courses.FirstOrDefault().SubSectionId);
                 bool check = true;
                 bool isClassRoomClass = false;
-                // Throws ArgumentNullException when Courses is null, because FirstOrDefault is
-                // called here before any null check.
-                CourseInfo mainCourse = itemEntity.Courses.FirstOrDefault();
+                // Null when Courses is null or empty.
+                CourseInfo mainCourse = itemEntity.Courses == null ? null : itemEntity.Courses.FirstOrDefault();
                 isClassRoomClass = !isCreate ? itemEntity.Courses.FirstOrDefault().TeachClassType != TeachClassTypeEnum.HasClassRoom : false;
                 //目的：如果 课表单元格是新增加的，就新建空菜单
                 //否则就创建标准菜单
@@ -777,7 +776,7 @@ namespace Schedule
                     // True when more than one course in the cell belongs to a teaching class
                     // inside the user's domain. In that case, locking, reserving and changing
                     // classrooms are disabled.
-                    var inSubNames = itemEntity.Courses.Where(M => CommonDataHelper.IsInDomain(M.TeachClassId)).ToList().Count > 1;
+                    var inSubNames = itemEntity.Courses != null && itemEntity.Courses.Where(M => CommonDataHelper.IsInDomain(M.TeachClassId)).ToList().Count > 1;
                     // The item positions are fixed by the menu builders. Position 0 is either the
                     // assign item or the lock/reserve item. Positions 1 to 3 are change course,
                     // change classroom and clear, in that order. Reordering a builder breaks every
@@ -785,9 +784,9 @@ namespace Schedule
                     MenuItem goToTeacherMenu = this.ContextMenu.Items[0] as MenuItem;
                     if (goToTeacherMenu.Name == "AssignCourse")
                     {
-                        goToTeacherMenu.IsEnabled = (ItemsSource.ViewLock == false || ItemsSource.Courses == null || ItemsSource.Courses.Count <= 0 ||
+                        goToTeacherMenu.IsEnabled = !ItemsSource.SysLock && !ItemsSource.IsForbidSchedule && (ItemsSource.ViewLock == false || ItemsSource.Courses == null || ItemsSource.Courses.Count <= 0 ||
                                                     ItemsSource.Courses.FirstOrDefault(n => !string.IsNullOrEmpty(n.SubSectionId)) == null) &&
-                                                    !ItemsSource.IsOccupy && !IsScheduleComplete;
+                                                    !ItemsSource.IsOccupy && !IsScheduleComplete && ItemsSource.IsCurrentWeek == false && ItemsSource.IsExpire == false;
 
                         // In the empty-cell menu, position 1 is the reserve item. Cancelling a
                         // reservation is allowed even when the domain check would block a new one.
@@ -1115,8 +1114,8 @@ namespace Schedule
             courseInfo.CourseCount = ItemsSource.CourseCounts.ToString();
             Panel.SetZIndex(courseInfo, 2);
             courseInfo.NotReason = entity.NotReason;
-            // Throws ArgumentNullException when Courses is null.
-            var item = entity.Courses.FirstOrDefault();
+            // Null when Courses is null or empty.
+            var item = entity.Courses == null ? null : entity.Courses.FirstOrDefault();
             courseInfo.SetBinding(CourseInfoControl.DisplaysProperty, new Binding("Displays") { Source = entity });
             if (item != null)
             {
