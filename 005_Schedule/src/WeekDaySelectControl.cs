@@ -92,6 +92,8 @@ namespace Schedule
         {
             if (mwp != null && cbAllselet != null)
             {
+                if (courseEntity1 != courseEntity2)
+                    DetachItems();
                 // A null model clears the panel and resets ItemsSource to null, which re-enters
                 // this method and returns at once.
                 if (courseEntity1 == null)
@@ -117,9 +119,18 @@ namespace Schedule
                     mwp.Children.Add(cb);
                 }
 
-                // Forcing the select-all box on fires CbAllselet_Checked, which ticks every day
-                // box and, through Cb_Checked, sets IsSelected true on every item.
-                cbAllselet.IsChecked = true;
+                // The select-all box follows whether every item is already selected.
+                VerdictAllIsSelect();
+            }
+        }
+
+        private void DetachItems()
+        {
+            foreach (var child in mwp.Children)
+            {
+                var cb = child as CheckBox;
+                if (cb != null && cb.Tag is WeekDayItemModel)
+                    (cb.Tag as WeekDayItemModel).PropertyChanged -= Item_PropertyChanged;
             }
         }
 
