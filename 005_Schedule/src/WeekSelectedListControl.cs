@@ -52,6 +52,8 @@ namespace Schedule
         {
             RegisterControl();
             InitControl();
+            if (DependencyPropertyHelper.GetValueSource(this, MaxHeightProperty).BaseValueSource != BaseValueSource.Default)
+                SetControlMaxHeight(this.MaxHeight);
         }
 
         private void RegisterControl()
@@ -93,6 +95,13 @@ namespace Schedule
         /// </summary>
         private void SetSource(IEnumerable<WeekItem> enumerable1, IEnumerable<WeekItem> enumerable2)
         {
+            if (enumerable2 != null)
+            {
+                foreach (var oldItem in enumerable2)
+                {
+                    if (oldItem != null) oldItem.PropertyChanged -= OnEntityPropertyChanged;
+                }
+            }
             if (mwp != null)
             {
                 if (enumerable2 != enumerable1 && mwp != null) mwp.Children.Clear();
@@ -116,8 +125,9 @@ namespace Schedule
                         mwp.Children.Add(cb);
 
 
-                        // Subscribes to each item without unsubscribing, so items from earlier
-                        // sources keep raising into this control.
+                        // Subscribes to each item once; items from the previous source are
+                        // unsubscribed above.
+                        item.PropertyChanged -= OnEntityPropertyChanged;
                         item.PropertyChanged += OnEntityPropertyChanged;
                          
                     }
@@ -127,8 +137,8 @@ namespace Schedule
 
         private void SetControlMaxHeight(double? val)
         {
-            // Applied only after the template supplies scrollViewer; a value set earlier is not
-            // reapplied.
+            // Applied only after the template supplies scrollViewer; a value set earlier is
+            // reapplied when the template is applied.
             if (val != null && scrollViewer != null && scrollViewer.MaxHeight != val.Value)
                 scrollViewer.MaxHeight = val.Value;
         }
