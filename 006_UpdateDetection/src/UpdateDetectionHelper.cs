@@ -130,10 +130,6 @@ namespace UpdateDetection
             uiargs.IsRun = true;
             uiargs.IsExit = false;
             uiargs.ErrorMessage = message ?? string.Empty;
-            if (UpdateDetectionCompleted != null)
-            {
-                UpdateDetectionCompleted(this, uiargs);
-            }
             switch (status)
             {
                 case UpdateStatus.NoRefresh:
