@@ -32,7 +32,7 @@ namespace CommonHelper
             StringBuilder sb = new StringBuilder();
             for (int i = 0; i < vResult.Length; i++)
             {
-                sb.Append(vResult[i].ToString("x"));
+                sb.Append(vResult[i].ToString("x2"));
             }
             return sb.ToString().ToUpper();//统一结果都是大写或小写
         }
