@@ -171,6 +171,8 @@ namespace CommonHelper
                 var resp = e.Response != null ? new StreamReader(e.Response.GetResponseStream()).ReadToEnd() : string.Empty;
 
                 Log.SaveAs(typeof(WebRequestHelper), "WebException异常: ReqUrl=" + reqUrl + ",服务器详细信息：" + resp, e);
+
+                throw;
             }
             catch (Exception ex)
             {
