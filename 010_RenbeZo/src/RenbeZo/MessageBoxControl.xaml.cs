@@ -118,6 +118,7 @@ namespace RenbeZo
                     this.btnOkOrCancel_Click(null, null);
                 };
                 timer.Start();
+                this.Closed += (s, a) => timer.Stop();
             }
 
             this.ShowDialog();
