@@ -71,7 +71,7 @@ namespace RenbeZo.Views
             Environment.Exit(0);
         }
 
-        private void Border_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
+        private void Border_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
             if (e.ClickCount == 2)
             {
@@ -86,8 +86,11 @@ namespace RenbeZo.Views
                 // Called after every state change so the base window can refresh its layout.
                 base.WindowStateChanged();
             }
-            // DragMove needs the left button to be down; it runs on mouse-up here too.
-            this.DragMove();
+            // DragMove needs the left button to be down, as it is while the title bar is pressed.
+            if (e.LeftButton == MouseButtonState.Pressed)
+            {
+                this.DragMove();
+            }
         }
 
         //注册快捷键
