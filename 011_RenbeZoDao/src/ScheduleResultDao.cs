@@ -47,6 +47,11 @@ namespace RenbeZo.Dao
             return value == null ? null : value.Replace("'", "''");
         }
 
+        private static bool ContainsId(string idStr, string id)
+        {
+            return ("," + idStr + ",").Contains("," + id + ",");
+        }
+
         //指定班级搜索课程
         public IEnumerable<ScheduleResult> GetScheduleResultByAdminClass(string tearmid, int week, string adminclass)
         {
@@ -71,7 +76,7 @@ c.IS_ADJUST AS IS_ADJUST,/* 16.12.10添加课程类型【1：V8调课；其它�
 c.TEACHING_ADMIN_CLASS_ID_STR as adminClassIdStr,/*教学行政班ID组成的字符串*/
 c.MAJOR_TEA_ID_STR as majorTeaIdStr,/*主讲教师ID组成的字符串*/
 c.ADJUVANT_TEA_ID_STR as adjuvantTeaIdStr,
-(select IFNULL(GROUP_CONCAT(u.Name),'') from PLATFORM_SYS_USER u where c.MAJOR_TEA_ID_STR like '%'|| u.ID ||'%' and u.ID<>'1') || ',' || (select IFNULL(GROUP_CONCAT(u.Name),'') from PLATFORM_SYS_USER u where c.ADJUVANT_TEA_ID_STR like '%'|| u.ID ||'%' and u.ID<>'1') as TeacherName
+(select IFNULL(GROUP_CONCAT(u.Name),'') from PLATFORM_SYS_USER u where ',' || c.MAJOR_TEA_ID_STR || ',' like '%,'|| u.ID ||',%' and u.ID<>'1') || ',' || (select IFNULL(GROUP_CONCAT(u.Name),'') from PLATFORM_SYS_USER u where ',' || c.ADJUVANT_TEA_ID_STR || ',' like '%,'|| u.ID ||',%' and u.ID<>'1') as TeacherName
 ,c.CLASS_ROOM_ID_STR as classRoomIdStr,
 c.LOCK_TYPE as lockType,
 c.IS_AUTO as isAuto,/*是否自动排课:0手动,1自动*/
@@ -94,8 +99,8 @@ WHERE
                 foreach (var cla in list)
                 {
                     string paramName = "@adminClass" + index++;
-                    sb.Append("or c.TEACHING_ADMIN_CLASS_ID_STR LIKE ").Append(paramName).Append(" ");
-                    parameters.Add(new SQLiteParameter(paramName, string.Format(tmp, cla)));
+                    sb.Append("or ',' || c.TEACHING_ADMIN_CLASS_ID_STR || ',' LIKE ").Append(paramName).Append(" ");
+                    parameters.Add(new SQLiteParameter(paramName, string.Format(tmp, "," + cla + ",")));
                 }
                 // Removes the leading "or" of the first condition; the space that follows it is
                 // harmless.
@@ -516,23 +521,22 @@ from course_plan_teaching_admin_class
             {
                 if (itemType == TreeItemType.AdminClass && !string.IsNullOrEmpty(item.AdminClassId))
                 {
-                    // The id strings are matched by substring, so an object id that is part of a
-                    // longer id also matches.
-                    if (item.AdminClassId.Contains(objectId))
+                    // The id strings are matched as whole comma-separated ids.
+                    if (ContainsId(item.AdminClassId, objectId))
                     {
                         all.Add(item);
                     }
                 }
                 else if (itemType == TreeItemType.ClassRoom && !string.IsNullOrEmpty(item.ClassRoomIds))
                 {
-                    if (item.ClassRoomIds.Contains(objectId))
+                    if (ContainsId(item.ClassRoomIds, objectId))
                     {
                         all.Add(item);
                     }
                 }
                 else if (itemType == TreeItemType.Teacher &&
-                    ((!string.IsNullOrEmpty(item.MajorTeacherIds) && item.MajorTeacherIds.Contains(objectId))
-                    || (!string.IsNullOrEmpty(item.AdjuvantTeacherIds) && item.AdjuvantTeacherIds.Contains(objectId)))    
+                    ((!string.IsNullOrEmpty(item.MajorTeacherIds) && ContainsId(item.MajorTeacherIds, objectId))
+                    || (!string.IsNullOrEmpty(item.AdjuvantTeacherIds) && ContainsId(item.AdjuvantTeacherIds, objectId)))    
                     )
                 {
                     all.Add(item);
