@@ -523,14 +523,14 @@ where PLATFORM_SYS_TERM_ID=@termId and LIMIT_TYPE=2 and LIMIT_TYPE_ID = sub.MAJO
             // one string.
             string objectKey = "{0} like '%'||@objectId||'%'";
 
-            // The course view and any other value take the default branch, which leaves objectKey
-            // unformatted.
+            // Any other value, the course view included, takes the default branch, which matches
+            // no rows.
             switch (viewEnum)
             {
                 case ViewLevelEnum.班级: objectKey = string.Format(objectKey, "sched.TEACHING_ADMIN_CLASS_ID_STR"); break;
                 case ViewLevelEnum.教室: objectKey = string.Format(objectKey, "sched.CLASS_ROOM_ID_STR"); break;
                 case ViewLevelEnum.教师: objectKey = string.Format(objectKey, "sched.MAJOR_TEA_ID_STR"); break;
-                default: break;
+                default: objectKey = "1 = 0"; break;
             }
 
             sql = @"select 
@@ -553,7 +553,8 @@ where PLATFORM_SYS_TERM_ID=@termId and LIMIT_TYPE=2 and LIMIT_TYPE_ID = sched.MA
 ,CASE WHEN count(sched.id) - sub.Week_Hour = 0 THEN 1 ELSE 0 END as IsComplete   /*1--分段已排完，0--分段未排完*/
   from pk_subsection sub  
   join PK_SCHEDULE_RESULTS_CLIENT sched on sched.PLATFORM_SYS_TERM_ID = sub.PLATFORM_SYS_TERM_ID and sched.PK_SUBSECTION_ID = sub.Id
-  where sub.PLATFORM_SYS_TERM_ID = @termId and sched.Week = {0} and {1} ";
+  where sub.PLATFORM_SYS_TERM_ID = @termId and sched.Week = {0} and {1} 
+  group by sub.Id ";
 
             // week is formatted in as digits. objectId stays a bound parameter inside the like
             // pattern.
