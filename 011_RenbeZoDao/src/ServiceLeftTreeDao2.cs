@@ -612,10 +612,9 @@ GROUP BY p.ID;";
                         var getGrouptcids = DictTeachclass.Where(c => c.Value != null && c.Value.PK_GROUP_ID == getGroupid && c.Value.ID != getTcid).Select(c => c.Value.ID).ToList();
                         foreach (var tcItem in getGrouptcids)
                         {
-                            // These are the admin classes of the row's own teach class (getTcid),
-                            // not of tcItem, so they are added once for each group sibling that
-                            // has a subsection.
-                            var getFirstTableAdmins = PkAdminTeachclassMiddle.Where(c => c.PK_TEACH_CLASS_ID == getTcid);
+                            // These are the admin classes of the sibling teach class (tcItem),
+                            // added for each group sibling that has a subsection.
+                            var getFirstTableAdmins = PkAdminTeachclassMiddle.Where(c => c.PK_TEACH_CLASS_ID == tcItem);
                             var getGroupAdmins = new List<string>();
                             if (getFirstTableAdmins != null)
                             {
@@ -986,7 +985,7 @@ GROUP BY p.ID;";
                     break;
             }
             bool isOnGoing = !isFinish;
-            getResult = GetIdsByLevel(level, isOnGoing);
+            getResult = GetIdsByLevel(level, isFinish);
             return getResult;
         }
 
@@ -1005,6 +1004,10 @@ GROUP BY p.ID;";
             this.EnumSubsections = enumSubsections;
             // Run for its side effect of filling dictZeroScheduling. This must happen before that
             // map is read below.
+            if (dictZeroScheduling != null)
+            {
+                dictZeroScheduling.Clear();
+            }
             GetMainPkStatistics();
             GetDimensionIdsWithOptional();
             var resultids = new List<string>();
