@@ -67,8 +67,8 @@ namespace RenbeZo.Dao
                             where ps.PLATFORM_SYS_TERM_ID=@termId and @week BETWEEN ps.WEEK_BEGIN and ps.WEEK_END
                             and (ps.WEEK_TYPE=1 or ps.Week_Type=4 or (ps.WEEK_TYPE=2 and @week%2=1) or (ps.WEEK_TYPE=3 and @week%2=0))
                             and (cm.COURSE_PLAN_TEACHING_ADMIN_CLASS_ID=@objectId/*行政班条件*/
-                            or ps.MAJOR_TEA_ID_STR like '%' || @objectId || '%' or ps.ADJUVANT_TEA_ID_STR like '%' || @objectId || '%'
-                            or ps.CLASS_ROOM_ID_STR like '%' || @objectId || '%') 
+                            or (',' || ps.MAJOR_TEA_ID_STR || ',') like '%,' || @objectId || ',%' or (',' || ps.ADJUVANT_TEA_ID_STR || ',') like '%,' || @objectId || ',%'
+                            or (',' || ps.CLASS_ROOM_ID_STR || ',') like '%,' || @objectId || ',%') 
                             /*and (ps.IS_SETTING_OVER = '1' and ps.IS_CLOSE = '0') renlanor 2015.10.30 增加“未完成”分段筛选， 保留未完成分段到界面筛选*/
                            and kc.ID != '' 
                            ORDER BY tc.ID";
@@ -220,15 +220,15 @@ namespace RenbeZo.Dao
         {
             List<WeekCourse> query = new List<WeekCourse>();
             // Only segments with a non-empty TEACH_WEEKS are read, which treats them as already
-            // placed. The id match is a substring LIKE on comma lists, so an id that appears
-            // inside a longer id also matches. The viewLevel argument is not used.
+            // placed. The id match is a LIKE on comma lists wrapped in commas, so only a whole id
+            // in the list matches. The viewLevel argument is not used.
             string sql = @"select ps.ID as SusectionId,kc.COURSE_NAME as DisplayName,ps.Teach_Weeks as TeachWeek,cm.COURSE_PLAN_TEACHING_ADMIN_CLASS_ID as AdminClassId from pk_subsection ps 
              left join pk_teach_class tc on ps.PK_TEACH_CLASS_ID=tc.ID
              left join kc_course kc on tc.KC_COURSE_ID=kc.ID
              left join pk_teaching_admin_class_middle cm on cm.PK_TEACH_CLASS_ID=ps.PK_TEACH_CLASS_ID
              WHERE ps.TEACH_WEEKS is not null and ps.TEACH_WEEKS!=''
-             and ps.PLATFORM_SYS_TERM_ID=@termId and (ps.ADJUVANT_TEA_ID_STR like '%' || @objectId || '%'
-             or ps.MAJOR_TEA_ID_STR like '%' || @objectId || '%' or ps.CLASS_ROOM_ID_STR like '%' || @objectId || '%' or cm.COURSE_PLAN_TEACHING_ADMIN_CLASS_ID=@objectId)";
+             and ps.PLATFORM_SYS_TERM_ID=@termId and ((',' || ps.ADJUVANT_TEA_ID_STR || ',') like '%,' || @objectId || ',%'
+             or (',' || ps.MAJOR_TEA_ID_STR || ',') like '%,' || @objectId || ',%' or (',' || ps.CLASS_ROOM_ID_STR || ',') like '%,' || @objectId || ',%' or cm.COURSE_PLAN_TEACHING_ADMIN_CLASS_ID=@objectId)";
             SQLiteParameter[] parameters = new SQLiteParameter[]
             {
                 new SQLiteParameter("@termId", termId),
