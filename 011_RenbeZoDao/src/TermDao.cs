@@ -117,9 +117,9 @@ TOTAL_WEEK, TEACHING_PERIOD_TOTAL_WEEK, YEAR, TYPE, STATUS from platform_sys_ter
         public  string GetUserGridByTremIdAndUid(string uid)
         {
             string gid = string.Empty;
-            string sql = @"select G_ID from Login_User_Gid where User_ID=@uid";
+            string sql = @"select G_ID from Login_User_Gid where User_ID=@uid order by rowid desc limit 1";
             SQLiteParameter[] parameters = new SQLiteParameter[] { new SQLiteParameter("@uid", uid) };
-            // Only the first G_ID found for the user is returned, whatever the term, and an empty
+            // The most recently saved G_ID for the user is returned, whatever the term, and an empty
             // string is returned when there is none. SaveLoginUserGid inserts without removing old
             // rows, so repeated saves leave several rows for one user.
             object obj = db1.ExecuteScalar(sql, parameters);
