@@ -71,10 +71,9 @@ namespace RenbeZo.Dao
             }
             else if (ObjectTypeEnum.Field == objectType)
             {
-                // A column is treated as present when its name appears anywhere in the table's
-                // CREATE text. A name that is contained in another column's name also counts as a
-                // match.
-                sql = "select count(name) from sqlite_master where type='table' and name=@tableName and sql like '%' || @objectName || '%'";
+                // A column is treated as present when the table's column list holds a column of
+                // exactly that name, compared without regard to case.
+                sql = "select count(name) from pragma_table_info(@tableName) where name = @objectName collate nocase";
             }
             // Null names are bound as empty strings, so the query always has a value to match. For
             // an object type that is neither Table nor Field, sql stays empty.
