@@ -544,6 +544,7 @@ namespace RenbeZo.Global
                         ThreadType = true;
                     }
                     ThreadObject queueResult = null;
+                    lock (_locker)
                     if (InsertThread.Count > 0)
                     {
                         // AboveNormal jobs come first, then BelowNormal, each oldest first. Jobs

@@ -23,8 +23,8 @@ namespace RenbeZo.Global
         protected static bool IsOnUpdateLocal = false;
       
         /// <summary>
-        /// All adds and removes go through _locker. The worker reads Count and FirstOrDefault
-        /// without taking it.
+        /// All adds and removes go through _locker. The worker takes it too when it reads Count
+        /// and picks a job.
         /// </summary>
         protected static List<ThreadObject> InsertThread = new List<ThreadObject>();
        
