@@ -56,9 +56,9 @@ namespace RenbeZo.Global
             // The native library takes the path as it is, so its separators follow the platform.
             dbPath = dbPath.Replace('\\', Path.DirectorySeparatorChar);
             bool bFile = File.Exists(dbPath);
-            // The shared static lock object is replaced every time an instance is built. Calls
-            // already holding the old object do not block calls that take the new one.
-            lockObject = Guid.NewGuid().ToString();
+            // The shared static lock object is created once, by the first instance built, and
+            // every later instance shares it.
+            Interlocked.CompareExchange(ref lockObject, Guid.NewGuid().ToString(), null);
             // A new install ships only the schema script beside it: the database is made from it.
             string script = Path.Combine(Path.GetDirectoryName(dbPath), "YNEdut8.sql");
             if (!bFile && File.Exists(script))
@@ -365,12 +365,13 @@ namespace RenbeZo.Global
                         command.Parameters.AddRange(parameters);
                     }
 
-                    // CloseConnection means the shared connection closes once this reader is
-                    // closed.
-                    SQLiteDataReader reader = command.ExecuteReader(CommandBehavior.CloseConnection);
-                    while (reader.Read())
+                    // The reader is closed here and the shared connection stays open.
+                    using (SQLiteDataReader reader = command.ExecuteReader())
                     {
-                        t1 = ToEntity<T>(reader);
+                        while (reader.Read())
+                        {
+                            t1 = ToEntity<T>(reader);
+                        }
                     }
                 }
                 return t1;
@@ -432,6 +433,11 @@ namespace RenbeZo.Global
                 catch (System.Exception ex)
                 {
                     Log.SaveAs(this.GetType(), "#事务异常# sql=" + M_TranCommand.CommandText);
+                    M_TranBatch.Rollback();
+                    M_TranBatch.Dispose();
+                    M_TranBatch = null;
+                    M_TranCommand.Dispose();
+                    M_TranCommand = null;
                     throw ex;
                 }
                 // Commit runs after this call's statement. Commit or rollback, the transaction and
@@ -501,6 +507,11 @@ namespace RenbeZo.Global
                 }
                 catch (System.Exception ex)
                 {
+                    M_TranBatch.Rollback();
+                    M_TranBatch.Dispose();
+                    M_TranBatch = null;
+                    M_TranCommand.Dispose();
+                    M_TranCommand = null;
                     throw ex;
                 }
                 if (isCommitTran)
@@ -687,6 +698,7 @@ namespace RenbeZo.Global
         public int Insert<T>(List<T> list)
         {
             List<SQLiteParameter> parameters = new List<SQLiteParameter>();
+            int savedRows = 0;
             using (SQLiteConnection connection = new SQLiteConnection(connectionString))
             {
                 connection.Open();
@@ -694,6 +706,7 @@ namespace RenbeZo.Global
                 {
                     foreach (T item in list)
                     {
+                        parameters.Clear();
                         //拼接sql语句
                         string sql = "insert into {0}({1}) values({2})";
                         string strField = string.Empty;
@@ -729,14 +742,14 @@ namespace RenbeZo.Global
                             {
                                 command.Parameters.AddRange(parameters.ToArray());
                             }
-                            command.ExecuteNonQuery();
+                            savedRows += command.ExecuteNonQuery();
                         }
                     }
                     // All rows in the list commit in one transaction on a separate connection.
                     transaction.Commit();
                 }
-                // The return value is always 0, whatever number of rows was written.
-                return 0;
+                // The return value is the number of rows written.
+                return savedRows;
             }
         }
 
@@ -841,7 +854,7 @@ namespace RenbeZo.Global
                         {
                             try
                             {
-                                p.SetValue(_t, Convert.ChangeType(value, p.PropertyType), null);
+                                p.SetValue(_t, Convert.ChangeType(value, Nullable.GetUnderlyingType(p.PropertyType) ?? p.PropertyType), null);
                             }
                             catch (System.Exception)
                             {
@@ -863,10 +876,11 @@ namespace RenbeZo.Global
         /// </summary>
         void IDisposable.Dispose()
         {
-            // This clears the shared instance, so the next Instance access opens a new connection.
-            if (mInstance != null)
+            // This closes this instance's connection. If it is the shared instance, that is cleared
+            // too, so the next Instance access opens a new connection.
+            CloseConnection();
+            if (mInstance == this)
             {
-                mInstance.CloseConnection();
                 mInstance = null;
             }
         }
