@@ -65,6 +65,8 @@ namespace RenbeZo.Global
                 case GlobalEnum.BatchExcuteSql:
                     if (CommonConst.InsertError)//发生错误后这里应停止执行。因为界面已弹出错误信息
                     {
+                        this.Result = false;
+                        IsEnd = true;
                         return;
                     }
                     BatchExcuteSqlByListStr();
