@@ -733,9 +733,8 @@ namespace RenbeZo.Models
                     return;
                 }
                 adminClassName = value;
-                // Raises "ClassName", not "AdminClassName", so bindings to AdminClassName do not
-                // refresh.
-                RaisePropertyChanged("ClassName");
+                // Raises "AdminClassName", so bindings to AdminClassName refresh.
+                RaisePropertyChanged("AdminClassName");
             }
         }
 
