@@ -42,7 +42,7 @@ namespace RenbeZo.Models
                     return;
                 }
                 mWeekDay = value;
-                RaisePropertyChanged("Weekly");
+                RaisePropertyChanged("WeekDay");
             }
         }
 
