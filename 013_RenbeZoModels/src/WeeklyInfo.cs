@@ -147,7 +147,7 @@ namespace RenbeZo.Models
                     return;
                 }
                 isThisWeek = value;
-                RaisePropertyChanged("isThisWeek");
+                RaisePropertyChanged("IsThisWeek");
             }
         }
 
