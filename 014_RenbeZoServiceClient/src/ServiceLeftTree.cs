@@ -122,9 +122,8 @@ namespace RenbeZo.ServiceClient
                 // 3. 分类 ： 最后一级
                 foreach (var fItem in secondLevelNodesList)
                 {
-                    // The class filter also matches when the node's speciality value contains the
-                    // row's SpecialityId as a substring. A short id can therefore also match
-                    // classes of a longer id within the same year.
+                    // The class filter matches rows whose SpecialityId equals the node's speciality
+                    // value within the same year.
                     TNode[] sutudentClass = TNode.GenTNodesByParent(
                                                                 dataRows.Where(
                                                                     c => (
@@ -134,7 +133,7 @@ namespace RenbeZo.ServiceClient
                                                                         )
                                                                         ||
                                                                         (
-                                                                            fItem.Values.Contains(c["SpecialityId"].ToString())
+                                                                            fItem.Values == c["SpecialityId"].ToString()
                                                                           &&
                                                                           c["Year"].ToString() == fItem.ParentNode.Values
                                                                         )
@@ -491,8 +490,7 @@ namespace RenbeZo.ServiceClient
 
             if (withRoot)
             {
-                // The optional root is added to container, but container is never returned, so
-                // withRoot has no effect on the result.
+                // The optional root is added to container, ahead of the elective nodes.
                 container.Add(GetFirstRoot(TreeItemType.CourseType));
             }
 
@@ -593,7 +591,9 @@ namespace RenbeZo.ServiceClient
                 }
             }
 
-            return electiveNodes.ToList().ToArray();
+            container.AddRange(electiveNodes);
+
+            return container.ToArray();
             #endregion
         }
 
