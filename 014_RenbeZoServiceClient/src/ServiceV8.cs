@@ -67,7 +67,7 @@ namespace RenbeZo.ServiceClient
             string tokenResult = WebRequestHelper.QueryStrGetWebService(GetServerUrlPrefix(testUrl), url, out responseVal, hash);
             model = SerializeHelper.JsonDeserialize<Json_AccessToken>(tokenResult);
 
-            if (model == null && string.IsNullOrEmpty(model.access_token))
+            if (model == null || string.IsNullOrEmpty(model.access_token))
             {
                 Log.SaveLogAndUpload(GetType(), "数据异常(登录前返回用户认证表示)", new Exception("获取用户Token数据序列化失败!"), url);
                 throw new ArgumentException("accessToken返回值为空，参数错误！！！");
@@ -350,7 +350,7 @@ namespace RenbeZo.ServiceClient
                 insertBatch.InsertBatch(item.teachWeekTime, IsDelete);
                 insertBatch.InsertBatch(item.teachWeekSeason.Distinct().ToList(),IsDelete);
                 insertBatch.InsertBatch(item.teachWeekTime.Distinct().ToList(),IsDelete);
-                InitDomainTable(item.manageTeaClassStr.Replace(" ", ""));
+                InitDomainTable(item.manageTeaClassStr == null ? null : item.manageTeaClassStr.Replace(" ", ""));
 
                 Log.SaveAs(typeof(ServiceV8), "结束存入本地数据库教学任务######" + DateTime.Now.ToString("mm:ss.fff"), null);
 
