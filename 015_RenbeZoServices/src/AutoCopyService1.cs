@@ -69,9 +69,9 @@ namespace RenbeZo.Services
                         {
                             next = i;
                         }
-                        else if (cobj.Week_Type == 2)
+                        else if (cobj.Week_Type == 2 || (cobj.Week_Type == 4 && !IsDoubleWeek))
                         {
-                            if ((i%2 != 0) || (cobj.Week_Type == 4 && !IsDoubleWeek))
+                            if (i%2 != 0)
                                 next = i;
                         }
                         else if (cobj.Week_Type == 3 || cobj.Week_Type == 4 && IsDoubleWeek != false)
