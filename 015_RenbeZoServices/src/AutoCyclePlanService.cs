@@ -239,6 +239,7 @@ namespace RenbeZo.Services
                     {
                         CommonConst.IsStartSyncTask = true;
                         Log.SaveAs(GetType(), "#####自动排课出现异常 行：226,异常信息：" + ex.Message + "######");
+                        throw;
                     }
                 }).ContinueWith(task =>
                 {
