@@ -94,9 +94,9 @@ namespace RenbeZo.Services
             DataTable dtAdmin = null;
             DataTable dtTeacher = null;
             DataTable dtClassRoom = null;
-            // The lists are created before the query runs, so if the query throws, TeacherInfos
-            // stays non-null and later calls skip loading and return partly filled data.
-            TeacherInfos = new List<TeacherInfo>();
+            // The lists are created before the query runs. TeacherInfos is only set once every
+            // step has finished, so a load that throws is run again on the next call.
+            List<TeacherInfo> teacherInfos = new List<TeacherInfo>();
             AdminClassInfos = new List<ClassInfo>();
             ClassroomInfos = new List<ClassRoomInfo>();
             AllAdminClassInfos = new Dictionary<string, TeachAdminClass>();
@@ -125,7 +125,7 @@ namespace RenbeZo.Services
                     }
                     tInfo.Dimension = rItem["PLATFORM_SYS_DIMENSION_ID"] != DBNull.Value ? rItem["PLATFORM_SYS_DIMENSION_ID"].ToString() : null;                    
                     tInfo.IsDel = isdel ? 1 : 0;
-                    TeacherInfos.Add(tInfo);
+                    teacherInfos.Add(tInfo);
                     if (!dicTea.ContainsKey(tInfo.KeyId))
                         dicTea.Add(tInfo.KeyId, tInfo);
                 }
@@ -239,6 +239,7 @@ namespace RenbeZo.Services
             CommonDataHelper.Subsections = PkConditionDao.GetPkSubsectionCourse(CommonConst.TermId).ToList();
             CommonDataHelper.Activitys = ActivityDao.Search(termId).ToList();
             CommonDataHelper.PkAppointElectiveGroupData = PkConditionDao.GetElectiveGroup();
+            TeacherInfos = teacherInfos;
         }
         #region 方法：查询老师信息
         /// <summary>
