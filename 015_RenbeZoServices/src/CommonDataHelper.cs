@@ -953,9 +953,9 @@ namespace RenbeZo.Services
                             break;
 
                         case CourseCollisionType.Room:
-                            // The whole room ID text is compared as one ID. A child listing
-                            // several rooms only matches an objIds entry equal to that full text.
-                            if (!string.IsNullOrEmpty(cs.ClassRoomIds) && objIds.Contains(cs.ClassRoomIds))
+                            // The room ID text is split, and a child matches when any of its
+                            // rooms is in objIds.
+                            if (!string.IsNullOrEmpty(cs.ClassRoomIds) && cs.ClassRoomIds.Split(',').Any(id => objIds.Contains(id)))
                             {
                                 list.Add(cs);
                             }
@@ -1028,7 +1028,7 @@ namespace RenbeZo.Services
                             break;
 
                         case CourseCollisionType.Room:
-                            if (!string.IsNullOrEmpty(cs.ClassRoomIds) && objIds.Contains(cs.ClassRoomIds))
+                            if (!string.IsNullOrEmpty(cs.ClassRoomIds) && cs.ClassRoomIds.Split(',').Any(id => objIds.Contains(id)))
                             {
                                 list.Add(sule);
                             }
