@@ -48,6 +48,7 @@ namespace RenbeZo.Services
                 }
                 //保存
                 config.Save();
+                result = true;
             }
             catch (Exception ex)
             {
