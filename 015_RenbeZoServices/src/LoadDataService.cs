@@ -896,9 +896,10 @@ namespace RenbeZo.Services
                 return 0;
             }
 
-            // This reads the term saved in the "term" setting, not the termId argument. If that
-            // setting is empty, termInfo is null and the next line throws.
-            TermInfo termInfo = GetTermInfo();
+            // This reads the term given by the termId argument. A missing row gives a TermInfo
+            // with default dates.
+            DataTable termTable = this.DaoTerm.GetTermTable(termId);
+            TermInfo termInfo = ConvertTermInfo(termTable != null ? termTable.Rows.Cast<DataRow>().FirstOrDefault() : null);
 
             beginDate = termInfo.M_BeginDate;
             endDate = termInfo.M_EndDate;
@@ -961,7 +962,7 @@ namespace RenbeZo.Services
             // alone applies, so the term end date is not used.
             var covere = items.Cast<WeekTimeObject>().Where(item =>
             {
-                return item.CurrentweekBegin <= oneDay && item.CurrentweekEnd >= oneDay;
+                return item.CurrentweekBegin.Date <= oneDay.Date && item.CurrentweekEnd.Date >= oneDay.Date;
             }).FirstOrDefault();
 
             items.Clear();
