@@ -577,7 +577,8 @@ namespace RenbeZo.Services
             }
             else if (view == ViewLevelEnum.教师)
             {
-                findResult = lists.Where(c => c.majorTeaIdStr.Contains(objectId) || c.adjuvantTeaIdStr.Contains(objectId)).ToList();
+                findResult = lists.Where(c => (!string.IsNullOrEmpty(c.majorTeaIdStr) && c.majorTeaIdStr.Contains(objectId))
+                    || (!string.IsNullOrEmpty(c.adjuvantTeaIdStr) && c.adjuvantTeaIdStr.Contains(objectId))).ToList();
             }
 
             // The drag slot is looked up only when dropItem is not null; dragItem must then be
