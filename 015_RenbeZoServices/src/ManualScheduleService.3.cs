@@ -392,6 +392,10 @@ namespace RenbeZo.Services
                                 List<int> listSerial = new List<int>();
                                 // listSerial is filled but not used on this path.
                                 List<string> listAssign = AssignNumber(j, optionalInfos.Count, out listSerial);
+                                if (listAssign.Count < optionalInfos.Count)
+                                {
+                                    break;
+                                }
                                 CourseInfo courseInfo = GetTeachGroupCourse(optionalInfos, listAssign, isMainDisplay);
                                 ResetTechLittleGroupId2(courseInfo.CouserInfos);
                                 listInfos.Add(courseInfo);
@@ -538,6 +542,10 @@ namespace RenbeZo.Services
                         // Example: "C组" with 4 records passes time 2, total 4, giving keys 2, 3,
                         // 0, 1.
                         List<string> listAssign = AssignNumber(assignTime, optionalInfos.Count, out listSerial);
+                        if (listAssign.Count < optionalInfos.Count)
+                        {
+                            continue;
+                        }
                         CourseInfo courseInfo = GetTeachGroupCourse(optionalInfos, listAssign, true);
                         ResetTechLittleGroupId2(courseInfo.CouserInfos);
 
