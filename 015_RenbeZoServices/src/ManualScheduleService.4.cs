@@ -539,8 +539,8 @@ namespace RenbeZo.Services
                 headCourse = cie.Courses.FirstOrDefault(M => M.isAdjust == 1 && CommonConst.AdminDomainTeachClassId.Contains(M.TeachClassId));
                 isAutoCopy = false;//调课数据不允许撤所有周，只允许撤一周
             }
-            // Throws when no course in the cell matches the adjusted flag and the admin domain.
-            int startWeek = headCourse.Week;
+            // Stays 0 when no course in the cell matches the adjusted flag and the admin domain.
+            int startWeek = headCourse != null ? headCourse.Week : 0;
 
 
             if (!isValid)
