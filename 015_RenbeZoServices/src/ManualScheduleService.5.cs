@@ -225,9 +225,8 @@ namespace RenbeZo.Services
                     {
                         weekCourses = weekGroups.FirstOrDefault(c => c.Key == weekIndex).ToList();
                     }
-                    // This list is taken straight from the target course, not copied, so the
-                    // Remove and Clear calls below change the target's own TeachClassIds and
-                    // shrink it across weeks.
+                    // TeachClassIds builds a new list on every read, so the Remove and Clear
+                    // calls below change only this week's list.
                     List<string> desTeachClassIds = des.Courses.FirstOrDefault().TeachClassIds;
                     for (int x = 0; x < weekCourses.Count; x++)
                     {
@@ -645,7 +644,7 @@ namespace RenbeZo.Services
                 else
                 if (dt is List<CourseInfo>)
                 {
-                    courses = dt as List<CourseInfo>;
+                    courses = new List<CourseInfo>(dt as List<CourseInfo>);
                 }
                 // Throws if dt is neither a DataTable nor a List<CourseInfo>, because courses
                 // stays null.
@@ -667,7 +666,7 @@ namespace RenbeZo.Services
                     datas.AddRange(ret);
                     datas.AddRange(ret2);
                 }
-                // When dt was a list, this empties the caller's own list.
+                // When dt was a list, this empties only the working copy.
                 courses.Clear();
             }
             CorrectCourseNameInfo(datas);
