@@ -332,7 +332,7 @@ namespace RenbeZo.Services
             {
                 Log.SaveAs(this.GetType(), "错误》》》清除所有课程，失败！行：3600");
             }
-            return true;
+            return result;
         }
 
         /// <summary>
