@@ -32,7 +32,7 @@ namespace RenbeZo.Services
             if (cached == null)
             {
                 cached = new List<CourseInfo>();
-                results = daoServiceMiddleCourseGrid.QueryResultOneWeekByLattic(termId, citementity.WeekDay, (int)citementity.TimeType, citementity.Section, week);
+                results = daoServiceMiddleCourseGrid.QueryResultOneWeekByLattic(termId, citementity.WeekDay, (int)citementity.TimeType, citementity.Section, week) ?? new List<CourseInfo>();
                 if (results != null)
                 {
                     cached.AddRange(results);
@@ -94,8 +94,8 @@ namespace RenbeZo.Services
             {
                 var drag = dragitem;
                 IEnumerable<string> ids = drag.AllScheduleResultId;
-                // results is assumed non-null from here on. A null query result with an empty
-                // cache would throw at this loop.
+                // results is assumed non-null from here on. A null query result is replaced by an
+                // empty list above.
                 for (int i = 0; i < results.Count; i++)
                 {
                     var s = results[i].ScheduleResultId;
