@@ -104,8 +104,8 @@ namespace RenbeZo.Services
             }
 
             CourseInfo foriddencourse = null;//不同方向禁排验证时所需的禁排Courseinfo不含分组
-            // This checks dropItem for null, but the Courses access below runs without that check,
-            // so a null dropItem still throws there.
+            // This checks dropItem for null, and the Courses access below checks it again, so a
+            // null dropItem ends the check with an empty reason list.
             if (dropItem != null)
             {
                 foriddencourse = dropItem.Courses.FirstOrDefault();
@@ -134,7 +134,7 @@ namespace RenbeZo.Services
             List<string> ObjIdList = new List<string>();
             // A drop item with no courses ends the check early with an empty reason list, before
             // any conflict service is called.
-            if (dropItem.Courses != null && dropItem.Courses.Count() > 0)
+            if (dropItem != null && dropItem.Courses != null && dropItem.Courses.Count() > 0)
             {
                 ObjIdList = dropItem.Courses.FirstOrDefault().ObjectIds;
             }
