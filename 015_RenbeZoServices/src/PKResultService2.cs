@@ -1460,9 +1460,9 @@ namespace RenbeZo.Services
                         foreach (var courseInfo in scourse)
                         {
                             // A lesson is flagged when another lesson that week is on a different
-                            // campus and too close in time. In SumAreaTime, false means too close.
+                            // campus and too close in time. In SumAreaTime, true means too close.
                             // The lesson must also be in the domain.
-                            if (scourse.Where(n => SumAreaTime(courseInfo, n, dirtribut.CROSS_AREA_DAYS) == false)
+                            if (scourse.Where(n => SumAreaTime(courseInfo, n, dirtribut.CROSS_AREA_DAYS) == true)
                             .ToList().Where(n => n != courseInfo && GetOrgNo(n) != GetOrgNo(courseInfo)).Count() > 0 &&
                              CommonConst.DomainDic.ContainsKey(courseInfo.TeachClassId))
                             {
@@ -2177,8 +2177,9 @@ namespace RenbeZo.Services
             dics.Add(PkConditionType.日课时数冲突);
             dics.Add(PkConditionType.跨校区时间间隔);
 
-            // This replaces the cached TreeItemNoRequirement. DicTreeItemNoRequest is not cleared
-            // first, so models from earlier runs are included again.
+            // This replaces the cached TreeItemNoRequirement. DicTreeItemNoRequest is cleared
+            // first, so models from earlier runs are not included again.
+            DicTreeItemNoRequest.Clear();
             GetTreeItemNoRequirementChecklistNew(GlobalModule.QueryMainGridAfterWeek(0, true, null, true));
 
             foreach (PkResultItemModel item in TreeItemNoRequirement)
