@@ -236,7 +236,7 @@ namespace RenbeZo.Services
                 {
                     lstResponse.Add(new PkConditionItem()
                     {
-                        Remark = strTemplateRemark.FormatWith(id.TeachingAdminClassName,CommonHelper.DataHelper.GetWeekDayStr(id.ACTIVITY_WEEK), id.ActivityName,  (id.IsPk ? "允许排课" : "不允许排课")),
+                        Remark = strTemplateRemark.FormatWith(id.TeachingAdminClassName, "第{0}周".FormatWith(id.ACTIVITY_WEEK), id.ActivityName,  (id.IsPk ? "允许排课" : "不允许排课")),
                         ViewLevelEnum = TreeItemType.Class,
                         WeekItems = new List<int>{ id.ACTIVITY_WEEK }
                         
@@ -361,7 +361,7 @@ namespace RenbeZo.Services
 
                                                 arr2 += " " + WeekConvertHelper.DayTypeToString(timeType.Key);
                                                 var arr3 = banItemList.Where(m => m.TIME_TYPE == timeType.Key).Select(m => m.KNOB).Distinct().Select(m => m).OrderBy(m => m).ToArray();
-                                                arr2 += string.Join("、", arr3.Select(WeekConvertHelper.DayTypeToString));
+                                                arr2 += string.Join("、", arr3.Select(m => "第{0}节".FormatWith(m)));
                                             }
 
                                             var remark = limitName + template.FormatWith(
@@ -541,6 +541,7 @@ namespace RenbeZo.Services
                         var condition = new PkConditionItem { ViewLevelEnum = viewLevelEnum, ViewObjectId = item.LIMIT_TYPE_ID, ViewObjectName = item.LimitTypeName };
                         condition.Remark = "{0}在教学周历中{1}".FormatWith(item.LimitTypeName, item.DISTRIBUTE_TYPE == 1
                         ? "均匀" : "集中");
+                        lstResponse.Add(condition);
                     }
                     // A maximum of 0 or less means no daily limit, so no line is added.
                     if (item.EVERY_DAY_MAX_SLOTS > 0)
