@@ -117,11 +117,11 @@ namespace RenbeZo.Services
                     if (cds == null)
                         continue;
 
-                    // The first id seen takes the reason's list as its value. Later ids and
+                    // The first id seen takes a copy of the reason's list as its value. Later
                     // reasons append to the list already stored.
                     if (!td.ContainsKey(b))
                     {
-                        td.Add(b, cds);
+                        td.Add(b, new List<ConflictInfo>(cds));
                     }
                     else
                     {
@@ -609,10 +609,10 @@ namespace RenbeZo.Services
                                 List<string> azoneids = GetOrgByClassRoom(tmpcourse.ClassRoomId);
                                 List<string> bzoneids = GetOrgByClassRoom(c.ClassRoomId);
                                 var together = azoneids.Intersect(bzoneids);
-                                // The pair is measured only when both rooms share at least one org
-                                // number. Otherwise the anchor moves to c only when c's time type
+                                // The pair is measured only when the rooms share no org number.
+                                // Otherwise the anchor moves to c only when c's time type
                                 // differs from the anchor's and is not WeekDay.
-                                if (together.Count() < 1)
+                                if (together.Count() > 0)
                                 {
                                     if (tmpcourse.TimeType == c.TimeType || c.TimeType == TimeTypeEnum.WeekDay)
                                     {
