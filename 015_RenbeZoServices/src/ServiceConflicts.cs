@@ -1035,8 +1035,8 @@ namespace RenbeZo.Services
                     ClassInfo classInfo = CommonDataHelper.GetAdminClass(classId);
                     if (classInfo != null)
                     {
-                        // Only the first ban of this week whose class resolves is looked at. Every
-                        // branch then breaks out of the loop.
+                        // Bans of this week whose class is not among the given ids are skipped;
+                        // the first one that names a given class ends the loop.
                         if (adminClassIds == null)
                         {
                             break;
@@ -1044,7 +1044,7 @@ namespace RenbeZo.Services
                         int hasid = adminClassIds.Intersect(new List<string>() { classInfo.Id }).Count();
                         if (hasid <= 0)
                         {
-                            break;
+                            continue;
                         }
                         isForbid = false;
                         break;
@@ -1150,8 +1150,8 @@ namespace RenbeZo.Services
                 {
                     SysWeekCalendarBan banitem = null;
                     strPromt = string.Empty;
-                    // In this overload, general bans are checked only when no elective-only slots
-                    // exist at all. Otherwise only the elective rule applies.
+                    // In this overload, general bans are checked whenever the elective rule has
+                    // not already produced a prompt for the cell.
                     if (hasOnlySlot)
                     {
 
@@ -1170,7 +1170,7 @@ namespace RenbeZo.Services
                         }
 
                     }
-                    else
+                    if (strPromt == string.Empty)
                     {
                         //校验2：通用禁排判定
                         banitem = othercourseBans.Where(c => c.WeekDay == citementity.WeekDay && c.Section == citementity.Section && c.TimeType == citementity.TimeType).FirstOrDefault();
@@ -1738,19 +1738,20 @@ namespace RenbeZo.Services
                 ContinuousResult r = listSchedules[i];
                 // A knob counts only when it is exactly one after the previous reference knob. A
                 // reference knob of 0 means there is no previous knob yet, so the first row of a
-                // slot never counts. Example with onceKnobs = 2 and knobs 1,2,3: knob 2 brings the
-                // count to 1, knob 3 brings it to 2, and that completes one run. So a run of
-                // onceKnobs steps spans onceKnobs + 1 knobs.
+                // slot never counts. Example with onceKnobs = 2 and knobs 1,2: knob 2 brings the
+                // count to 1, and that completes one run. So a run of onceKnobs - 1 steps spans
+                // onceKnobs knobs.
                 if (r.Knob - tempKnob == 1 && tempKnob != 0)
                 {
                     tempMeetKnobs++;
-                    if (tempMeetKnobs == onceKnobs)
+                    if (tempMeetKnobs == onceKnobs - 1)
                     {
                         totalContinuousTimes++;
                         // After a run completes, the `continue` skips the reset below, so tempKnob
                         // keeps the knob from before the run's last one. Example with onceKnobs =
-                        // 2 and knobs 1,2,3,4: knob 3 completes a run while tempKnob stays 2. Knob
-                        // 4 then differs by 2, so the result is 1.
+                        // 2 and knobs 1,2,3,4: knob 2 completes a run while tempKnob stays 1. Knob
+                        // 3 then differs by 2 and becomes the reference, knob 4 completes a second
+                        // run, so the result is 2.
                         tempMeetKnobs = 0;
                         //当满足连续时，继续下次循环
                         continue;
