@@ -338,6 +338,7 @@ namespace RenbeZo.Services
                     ci.PkConfitionType = PkConditionType.LimitBan;
                     ci.ConflicReason = "教学进程禁排";
                     ci.TagDictionary = process.TEACHING_ADMIN_CLASS_ID;
+                    return ci;
                 }
             }
 
