@@ -154,13 +154,14 @@ namespace RenbeZo.Services
                 else
                 {
                     // First sync: the server is asked for one row only to learn its current time.
-                    // If jsonResult comes back null, it is logged and then dereferenced on the
-                    // next line.
+                    // If jsonResult comes back null, it is logged and no time record is saved,
+                    // so the next call tries again.
                     JsonSyncGetScheduleResults_Result jsonResult = null;
                     service.SyncGetScheduleResults(CommonConst.TermId, CommonConst.UserId, 1, 1, 1, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"), CommonConst.Version, CommonConst.Token, 1, ref jsonResult);
                     if (jsonResult == null)
                     {
                         Log.SaveAs(GetType(), "【接口异常】获取服务端时间出错，行：288");
+                        return;
                     }
                     lastSyncTime = jsonResult.curTime;
 
