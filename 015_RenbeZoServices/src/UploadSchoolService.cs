@@ -235,8 +235,8 @@ namespace RenbeZo.Services
             {
                 using (StreamWriter strWriter = new StreamWriter(fileUrl, false))
                 {
-                    // The output is a JSON array with one object per line. Values are not escaped,
-                    // so a quote or backslash in a cell produces invalid JSON.
+                    // The output is a JSON array with one object per line. Column names and string
+                    // values are escaped so quotes, backslashes and line breaks stay valid JSON.
                     StringBuilder jsonStr = new StringBuilder();
                     {
                         jsonStr.Append("[");
@@ -260,7 +260,7 @@ namespace RenbeZo.Services
                                     jsonStr.Append(",");
                                 }
                                 hasField = true;
-                                jsonStr.Append("\"" + tbs.Columns[j].ColumnName + "\":");
+                                jsonStr.Append("\"" + EscapeJson(tbs.Columns[j].ColumnName) + "\":");
                                 // Only byte columns are written as bare numbers. Every other type,
                                 // including int, is written as a quoted string.
                                 if (tbs.Columns[j].DataType == typeof(byte))
@@ -269,7 +269,7 @@ namespace RenbeZo.Services
                                 }
                                 else
                                 {
-                                    jsonStr.Append("\"" + tbs.Rows[i][j].ToString() + "\"");
+                                    jsonStr.Append("\"" + EscapeJson(tbs.Rows[i][j].ToString()) + "\"");
                                 }
                             }
 
@@ -296,6 +296,33 @@ namespace RenbeZo.Services
             // True only when the whole file was written. Any failure is logged and false is
             // returned.
             return result = true;
+        }
+
+        private static string EscapeJson(string value)
+        {
+            var sb = new StringBuilder(value.Length);
+            foreach (var c in value)
+            {
+                switch (c)
+                {
+                    case '"': sb.Append("\\\""); break;
+                    case '\\': sb.Append("\\\\"); break;
+                    case '\n': sb.Append("\\n"); break;
+                    case '\r': sb.Append("\\r"); break;
+                    case '\t': sb.Append("\\t"); break;
+                    default:
+                        if (c < ' ')
+                        {
+                            sb.Append("\\u" + ((int)c).ToString("x4"));
+                        }
+                        else
+                        {
+                            sb.Append(c);
+                        }
+                        break;
+                }
+            }
+            return sb.ToString();
         }
 
         public DataTable GetThisUserPKResult(List<int> weeks)
