@@ -35,9 +35,9 @@ namespace RenbeZo.Services
             try
             {
                 // SearchService is an iterator, so its body runs only when the result is
-                // enumerated, and exceptions thrown then are not caught by this try. The same
+                // enumerated, which is done here so exceptions thrown then are caught by this try. The same
                 // applies to SearchUserHistory.
-                return SearchService();
+                return SearchService().ToList();
             }
             catch (Exception ex)
             {
@@ -156,7 +156,7 @@ namespace RenbeZo.Services
         {
             try
             {
-                return SearchUser();
+                return SearchUser().ToList();
             }
             catch (Exception ex)
             {
