@@ -798,6 +798,10 @@ namespace RenbeZo.ViewModels
         {
             // Filters within the selected campus only. An empty or whitespace-only text, once
             // trimmed, shows every room in that campus.
+            if (selectCampus == null)
+            {
+                return;
+            }
             SearchClassRoomInfo(text.Trim(), selectCampus.OrgNo);
         }
 
@@ -835,7 +839,7 @@ namespace RenbeZo.ViewModels
                     var lstRoom = SearchClassRoom(course.CourseInfo);
                     if (courseInfo.ObjectFree1 != null && courseInfo.ObjectFree1 is List<string>)
                     {
-                        (courseInfo.ObjectFree1 as List<string>).Clear();
+                        service.RemovalTcIds.Clear();
                     }
                     if (lstRoom != null && lstRoom.Any())
                     {
@@ -961,7 +965,7 @@ namespace RenbeZo.ViewModels
             var data = courseInfo.ObjectFree1;
             if (data is List<string>)
             {
-                service.RemovalTcIds = data as List<string>;
+                service.RemovalTcIds = new List<string>(data as List<string>);
             }
             var lstRoom = service.GetClassRoomByCourseInfo(courseInfo.CourseItemEntity, info);
             if (info.CouserInfos != null)
