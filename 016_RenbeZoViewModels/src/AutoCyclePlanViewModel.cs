@@ -363,8 +363,9 @@ namespace RenbeZo.ViewModels
                 Task.Factory.StartNew(() => Process())
                             .ContinueWith(task =>
                             {
-                                // Process returns the final status result. When the loop ends with
-                                // an empty queue this is null, and the result panel is not loaded.
+                                // Process returns the final status result. It is null when the run
+                                // was reset or replaced by a newer run, and the result panel is
+                                // then not loaded.
                                 var result = task.Result;
                                 if (result == null) return;
                                 DispatcherHelper.CheckBeginInvokeOnUI(() => LoadPkResult(result));
@@ -386,6 +387,10 @@ namespace RenbeZo.ViewModels
                 // Only the start call is guarded. A failure inside the polling task is not caught
                 // here.
                 CommonConst.IsStartSyncTask = true;
+                CommonConst.IsAutoSchedling = false;
+                ViewObject.IsAutoPking = false;
+                ViewObject.IsCanCancelSchedule = false;
+                ViewObject.ShowCyclePlan = true;
                 Log.SaveLogAndUpload(GetType(), "自动排课异常：", ex);
             }
         }
@@ -428,9 +433,10 @@ namespace RenbeZo.ViewModels
             // Holds the 数据保存成功 result, which carries the statistics. When 流程结束 arrives, that
             // result is returned in its place so LoadPkResult receives the figures.
             AutoCyclePlanResult abnormal = null;
-            while (!isEnable)
+            var queue = queueProcess;
+            while (!isEnable && ViewObject.IsAutoPking && queue == queueProcess)
             {
-                if (queueProcess.TryDequeue(out result))
+                if (queue.TryDequeue(out result))
                 {
                     var rate = 0;
                     switch (result.Status)
@@ -496,14 +502,14 @@ namespace RenbeZo.ViewModels
                             Result.PkRate = curRate;
                         }
 
-                        // Captures curRate and result, not a copy. By the time the delegate runs,
-                        // the loop may have moved on, so a percent case can be skipped or run
-                        // twice.
+                        // stepRate is copied for each step, so each percent case runs once; result
+                        // is still captured by reference.
+                        var stepRate = curRate;
                         DispatcherHelper.CheckBeginInvokeOnUI(() =>
                         {
-                            Console.WriteLine("********************************* Result.PkRate:" + curRate);
+                            Console.WriteLine("********************************* Result.PkRate:" + stepRate);
 
-                            switch (curRate)
+                            switch (stepRate)
                             {
                                 case 5:
                                     Result.Schedule = "准备自动排课...";
@@ -546,7 +552,7 @@ namespace RenbeZo.ViewModels
                                     }
                                     Result.WriteDataResult = ready;
                                     Result.CompletedResult = ready;
-                                    Result.PkRate = curRate;
+                                    Result.PkRate = stepRate;
                                     //排课结束（包括取消、超时、成功）允许取消
                                     ViewObject.IsCanCancelSchedule = true;
                                     VerifyResult(AutoCyclePlanStatus.数据保存成功);
@@ -583,7 +589,7 @@ namespace RenbeZo.ViewModels
                 // Polls every 100 ms while the queue is empty.
                 Thread.Sleep(100);
             }
-            return result;
+            return isEnable ? result : null;
         }
         /// <summary>
         /// 重试
