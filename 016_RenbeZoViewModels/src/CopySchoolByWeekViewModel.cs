@@ -524,9 +524,15 @@ namespace RenbeZo.ViewModels
                 }
                 catch (Exception ex)
                 {
-                    // An exception is only logged: CopyText and IsDection are not reset here, so
-                    // the button keeps showing the in-progress text.
+                    // An exception is logged, then CopyText and IsDection are reset on the UI
+                    // thread and the failure message is shown.
                     Log.SaveAs(GetType(), "按周复制发生异常", ex);
+                    DispatcherHelper.CheckBeginInvokeOnUI(() =>
+                    {
+                        CopyText = "开始复制";
+                        IsDection = false;
+                        ShowDialog("复制课表失败。", false);
+                    });
                 }
             });
         }
