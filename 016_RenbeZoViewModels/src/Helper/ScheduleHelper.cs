@@ -115,13 +115,13 @@ namespace RenbeZo.ViewModels.Helper
                             }
                         }
 
-                        // Every course other than the current first shown item is appended. It
+                        // Every course not already shown is appended. It
                         // counts as the user's own only when it is locally locked by the current
                         // user; otherwise it marks the cell as holding another domain's data, and
                         // the last such course is kept for the occupant name.
                         foreach (var an in viewTempCouses)
                         {
-                            if (viewShows.FirstOrDefault() != an)
+                            if (!viewShows.Contains(an))
                             {
                                 viewShows.Add(an);
                                 if (an.LockType == (int)LockTypeEnum.Local && an.ScheduleUserId == CommonConst.UserId)
@@ -206,7 +206,8 @@ namespace RenbeZo.ViewModels.Helper
                     cie.ViewLock = true;
                     if (cie.Courses == null)
                         cie.Courses = new List<CourseInfo>();
-                    cie.Courses.Add(c);
+                    if (!cie.Courses.Contains(c))
+                        cie.Courses.Add(c);
                     break;
 
                 case (int)LockTypeEnum.Sys:
@@ -321,7 +322,7 @@ namespace RenbeZo.ViewModels.Helper
                             list.IsClash = false;
                             if (list.ClashReason != null && list.ClashReason.Count() > 0)
                             {
-                                list.ClashReason.Clear();
+                                list.ClashReason = new List<string>();
                             }
                         }
                     }
