@@ -110,14 +110,15 @@ namespace RenbeZo.ViewModels.Helper
                 foreach (var item in source)
                 {
                     //匹配当前项
-                    if (predicate(item))
+                    bool isLeaf = item == null || item.Children == null || !item.Children.Any();
+                    if (isLeaf && predicate(item))
                     {
                         // Items are added as they are, not cloned, so callers receive the nodes of
                         // the source tree.
                         selectsource.Add(item);
                     }
                     //匹配所有子项
-                    var subitem = SelectItemExtend(item, predicate);
+                    var subitem = isLeaf ? Enumerable.Empty<TreeItem>() : SelectItemExtend(item, predicate);
                     //有匹配项合并至结果中
                     if (subitem.Any())
                     {
