@@ -33,8 +33,8 @@ namespace RenbeZo.ViewModels
         LoadDataObject mViewObject = new LoadDataObject();
 
         /// <summary>
-        /// Starts true and only ever goes false; nothing here resets it, so one failed step still
-        /// marks the whole load as failed on a retry.
+        /// Set true at the start of every load (Init, also reached by a retry) and false when any
+        /// step fails.
         /// </summary>
         bool mIsLoadSuccess = true;
 
@@ -46,6 +46,7 @@ namespace RenbeZo.ViewModels
 
         public void Init()
         {
+            mIsLoadSuccess = true;
             ViewObject.CanCancel = false;
             ViewObject.CanTryAgain = false;
             ThreadPool.QueueUserWorkItem(o =>
