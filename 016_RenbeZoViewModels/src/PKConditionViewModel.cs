@@ -358,6 +358,10 @@ namespace RenbeZo.ViewModels
                     case ViewLevelEnum.Class: 
                         // Teaching-class rows appear in the class tab only for combined lessons.
                         // Otherwise the class tab holds class constraints alone.
+                        if (!isTwoCourse)
+                        {
+                            lstAdd = new List<PkConditionItem>();
+                        }
                         if (isTwoCourse)
                         {
                            
@@ -388,7 +392,8 @@ namespace RenbeZo.ViewModels
                         if (prepareIds != null && prepareIds.Count > 0)
                         {
                             prepareIds.ForEach(M => {
-                                teachClasslist.Add(CommonDataHelper.GetTeachClass(M));
+                                var tc = CommonDataHelper.GetTeachClass(M);
+                                if (tc != null) teachClasslist.Add(tc);
                             });
                             var courses = new List<PkConditionItem>();
                             if (teachClasslist.Count > 0)
@@ -441,7 +446,7 @@ namespace RenbeZo.ViewModels
                             if (prepareIds != null && prepareIds.Count > 0)
                             {
 
-                                prepareIds.ForEach(M => { teachClasslist.Add(CommonDataHelper.GetTeachClass(M)); });
+                                prepareIds.ForEach(M => { var tc = CommonDataHelper.GetTeachClass(M); if (tc != null) teachClasslist.Add(tc); });
 
                                 var courses = new List<PkConditionItem>();
                                 if (teachClasslist.Count > 0)
@@ -486,7 +491,7 @@ namespace RenbeZo.ViewModels
                             teachClasslist = new List<PkTeachClass>();
                             if (prepareIds != null && prepareIds.Count > 0)
                             {
-                                prepareIds.ForEach(M => { teachClasslist.Add(CommonDataHelper.GetTeachClass(M)); });
+                                prepareIds.ForEach(M => { var tc = CommonDataHelper.GetTeachClass(M); if (tc != null) teachClasslist.Add(tc); });
                                 var courses = new List<PkConditionItem>();
                                 if (teachClasslist.Count > 0)
                                 {
@@ -530,7 +535,7 @@ namespace RenbeZo.ViewModels
                                 teachClasslist = new List<PkTeachClass>();
                                 if (prepareIds != null && prepareIds.Count > 0)
                                 {
-                                    prepareIds.ForEach(M => { teachClasslist.Add(CommonDataHelper.GetTeachClass(M)); });
+                                    prepareIds.ForEach(M => { var tc = CommonDataHelper.GetTeachClass(M); if (tc != null) teachClasslist.Add(tc); });
 
                                     var courses = new List<PkConditionItem>();
                                     if (teachClasslist.Count > 0)
