@@ -120,6 +120,8 @@ namespace RenbeZo.ViewModels
         private bool isDetect = false;
         private string detectContent;
         private bool isCancelDetect;
+        private readonly object detectLock = new object();
+        private int detectRun;
         TreeItemType itemType;
         PkConditionType pkConditionType;
         #endregion
@@ -363,33 +365,43 @@ namespace RenbeZo.ViewModels
                 DetectContent = content;
             IsDetect = true;
             isCancelDetect = false;
-            // Clears the service before the background reload so earlier results are not mixed
-            // into the new ones.
-            service.Clear();
+            int run = Interlocked.Increment(ref detectRun);
             Task.Factory.StartNew(() =>
             {
-                int countC = 0;
-                Load(classObject, isGetAllWeekData);
-                countC += classObject.RequestTree.Count();
-                // Pauses briefly between trees so the queued UI updates for each tree have a
-                // chance to run.
-                Thread.Sleep(20);
-                Load(teacherObject, isGetAllWeekData);
-                countC += teacherObject.RequestTree.Count();
-                Thread.Sleep(20);
-                Load(classRoomObject, isGetAllWeekData);
-                countC += classRoomObject.RequestTree.Count();
-                Thread.Sleep(20);
-                Load(courseObject, isGetAllWeekData);
-                countC += courseObject.RequestTree.Count();
-                Thread.Sleep(20);
-                // The count is written from the worker thread, and nothing asks the command system
-                // to re-check it. CanBatchClear sees the new value only on the next requery.
-                totalInValinCount = countC;
-                DispatcherHelper.CheckBeginInvokeOnUI(() =>
+                lock (detectLock)
                 {
-                    IsDetect = false;
-                });
+                    if (run != Thread.VolatileRead(ref detectRun)) return;
+                    // Clears the service before the background reload so earlier results are not mixed
+                    // into the new ones.
+                    service.Clear();
+                    int countC = 0;
+                    Load(classObject, isGetAllWeekData);
+                    countC += classObject.RequestTree.Count();
+                    // Pauses briefly between trees so the queued UI updates for each tree have a
+                    // chance to run.
+                    Thread.Sleep(20);
+                    if (run != Thread.VolatileRead(ref detectRun)) return;
+                    Load(teacherObject, isGetAllWeekData);
+                    countC += teacherObject.RequestTree.Count();
+                    Thread.Sleep(20);
+                    if (run != Thread.VolatileRead(ref detectRun)) return;
+                    Load(classRoomObject, isGetAllWeekData);
+                    countC += classRoomObject.RequestTree.Count();
+                    Thread.Sleep(20);
+                    if (run != Thread.VolatileRead(ref detectRun)) return;
+                    Load(courseObject, isGetAllWeekData);
+                    countC += courseObject.RequestTree.Count();
+                    Thread.Sleep(20);
+                    if (run != Thread.VolatileRead(ref detectRun)) return;
+                    // The count is written from the worker thread, and nothing asks the command system
+                    // to re-check it. CanBatchClear sees the new value only on the next requery.
+                    totalInValinCount = countC;
+                    DispatcherHelper.CheckBeginInvokeOnUI(() =>
+                    {
+                        if (run == Thread.VolatileRead(ref detectRun))
+                            IsDetect = false;
+                    });
+                }
             });
         }
 
