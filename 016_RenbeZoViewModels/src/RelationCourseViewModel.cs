@@ -209,7 +209,7 @@ namespace RenbeZo.ViewModels
             {
                 var cellObjects = new ObservableCollection<CellObject>();
 
-                var task = new Task(async () =>
+                var task = new Task<Task>(async () =>
                 {
                     // The three-second pause comes before the guid check, so a later click that
                     // replaces CommonConst.ThisSelectDom within that window makes this earlier
@@ -339,7 +339,7 @@ namespace RenbeZo.ViewModels
                     ViewObject.CellObjects = cellObjects;
                 });
                 task.Start();
-                await task;
+                await task.Unwrap();
             }
             catch (Exception ex)
             {
@@ -533,6 +533,10 @@ namespace RenbeZo.ViewModels
         /// <returns></returns>
         public ObservableCollection<KeyValueEntity> SearchClassAll()
         {
+            if (CommonDataHelper.DicAdminClass == null)
+            {
+                return new ObservableCollection<KeyValueEntity>();
+            }
             var adminClass = CommonDataHelper.DicAdminClass.Select(n => n.Value);
 
             var adminClassDic = new ObservableCollection<KeyValueEntity>();
