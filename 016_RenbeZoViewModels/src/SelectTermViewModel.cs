@@ -401,6 +401,8 @@ namespace RenbeZo.ViewModels
 
             ThreadPool.QueueUserWorkItem(o =>
             {
+                try
+                {
                 // The last login address and user come from the config. A null result means no
                 // earlier login is recorded.
                 Dictionary<string, object> newlyLoginUrl = mDataService.GetNewlyLoginUrl();
@@ -436,8 +438,6 @@ namespace RenbeZo.ViewModels
                 // refreshed.
                 mDataService.CleanScheduleResultByTeamID(ViewObject.ItemsSource.Select(T => T.M_ID).ToArray());
 
-                try
-                {
                     // A different user on this PC gets base data plus that user's teaching plan
                     // from the server. The same user only refreshes what is stored locally.
                     if (newlyLoginUrl["UseUserID"].ToString() != CommonConst.UserId) //换用户
@@ -484,6 +484,17 @@ namespace RenbeZo.ViewModels
                 catch (Exception ex)
                 {
                     IsLoadedSucceed = false;
+                    mIsLoadSuccess = false;
+                    ViewObject.ButText = "重  试";
+                    ViewObject.ComIsEnabled = true;
+                    ViewObject.ImgIsEnabled = true;
+                    ViewObject.CanTryAgain = true;
+                    ViewObject.CanCancel = true;
+                    DispatcherHelper.CheckBeginInvokeOnUI(() =>
+                    {
+                        ViewObject.Schedule = "加载数据失败";
+                        ViewObject.ScheduleColor = "Red";
+                    });
                     Log.SaveAs(GetType(), "学期数据初始化失败", ex);
                 }
             });
@@ -680,6 +691,7 @@ namespace RenbeZo.ViewModels
                         ViewObject.TermFailure = true;
 
                         //是根本就没有登录成功的//更新按钮可用 点击可以获得所有的URL数据。
+                        ViewObject.ImgIsEnabled = true;
                         ViewObject.ComIsEnabled = false;
                     }
                 }
@@ -992,6 +1004,11 @@ namespace RenbeZo.ViewModels
                             // A failed load keeps IsLoadedSucceed false, so closing asks to quit
                             // and reselecting the term loads it again.
                             IsLoadedSucceed = false;
+                            ViewObject.ButText = "重  试";
+                            ViewObject.ComIsEnabled = true;
+                            ViewObject.ImgIsEnabled = true;
+                            ViewObject.CanTryAgain = true;
+                            ViewObject.CanCancel = true;
                         }
                     });
                     break;
