@@ -614,6 +614,7 @@ namespace RenbeZo.ViewModels
                 // This runs on a pool thread, so these properties are set off the UI thread.
                 Task.Factory.StartNew(() => {
                     Thread.Sleep(o.ActiveTime);
+                    if (!mIsMaskClick) return;
                     BubbleIsBusy = false;
                     MaskVisibility = false;
                     mIsMaskClick = true;
