@@ -560,9 +560,11 @@ namespace RenbeZo.ViewModels
                             sw.Start();
                             foreach (var item in lateSubsection)
                             {
-                                // The match is by subsection ID. Only subsections that were open
-                                // and fully set before the sync count as existing; any other ID is
-                                // handled as newly added.
+                                if (item.IS_CLOSE == "1" || item.IS_SETTING_OVER != "1") continue;
+                                // Closed or unfinished subsections are skipped. The match is by
+                                // subsection ID. Only subsections that were open and fully set
+                                // before the sync count as existing; any other ID is handled as
+                                // newly added.
                                 var oldsub = oldsubs.FirstOrDefault(M => M.ID.Equals(item.ID) && M.IS_CLOSE != "1" && M.IS_SETTING_OVER == "1");
 
                                 if (oldsub != null)
@@ -609,8 +611,9 @@ namespace RenbeZo.ViewModels
                 }
                 catch (Exception err)
                 {
-                    // This block runs on the worker thread. status stays false here, so the
+                    // This block runs on the worker thread. status is set to false here, so the
                     // dispatcher block below also shows the failure state and reloads base data.
+                    status = false;
                     Islocked = false;
                     service.SaveAsTermId("");
                     CommonConst.IsStartSyncTask = true;
@@ -644,8 +647,8 @@ namespace RenbeZo.ViewModels
                         IsJxrwSyncSuccess = true;
                         Synjxrw = "同步教学任务完成";
                         SynJwrwBut = "重新同步";
-                        JwButIsEnabled = true;
                         IsSynJxrw = false;
+                        JwButIsEnabled = true;
                         JwIsAsyncing = false;
                         SyncJxrwStatus = true;
                         JwrwFillColor = "#E0fccb";
@@ -790,6 +793,7 @@ namespace RenbeZo.ViewModels
                 }
                 catch (Exception err)
                 {
+                    status = false;
                     Islocked = false;
                     service.SaveAsTermId("");
                     CommonConst.IsStartSyncTask = true;
@@ -819,8 +823,8 @@ namespace RenbeZo.ViewModels
                         IsJxrwSyncSuccess = true;
                         Synjxrw = "同步教学任务完成";
                         SynJwrwBut = "重新同步";
-                        JwButIsEnabled = true;
                         IsSynJxrw = false;
+                        JwButIsEnabled = true;
                         JwIsAsyncing = false;
                         SyncJxrwStatus = true;
                         JwrwFillColor = "#E0fccb";
