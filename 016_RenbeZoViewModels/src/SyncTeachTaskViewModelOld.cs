@@ -57,6 +57,10 @@ namespace RenbeZo.ViewModels
         private bool isSyncData;
         //同步是否占用中
         private bool Islocked;
+        //占用标记的同步对象
+        private readonly object lockSync = new object();
+        //正在进行的同步数量
+        private int syncCount;
 
         //教学任务按钮上的文本
         private string synJwrwBut = "开始同步";
@@ -532,6 +536,7 @@ namespace RenbeZo.ViewModels
         private void StartSynJcsj()
         {
             // UI state is set before the worker starts, so the button shows busy immediately.
+            Interlocked.Increment(ref syncCount);
             IsSyncData = true;
             JcsjIsAsyncing = true;
             IsSynJcsj = true;
@@ -546,9 +551,7 @@ namespace RenbeZo.ViewModels
                     // Busy-waits on the Islocked flag so that base-data and task syncs run one at
                     // a time. The flag is released on success, on exception and again after the UI
                     // update is queued.
-                    while (Islocked)
-                    ;
-                    Islocked = true;
+                    AcquireLock();
                     Log.SaveAs(typeof (SyncTeachTaskViewModel), "开始同步基础数据...1111111111111");
                     status = service.SynJxrwStartTeach(CommonConst.TermId, CommonConst.UserId);
                     Log.SaveAs(typeof(SyncTeachTaskViewModel), "结束同步基础数据...1111111111111");
@@ -559,7 +562,6 @@ namespace RenbeZo.ViewModels
                     //同步异常，清空已同步学习ID
                     service.SaveAsTermId("");
                     IsJcsjSyncSuccess = false;
-                    IsSyncData = false;
 
                     Islocked = false;
                     JcsjFillColor = "#FDD1CA";
@@ -603,7 +605,7 @@ namespace RenbeZo.ViewModels
                 // These assignments run on the worker thread. They may also run before the queued
                 // UI callback executes.
                 Islocked = false;
-                IsSyncData = false;
+                IsSyncData = Interlocked.Decrement(ref syncCount) > 0;
                 JcsjIsAsyncing = false;
             });
             
@@ -618,19 +620,37 @@ namespace RenbeZo.ViewModels
         }
 
         /// <summary>
+        /// 等待并占用同步标记
+        /// </summary>
+        private void AcquireLock()
+        {
+            while (true)
+            {
+                lock (lockSync)
+                {
+                    if (!Islocked)
+                    {
+                        Islocked = true;
+                        return;
+                    }
+                }
+                Thread.Yield();
+            }
+        }
+
+        /// <summary>
         /// 开始同步教学任务
         /// </summary>
         private void StartSync()
         {
+            Interlocked.Increment(ref syncCount);
             IsSyncData = true;
             JwIsAsyncing = true;
             IsSynJxrw = true;
             SynJwrwBut = "正在同步...";
             Task.Factory.StartNew(() =>
             {
-                while (Islocked)
-                ;
-                Islocked = true;
+                AcquireLock();
                 var status = false;
                 try
                 {
@@ -651,7 +671,6 @@ namespace RenbeZo.ViewModels
                     //开始同步任务后状态
                     CommonConst.IsStartSyncTask = true;
                     IsJxrwSyncSuccess = false;
-                    IsSyncData = false;
                     SynJwrwBut = "重 试";
                     Synjxrw = "同步失败,无法连接服务器";
                     IsSynJxrw = false;
@@ -679,8 +698,8 @@ namespace RenbeZo.ViewModels
                         IsJxrwSyncSuccess = true;
                         Synjxrw = "同步教学任务完成";
                         SynJwrwBut = "重新同步";
-                        JwButIsEnabled = true;
                         IsSynJxrw = false;
+                        JwButIsEnabled = true;
                         JwIsAsyncing = false;
                         SyncJxrwStatus = true;
                         JwrwFillColor = "#E0fccb";
@@ -700,7 +719,7 @@ namespace RenbeZo.ViewModels
                         });
                     }
                 });
-                IsSyncData = false;
+                IsSyncData = Interlocked.Decrement(ref syncCount) > 0;
                 Islocked = false;
             });
         }
