@@ -275,6 +275,10 @@ namespace RenbeZo.ViewModels
                         }
                         SearchCompleteEvent(dropEntityList);
                     }
+                    if (IsSelectmBack && TreeViewObject.TreeItem != null)
+                    {
+                        Relevant(true);
+                    }
                     if (TreeViewObject.TreeItem != null && TreeViewObject.TreeItem.Count > 0)
                     {
                         // Prefers a node id the service remembered for this view level; if it is
@@ -1180,10 +1184,10 @@ namespace RenbeZo.ViewModels
             // When no tree has been loaded yet, the filter result is discarded.
             if (TreeViewObject.TreeItem != null)
             {
-                // The bound collection is cleared and refilled in place rather than replaced, so
-                // the view sees item changes and not a new TreeItem property value. mTreeItems is
-                // a separate collection and is unaffected.
-                TreeViewObject.TreeItem.Clear();
+                // The bound collection is replaced by a new one and then filled, so a shared
+                // collection that was bound before stays intact. mTreeItems is a separate
+                // collection and is unaffected.
+                TreeViewObject.TreeItem = new ObservableCollection<TreeItem>();
                 isSelected = false;
 
                 foreach (var treeItem in expandlist)
