@@ -129,7 +129,8 @@ namespace RenbeZo.ViewModels
             IsDection = true;
             // A new list is created before the worker starts, so the UI step adds into this run's
             // list, not one left from an earlier refresh.
-            mConflictCourseInfos = new List<ConflictCourseInfo>();
+            List<ConflictCourseInfo> runInfos = new List<ConflictCourseInfo>();
+            mConflictCourseInfos = runInfos;
             Task.Factory.StartNew(() =>
             {
                 IEnumerable<ConflictCourseInfo> conflictItems = null;
@@ -158,12 +159,12 @@ namespace RenbeZo.ViewModels
                         {
                             foreach (ConflictCourseInfo item in conflictItems)
                             {
-                                mConflictCourseInfos.Add(item);
+                                runInfos.Add(item);
                             }
                         }
-                        UpdateSource(classObject, mConflictCourseInfos.Where(n => n.ConflictType == (int)ScheduleConflictTypeEnum.教班), false);
-                        UpdateSource(teacherObject, mConflictCourseInfos.Where(n => n.ConflictType == (int)ScheduleConflictTypeEnum.教师), false);
-                        UpdateSource(classRoomObject, mConflictCourseInfos.Where(n => n.ConflictType == (int)ScheduleConflictTypeEnum.教室), false);
+                        UpdateSource(classObject, runInfos.Where(n => n.ConflictType == (int)ScheduleConflictTypeEnum.教班), false);
+                        UpdateSource(teacherObject, runInfos.Where(n => n.ConflictType == (int)ScheduleConflictTypeEnum.教师), false);
+                        UpdateSource(classRoomObject, runInfos.Where(n => n.ConflictType == (int)ScheduleConflictTypeEnum.教室), false);
                     }
                     catch (Exception e)
                     {
