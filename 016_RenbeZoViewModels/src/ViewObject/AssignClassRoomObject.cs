@@ -132,6 +132,11 @@ namespace RenbeZo.ViewModels.ViewObject
         private void SearchTextChanged(string searchText)
         {
             _searchText = searchText;
+            if (SelectCampus == null)
+            {
+                return;
+            }
+
             SearchClassRoomInfo(SelectCampus.OrgNo, searchText);
         }
 
@@ -446,13 +451,13 @@ namespace RenbeZo.ViewModels.ViewObject
                 service.RemovalTcIds = new List<string>();
             }
 
-            // The list is cleared first so removal ids from an earlier lesson are not kept when
+            // A new empty list is set first so removal ids from an earlier lesson are not kept when
             // ObjectFree1 is not a string list.
-            service.RemovalTcIds.Clear();
+            service.RemovalTcIds = new List<string>();
             var obj = _courseInfo.ObjectFree1;
             if (obj is List<string>)
             {
-                service.RemovalTcIds = obj as List<string>;
+                service.RemovalTcIds = new List<string>(obj as List<string>);
             }
 
             var result = service.GetClassRoomByCourseInfo(_courseInfo.CourseItemEntity, info);
