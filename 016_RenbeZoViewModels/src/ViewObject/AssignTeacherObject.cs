@@ -180,11 +180,10 @@ namespace RenbeZo.ViewModels.ViewObject
             string majorTeacherId = _teacherId;
 
             // At major level the major teacher of the first course is chosen and the change event
-            // fires at once; FirstOrDefault gives null when there are no courses, and reading
-            // MajorTeacherIds then throws.
+            // fires at once; when there are no courses no major teacher is found and none is chosen.
             if (_assignCourse.ViewLevel == ViewLevelEnum.专业)  //专业层级下 选择主导师
             {
-                majorTeacherId = _assignCourse.CourseItemEntity.Courses.FirstOrDefault().MajorTeacherIds;
+                majorTeacherId = _assignCourse.CourseItemEntity.Courses.Select(c => c.MajorTeacherIds).FirstOrDefault();
                 SelectTeacherItemInfo = _teacherItems.FirstOrDefault(m => m.KeyId == majorTeacherId);
 
                 SelectTeacher();
