@@ -87,6 +87,12 @@ namespace RenbeZo.ViewModels.ViewObject
             Task.Factory.StartNew(() => model.BatchLockSchool(obj))
                 .ContinueWith(n =>
                 {
+                    if (n.IsFaulted)
+                    {
+                        TipText = n.Exception.GetBaseException().Message;
+                        IsUploading = false;
+                        return;
+                    }
                     TipText = string.Format("已经成功{0}课表{1}节！", obj ? "锁定" : "解锁",n.Result);
                     IsUploading = false;
                 });
