@@ -584,6 +584,7 @@ namespace RenbeZo.ViewModels.ViewObject
                 // on the UI thread.
                 this.lockObject.SetDection(true);
                 var number = LockSchool(dict, obj);
+                this.RefreshSchool();
                 DispatcherHelper.CheckBeginInvokeOnUI(() =>
                 {
                     MessageBoxExControl.Default.ShowDialog(obj ? "锁定提示" : "解锁提示",
@@ -957,6 +958,10 @@ namespace RenbeZo.ViewModels.ViewObject
         private void RefreshSchool()
         {
             var child = GetChild(this.searchTree.SelectItem, this.ViewTypeEnum);
+            if (child == null)
+            {
+                return;
+            }
             var weeklockVms = service.SearchWeekItem(this.ViewTypeEnum,
                 child.ObjectId, CommonConst.TermId, CommonConst.AdminDomainTeachClassId, TreeItemType.ClassMangeAdmin);
             DispatcherHelper.CheckBeginInvokeOnUI(() =>
