@@ -358,13 +358,13 @@ namespace RenbeZo.ViewModels.ViewObject
             conflictItems.Clear();
             if (courseInfos==null||!courseInfos.Any())
             {
-                // HaveCount is reported before LoadTree updates it, so the value sent is the one
-                // from the previous load.
-                conflictModel.SetIsHaveConflict(type, haveCount);
+                // HaveCount is reported after LoadTree updates it, so the value sent matches this
+                // load.
+                conflictCollection.Clear();
                 LoadTree(ids);
+                conflictModel.SetIsHaveConflict(type, haveCount);
                 return;
             }
-            conflictModel.SetIsHaveConflict(type, haveCount);
             ObservableCollection<ConflictItemInfo> infos = new ObservableCollection<ConflictItemInfo>();
             // One entry per ConflictId, keeping the courses in their original order inside each
             // group. Each key goes into ids once, so the tree gets one node per conflict.
@@ -386,6 +386,7 @@ namespace RenbeZo.ViewModels.ViewObject
 
 
             LoadTree(ids);
+            conflictModel.SetIsHaveConflict(type, haveCount);
         }
 
         private void Search(string text)
@@ -414,6 +415,7 @@ namespace RenbeZo.ViewModels.ViewObject
                 return;
             }
            
+            SelectConflictItem = null;
             SelectionChanged(null);
         }
 
