@@ -301,10 +301,9 @@ namespace RenbeZo.ViewModels.ViewObject
                     {
                         if(CommonConst.ViewLevelToKens==null)
                             CommonConst.ViewLevelToKens = new Dictionary<int, string>();
-                        // Dictionary.Add throws ArgumentException if this level's key is already
-                        // present, for example from the ViewLevel setter or from another instance
-                        // with the same level.
-                        CommonConst.ViewLevelToKens.Add(ViewLevel.GetHashCode(), mToKen);
+                        // The indexer replaces an entry already present for this level, for example
+                        // from the ViewLevel setter or from another instance with the same level.
+                        CommonConst.ViewLevelToKens[ViewLevel.GetHashCode()] = mToKen;
                     }
                 }
                 return mToKen;
@@ -433,13 +432,11 @@ namespace RenbeZo.ViewModels.ViewObject
                 // it prepared beforehand.
                 if (CommonConst.ViewLevelToKens == null)
                     CommonConst.ViewLevelToKens = new Dictionary<int, string>();
-                // Registers the new level before storing it. This runs on every change, including
-                // a change to null, and it stores whatever mToKen holds at that moment, which is
-                // empty if ToKen has not been read yet. Add throws on a key that is already
-                // present, so switching back to an earlier level throws before the field is
-                // updated.
-                CommonConst.ViewLevelToKens.Add(value.GetHashCode(), mToKen);
+                // Stores the new level, then registers it with this object's token. This runs on
+                // every change, including a change to null; reading ToKen creates the token if it
+                // does not exist yet, and an entry already present for the level is replaced.
                 mViewLevel = value;
+                CommonConst.ViewLevelToKens[value.GetHashCode()] = ToKen;
                 RaisePropertyChanged("ViewLevel");
             }
         }
