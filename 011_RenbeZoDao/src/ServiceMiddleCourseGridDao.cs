@@ -155,10 +155,11 @@ namespace RenbeZo.Dao
         /// </summary>
         public DataTable QueryMainGridAssociateKnobs(string termId, int[] weeks, TreeItemType itemType, string[] objectIds)
         {
-            string col = itemType == TreeItemType.Teacher ? "IFNULL({0}.MAJOR_TEA_ID_STR,'')||','||IFNULL({0}.ADJUVANT_TEA_ID_STR,'')"
-                : itemType == TreeItemType.ClassRoom ? "{0}.CLASS_ROOM_ID_STR" : "{0}.TEACHING_ADMIN_CLASS_ID_STR";
+            // The id lists are wrapped in commas, so only a whole id matches.
+            string col = itemType == TreeItemType.Teacher ? "','||IFNULL({0}.MAJOR_TEA_ID_STR,'')||','||IFNULL({0}.ADJUVANT_TEA_ID_STR,'')||','"
+                : itemType == TreeItemType.ClassRoom ? "','||{0}.CLASS_ROOM_ID_STR||','" : "','||{0}.TEACHING_ADMIN_CLASS_ID_STR||','";
             string match = "(" + string.Join(" or ", objectIds.Select((id, i) => col + " like @o" + i)) + ")";
-            var ps = objectIds.Select((id, i) => P("@o" + i, "%" + id + "%")).ToList();
+            var ps = objectIds.Select((id, i) => P("@o" + i, "%," + id + ",%")).ToList();
             string sql = DBSQLHelper.GetResultBaseSQL(termId) + In("sched.WEEK", weeks, "@w", ps) + " and (" + string.Format(match, "sched")
                 + @" or exists (select 1 from PK_SCHEDULE_RESULTS_CLIENT o join PK_TEACH_CLASS otc on otc.ID=o.PK_TEACH_CLASS_ID
 where otc.PK_GROUP_ID=tc.PK_GROUP_ID and o.PLATFORM_SYS_TERM_ID=sched.PLATFORM_SYS_TERM_ID and o.WEEK=sched.WEEK

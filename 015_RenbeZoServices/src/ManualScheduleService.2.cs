@@ -212,15 +212,14 @@ namespace RenbeZo.Services
                     if (item.TeachClassType == TeachClassTypeEnum.行政)
                     {
                         var adminResult = false;
-                        // Contains is a substring test on the stored id string, so an objectId
-                        // that is part of a longer id also matches.
-                        if (viewLevel == ViewLevelEnum.教室 && item.ClassRoomIds.Contains(objectId))
+                        // The stored id strings are split, so only a whole id matches.
+                        if (viewLevel == ViewLevelEnum.教室 && CommonHelper.DataHelper.SpliteData(item.ClassRoomIds).Contains(objectId))
                         {
                             result.Add(item);
                             adminResult = true;
                         }
                         else if (viewLevel == ViewLevelEnum.教师
-                            && (item.MajorTeacherIds.Contains(objectId) || item.AdjuvantTeacherIds.Contains(objectId)))
+                            && CommonHelper.DataHelper.TeacherSpliteData(item.MajorTeacherIds, item.AdjuvantTeacherIds).Contains(objectId))
                         {
                             result.Add(item);
                             adminResult = true;
@@ -248,12 +247,12 @@ namespace RenbeZo.Services
                     }
                     else
                     {
-                        if (viewLevel == ViewLevelEnum.教室 && item.ClassRoomIds.Contains(objectId))
+                        if (viewLevel == ViewLevelEnum.教室 && CommonHelper.DataHelper.SpliteData(item.ClassRoomIds).Contains(objectId))
                         {
                             generalGroupNos.Add(item.GroupNo);
                         }
                         else if (viewLevel == ViewLevelEnum.教师
-                            && (item.MajorTeacherIds.Contains(objectId) || item.AdjuvantTeacherIds.Contains(objectId)))
+                            && CommonHelper.DataHelper.TeacherSpliteData(item.MajorTeacherIds, item.AdjuvantTeacherIds).Contains(objectId))
                         {
                             generalGroupNos.Add(item.GroupNo);
                         }

@@ -976,10 +976,9 @@ namespace RenbeZo.Services
                         {
                             foreach (var adminId in admins)
                             {
-                                // This is a substring test. A lesson class id that contains the
-                                // banned id also matches. The break limits each ban to one
-                                // conflict.
-                                if (adminId.Contains(classId))
+                                // Only the banned class id itself matches. The break limits each
+                                // ban to one conflict.
+                                if (adminId == classId)
                                 {
                                     ConflictInfo conflict = new ConflictInfo();
                                     conflict.ConflictOne = DataTypeConvertHelper.ConvertOneCourseToScheduleForConflict(cinfo);
