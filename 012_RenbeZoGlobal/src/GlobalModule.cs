@@ -606,6 +606,8 @@ namespace RenbeZo.Global
                         ThreadObject thdObject = InsertThread[i];
                         if (thdObject.ThreadType == GlobalEnum.ExcuteSQL)
                         {
+                            thdObject.Result = false;
+                            thdObject.IsEnd = true;
                             InsertThread.Remove(thdObject);
                         }
                     }
