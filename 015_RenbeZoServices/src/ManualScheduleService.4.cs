@@ -603,14 +603,13 @@ namespace RenbeZo.Services
 
             scheduleIdStr = newAllData.Select(c => c.ScheduleResultId).ToList();
             bool isDel = false;
-            // A failed delete is only logged; the method still returns true.
             isDel = GlobalModule.DeleteCourseByLits(scheduleIdStr);
             if(!isDel)
             {
                 Log.SaveAs(this.GetType(), "错误》》》清除指定周数据出现，删除失败。行：2231");
             }
             Log.SaveAs(this.GetType(), "#2209#清除当前周的课表#，count=" + scheduleIdStr.Count);
-            isSuccess = true;
+            isSuccess = isDel;
 
             return isSuccess;
         }
@@ -660,7 +659,7 @@ namespace RenbeZo.Services
                 Log.SaveAs(this.GetType(), "错误》》》清除全部周，删除失败！行：2319");
             }
             Log.SaveAs(this.GetType(), "#2259#清除所有周的课表#，count=" + scheduleIdStr.Count);
-            isSuccess = true;
+            isSuccess = isDel;
 
             return isSuccess;
         }
