@@ -307,30 +307,40 @@ namespace RenbeZo.ViewModels {
             // The hidden-teaching-class map is built once per run and shared by all four
             // dimensions, so they filter against the same set.
             Dictionary<string, int> dictHideTcids = GetHideTeachclassIds();
-            classObject.Clear();
-            teacherObject.Clear();
-            classRoomObject.Clear();
-            courseObject.Clear();
+            int run = Interlocked.Increment(ref detectRun);
             // The four Load calls run in sequence on one background task, so each result object is
-            // filled in turn and the summary text is rebuilt after every step. The clears above
-            // run on the calling thread before the task starts.
+            // filled in turn and the summary text is rebuilt after every step. Runs take turns,
+            // and a newer run ends an older one between steps.
             Task.Factory.StartNew(()=> {
-                //班级为主
-                Load(classObject, dictHideTcids, TreeItemType.CLASS);
-                Thread.Sleep(20);
-                Load(teacherObject, dictHideTcids, TreeItemType.TEACHER);
-                Thread.Sleep(20);
-                Load(classRoomObject, dictHideTcids, TreeItemType.CLASS_ROOM);
-                Thread.Sleep(20);
-                Load(courseObject, dictHideTcids, TreeItemType.COURSE);
-                Thread.Sleep(20);
-                // IsDetect is cleared on the UI thread, while ConditionChanged(1) below runs on
-                // the background thread after it. The filter then becomes "unarranged course only"
-                // and IsRequest is raised from this thread.
-                DispatcherHelper.CheckBeginInvokeOnUI(()=> {
-                    IsDetect = false;
-                });
-                ConditionChanged(1);
+                lock (detectLock)
+                {
+                    if (run != Thread.VolatileRead(ref detectRun)) return;
+                    classObject.Clear();
+                    teacherObject.Clear();
+                    classRoomObject.Clear();
+                    courseObject.Clear();
+                    //班级为主
+                    Load(classObject, dictHideTcids, TreeItemType.CLASS);
+                    Thread.Sleep(20);
+                    if (run != Thread.VolatileRead(ref detectRun)) return;
+                    Load(teacherObject, dictHideTcids, TreeItemType.TEACHER);
+                    Thread.Sleep(20);
+                    if (run != Thread.VolatileRead(ref detectRun)) return;
+                    Load(classRoomObject, dictHideTcids, TreeItemType.CLASS_ROOM);
+                    Thread.Sleep(20);
+                    if (run != Thread.VolatileRead(ref detectRun)) return;
+                    Load(courseObject, dictHideTcids, TreeItemType.COURSE);
+                    Thread.Sleep(20);
+                    if (run != Thread.VolatileRead(ref detectRun)) return;
+                    // IsDetect is cleared on the UI thread, while ConditionChanged(1) below runs on
+                    // the background thread after it. The filter then becomes "unarranged course only"
+                    // and IsRequest is raised from this thread.
+                    DispatcherHelper.CheckBeginInvokeOnUI(()=> {
+                        if (run == Thread.VolatileRead(ref detectRun))
+                            IsDetect = false;
+                    });
+                    ConditionChanged(1);
+                }
             });
             
         }
@@ -514,6 +524,8 @@ teacherObject.TotalCount, ClassObject.TotalTreeCount, teacherObject.TotalTreeCou
 
         private string textSummary = "";
         private bool isCancelDetect;
+        private readonly object detectLock = new object();
+        private int detectRun;
 
         private PkConditionType pkConditionType = PkConditionType.SELECT_ALL;
 
