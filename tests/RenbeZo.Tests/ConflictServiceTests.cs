@@ -1,8 +1,10 @@
 using System.Collections.Generic;
 using System.Linq;
 using CommonHelper;
+using GalaSoft.MvvmLight.Messaging;
 using RenbeZo.Global;
 using RenbeZo.Models;
+using RenbeZo.Models.Conflict;
 using RenbeZo.Models.Enums;
 using RenbeZo.ServiceClient;
 using RenbeZo.Services;
@@ -85,6 +87,33 @@ namespace RenbeZo.Tests
             Assert.True(service.CleanCourseByConflictInfo(conflict.ScheduleResltIds));
             Assert.Empty(ServiceWorld.Week(9));
             Assert.Empty(service.SearchServerConfliCatByTermId(ServiceWorld.Term, true, null));
+        }
+
+        /// <summary>
+        /// The upload tab's marker follows the class list as it is loaded, and a search after the conflicts are gone
+        /// brings none of them back.
+        /// </summary>
+        [Fact]
+        public void UploadTabsConflictMarkerAndSearchFollowTheLatestLoad()
+        {
+            var conflicts = new List<ConflictCourseInfo> { new ConflictCourseInfo { ConflictId = "ac1", ConflictType = (int)ScheduleConflictTypeEnum.教班 } };
+            var classes = new UploadConflictListViewModel().ClassObject;
+            bool? marker = null;
+            Messenger.Default.Register<bool>(this, MessengerTokenEnum.RefreshUploadRichTabConflict, b => marker = b);
+            try
+            {
+                classes.UpdateSource(conflicts);
+                Assert.True(marker);
+
+                classes.UpdateSource(new ConflictCourseInfo[0]);
+                classes.SearchCommand.Execute("");
+                Assert.False(marker);
+                Assert.Empty(classes.ConflictItems);
+            }
+            finally
+            {
+                Messenger.Default.Unregister(this);
+            }
         }
 
         [Fact]

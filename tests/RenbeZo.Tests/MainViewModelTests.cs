@@ -75,6 +75,8 @@ namespace RenbeZo.Tests
             ServiceWorld.Lesson("tc1", 3, 1, 3, "ac1", "t1", "r101");
             ServiceWorld.Lesson("tc4", 3, 2, 3, "ac2", "t1", "r102");
             ServiceWorld.Lesson("tc1", 4, 3, 3, "ac1", "t1", "r101");
+            ServiceWorld.Lesson("tc1", 3, 4, 3, "ac1", "t1", "r101");
+            ServiceWorld.Lesson("tc2", 3, 4, 3, "ac1", "t2", "r102");
 
             var vm = new MainViewModel(new ManualScheduleService());
             vm.ViewObject.ViewLevel = ViewLevelEnum.Class;
@@ -88,6 +90,7 @@ namespace RenbeZo.Tests
             Assert.Equal("tc1", cell(1, 3).Courses.Single().TeachClassId);
             Assert.Empty(cell(2, 3).Courses);
             Assert.Empty(cell(3, 3).Courses);
+            Assert.Equal(new[] { "tc1", "tc2" }, cell(4, 3).Courses.Select(c => c.TeachClassId).OrderBy(id => id));
             Assert.True(cells.Single(c => c.WeekDay == 5 && c.Section == 3 && c.TimeType == TimeTypeEnum.PM).IsForbidSchedule);
         }
     }

@@ -75,6 +75,8 @@ namespace RenbeZo.Tests
 
             Assert.Equal(TreeItemType.CourseInfo, conditions.Single(c => c.ViewObjectId == "c2").ViewLevelEnum);
             Assert.DoesNotContain(conditions, c => c.ViewLevelEnum == TreeItemType.TeachClass);
+            // The term's 期末考试 of 高一(1)班 in week 20 names its week.
+            Assert.Contains(conditions, c => c.ViewLevelEnum == TreeItemType.Class && c.Remark == "高一(1)班第20周的教学活动期末考试中不允许排课");
         }
 
         /// <summary>
