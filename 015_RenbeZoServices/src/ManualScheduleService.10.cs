@@ -454,7 +454,7 @@ namespace RenbeZo.Services
         {
             List<ReasonInfo> listReasons = new List<ReasonInfo>();
 
-            List<CourseInfo> dildaArrageCourses = new List<CourseInfo>();
+            List<CourseInfo> coursesToCheck = new List<CourseInfo>();
             //过滤已取消排课和开课单位不存在的，不进行检测
             foreach (CourseInfo c in allitems)
             {
@@ -462,7 +462,7 @@ namespace RenbeZo.Services
                 // dictionary are checked; the rest cannot produce reasons.
                 if (!string.IsNullOrEmpty(c.SubSectionId) && !string.IsNullOrEmpty(c.TeachClassId) && CommonConst.DomainDic.ContainsKey(c.TeachClassId))
                 {
-                    dildaArrageCourses.Add(c);
+                    coursesToCheck.Add(c);
                 }
             }
 
@@ -478,10 +478,10 @@ namespace RenbeZo.Services
                     choooseCourses = this.daoServiceMiddleCourseGrid.GetChooseResult();
                 }
                 choooseCourses = choooseCourses.Where(n => n.Week != CommonConst.SelectWeek).ToList();
-                dildaArrageCourses.AddRange(choooseCourses);
+                coursesToCheck.AddRange(choooseCourses);
             }
 
-            listReasons = this.sic.SearchInvalidReasons(dildaArrageCourses, false).ToList();
+            listReasons = this.sic.SearchInvalidReasons(coursesToCheck, false).ToList();
 
             return listReasons;
         }

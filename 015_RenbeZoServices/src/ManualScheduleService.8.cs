@@ -192,27 +192,27 @@ namespace RenbeZo.Services
 
 
 
-            PkScheduleLimitBanSlotsMiddle liineBanSlot;
+            PkScheduleLimitBanSlotsMiddle banSlot;
             if (dropItem != null)
             {
 
                 //特殊禁排判断 是否超出了可排课状态
-                liineBanSlot = null;
+                banSlot = null;
                 // A static ban on this cell counts only when it is a course-type ban, LimitType 3,
                 // that matches the dragged course. Other ban kinds found here are cleared and do
                 // not block.
-                bool issureIllegal = sc.IsForbidStatic(dragitem.ObjectIds, dropItem.WeekDay, dropItem.Section, (int)dropItem.TimeType, out liineBanSlot);
+                bool issureIllegal = sc.IsForbidStatic(dragitem.ObjectIds, dropItem.WeekDay, dropItem.Section, (int)dropItem.TimeType, out banSlot);
                 if (issureIllegal)
                 {
                     issureIllegal = false;
 
                     //对自动复制的课程类型判断，如果禁排的是实践课，但拖动的是理论课，那么返回true
-                    if (liineBanSlot.LimitType == 3) //禁排范围为课程类型
+                    if (banSlot.LimitType == 3) //禁排范围为课程类型
                     {
                         // LimitTypeId is a comma list. Items 1 and 2 are parsed as course type and
                         // execute term, so the list needs at least three numeric items or this
                         // throws.
-                        string[] stringInfos = liineBanSlot.LimitTypeId.Split(',');
+                        string[] stringInfos = banSlot.LimitTypeId.Split(',');
                         if (dragitem != null)
                         {
                             if (dragitem.CouserInfos == null)
@@ -605,10 +605,10 @@ namespace RenbeZo.Services
         {
             if (weekResult == null || listResources == null) { return; }
 
-            List<string> gidhs = GetExcludeResourceIds(listResources);
-            if (gidhs != null)
+            List<string> excludedResourceIds = GetExcludeResourceIds(listResources);
+            if (excludedResourceIds != null)
             {
-                listResources.AddRange(gidhs);
+                listResources.AddRange(excludedResourceIds);
             }
             if (listResources != null)
             {

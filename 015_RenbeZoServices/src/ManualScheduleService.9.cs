@@ -257,15 +257,15 @@ namespace RenbeZo.Services
                 {
                     continue;
                 }
-                foreach (PkScheduleLimitMutually pkscleim in pkScheduleLimitMutuallys)
+                foreach (PkScheduleLimitMutually mutualLimit in pkScheduleLimitMutuallys)
                 {
-                    if (recourseId == pkscleim.LIMIT_TYPE_A_ID)
+                    if (recourseId == mutualLimit.LIMIT_TYPE_A_ID)
                     {
-                        listExcludeResourceIds.Add(pkscleim.LIMIT_TYPE_B_ID);
+                        listExcludeResourceIds.Add(mutualLimit.LIMIT_TYPE_B_ID);
                     }
-                    else if (recourseId == pkscleim.LIMIT_TYPE_B_ID)
+                    else if (recourseId == mutualLimit.LIMIT_TYPE_B_ID)
                     {
-                        listExcludeResourceIds.Add(pkscleim.LIMIT_TYPE_A_ID);
+                        listExcludeResourceIds.Add(mutualLimit.LIMIT_TYPE_A_ID);
                     }
                 }
             }
@@ -404,8 +404,8 @@ namespace RenbeZo.Services
                 // GetNotMeetScheduleWeekTimesNew then says whether the week would exceed its
                 // allowed count.
                 singleschedulegroup.Add(dropItem);
-                var obsultfFC = sic.GetNotMeetScheduleWeekTimesNew(singleschedulegroup, true);
-                if (obsultfFC.Count > 0)
+                var weekCountConflicts = sic.GetNotMeetScheduleWeekTimesNew(singleschedulegroup, true);
+                if (weekCountConflicts.Count > 0)
                 {
                     retweek.RemoveAt(i);
                     i--;

@@ -241,13 +241,13 @@ namespace RenbeZo.Services
         /// <summary>
         /// Adds one to planCount when RecycleBin holds a matching row for this course in the week;
         /// it adds nothing when there is none. The match needs the same class type, course code and
-        /// a non-empty AssoTId, and it skips adjusted rows. When ZhuanshuSolvora is off,
+        /// a non-empty AssoTId, and it skips adjusted rows. When PlanCountIgnoresAdminClass is off,
         /// AdminClassId must match as well.
         /// </summary>
         private void QitaSchedule(CourseInfo chunkCourse, int week, ref int planCount)
         {
             var predicate = DynamicLinqExtention.True<CourseInfo>();
-            if (CommonConst.ZhuanshuSolvora)
+            if (CommonConst.PlanCountIgnoresAdminClass)
             {
                 predicate = predicate.And(n => n.TeachClassType == chunkCourse.TeachClassType
                    && n.CourseCode == chunkCourse.CourseCode

@@ -291,12 +291,12 @@ namespace RenbeZo.Services
                     ConflictInfo conflict = new ConflictInfo();
                     // The candidate rooms are wrapped in a ScheduleResult so that the two-result
                     // message builder can intersect them with the existing row's rooms.
-                    ScheduleResult asd = new ScheduleResult();
-                    asd.classRoomIdStr = string.Join(",", classroomid);
-                    conflict.ConflictOne = asd;
+                    ScheduleResult candidateRooms = new ScheduleResult();
+                    candidateRooms.classRoomIdStr = string.Join(",", classroomid);
+                    conflict.ConflictOne = candidateRooms;
                     conflict.ConflictOther = cacheResult;
                     conflict.ConflictType = conflictType;
-                    conflict.ConflicReason = GenTimepointConflictReason(asd, cacheResult, conflictType);
+                    conflict.ConflicReason = GenTimepointConflictReason(candidateRooms, cacheResult, conflictType);
                     listConflicts.Add(conflict);
                 }
             }
@@ -1795,13 +1795,13 @@ namespace RenbeZo.Services
                 {
                     //冲突信息
                     List<ConflictInfo> conflicts = new List<ConflictInfo>();
-                    foreach (var sssss in sameCourse1)
+                    foreach (var sameTimeCourse in sameCourse1)
                     {
                         //行政班
-                        List<string> sameAdminclasss = sssss.AdminClassIds.Intersect(objectIds).Distinct().ToList();
+                        List<string> sameAdminclasss = sameTimeCourse.AdminClassIds.Intersect(objectIds).Distinct().ToList();
                         if (sameAdminclasss != null && sameAdminclasss.Count > 0)
                         {
-                            List<CourseInfo> sameCourseModels = CommonDataHelper.GetCollisionCourseModel(sameAdminclasss, sssss, CourseCollisionType.AdminClass);
+                            List<CourseInfo> sameCourseModels = CommonDataHelper.GetCollisionCourseModel(sameAdminclasss, sameTimeCourse, CourseCollisionType.AdminClass);
                             List<string> messages1 = CommonDataHelper.GroupRoomString(sameCourseModels, CourseCollisionType.AdminClass);
                             foreach (var message in messages1)
                             {
@@ -1814,10 +1814,10 @@ namespace RenbeZo.Services
                         }
 
                         //教师
-                        List<string> sameTeachers = sssss.TeacherId.Intersect(objectIds).Distinct().ToList();
+                        List<string> sameTeachers = sameTimeCourse.TeacherId.Intersect(objectIds).Distinct().ToList();
                         if (sameTeachers != null && sameTeachers.Count > 0)
                         {
-                            List<CourseInfo> sameCourseModels = CommonDataHelper.GetCollisionCourseModel(sameTeachers, sssss, CourseCollisionType.CourseMajorTeacher);
+                            List<CourseInfo> sameCourseModels = CommonDataHelper.GetCollisionCourseModel(sameTeachers, sameTimeCourse, CourseCollisionType.CourseMajorTeacher);
                             List<string> messages2 = CommonDataHelper.GroupRoomString(sameCourseModels, CourseCollisionType.CourseMajorTeacher);
                             foreach (var message in messages2)
                             {
@@ -1829,10 +1829,10 @@ namespace RenbeZo.Services
                             }
                         }
                         //教室
-                        List<string> sameClassrooms = sssss.ClassRoomId.Intersect(objectIds).Distinct().ToList();
+                        List<string> sameClassrooms = sameTimeCourse.ClassRoomId.Intersect(objectIds).Distinct().ToList();
                         if (sameClassrooms != null && sameClassrooms.Count > 0)
                         {
-                            List<CourseInfo> sameCourseModels = CommonDataHelper.GetCollisionCourseModel(sameClassrooms, sssss, CourseCollisionType.ClassRoom);
+                            List<CourseInfo> sameCourseModels = CommonDataHelper.GetCollisionCourseModel(sameClassrooms, sameTimeCourse, CourseCollisionType.ClassRoom);
                             List<string> messages = CommonDataHelper.GroupRoomString(sameCourseModels, CourseCollisionType.ClassRoom);
                             foreach (var message in messages)
                             {
@@ -1897,26 +1897,26 @@ namespace RenbeZo.Services
                 {
                     List<ConflictInfo> conflicts = new List<ConflictInfo>();
 
-                    foreach (var sssss in sameCourse1)
+                    foreach (var sameTimeCourse in sameCourse1)
                     {
                         //行政班
-                        List<string> sameAdminclasss = sssss.AdminClassIds.Distinct().Intersect(objectIds).Distinct().ToList();
+                        List<string> sameAdminclasss = sameTimeCourse.AdminClassIds.Distinct().Intersect(objectIds).Distinct().ToList();
                         if (sameAdminclasss != null && sameAdminclasss.Count > 0)
                         {
-                            collisionAdminclasss.AddRange(CommonDataHelper.GetCollisionCourseModel(sameAdminclasss, sssss, CourseCollisionType.AdminClass));
+                            collisionAdminclasss.AddRange(CommonDataHelper.GetCollisionCourseModel(sameAdminclasss, sameTimeCourse, CourseCollisionType.AdminClass));
 
                         }
                         //教师
-                        List<string> sameTeachers = sssss.TeacherId.Distinct().Intersect(objectIds).Distinct().ToList();
+                        List<string> sameTeachers = sameTimeCourse.TeacherId.Distinct().Intersect(objectIds).Distinct().ToList();
                         if (sameTeachers != null && sameTeachers.Count > 0)
                         {
-                            collisionTeachers.AddRange(CommonDataHelper.GetCollisionCourseModel(sameTeachers, sssss, CourseCollisionType.CourseMajorTeacher));
+                            collisionTeachers.AddRange(CommonDataHelper.GetCollisionCourseModel(sameTeachers, sameTimeCourse, CourseCollisionType.CourseMajorTeacher));
                         }
                         //教室
-                        List<string> sameClassrooms = sssss.ClassRoomId.Distinct().Intersect(objectIds).Distinct().ToList();
+                        List<string> sameClassrooms = sameTimeCourse.ClassRoomId.Distinct().Intersect(objectIds).Distinct().ToList();
                         if (sameClassrooms != null && sameClassrooms.Count > 0)
                         {
-                            collisionClassrooms.AddRange(CommonDataHelper.GetCollisionCourseModel(sameClassrooms, sssss, CourseCollisionType.ClassRoom));
+                            collisionClassrooms.AddRange(CommonDataHelper.GetCollisionCourseModel(sameClassrooms, sameTimeCourse, CourseCollisionType.ClassRoom));
                         }
 
                     }

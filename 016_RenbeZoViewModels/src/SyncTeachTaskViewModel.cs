@@ -730,13 +730,13 @@ namespace RenbeZo.ViewModels
 
                         var courses = GlobalModule.QueryMainGridAfterWeek(0, true, null, true);
 
-                        List<string> nnn = oldcourses.Select(M => M.ID).ToList();
+                        List<string> subsectionIds = oldcourses.Select(M => M.ID).ToList();
 
                         // IDs of open, fully set subsections that were not in the pre-sync
                         // snapshot, meaning subsections added by this sync.
-                        nnn = CommonDataHelper.Subsections.FindAll(M => M.IS_CLOSE != "1" && M.IS_SETTING_OVER == "1").ToList().Select(M => M.ID).ToList().Except(nnn).ToList();
+                        subsectionIds = CommonDataHelper.Subsections.FindAll(M => M.IS_CLOSE != "1" && M.IS_SETTING_OVER == "1").ToList().Select(M => M.ID).ToList().Except(subsectionIds).ToList();
 
-                        foreach (string itemId in nnn)
+                        foreach (string itemId in subsectionIds)
                         {
                             Console.WriteLine("进入");
                             PkSubsection item = CommonDataHelper.Subsections.Find(M => M.ID.Equals(itemId));

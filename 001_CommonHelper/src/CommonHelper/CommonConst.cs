@@ -66,7 +66,7 @@ public static class CommonConst
     /// <summary>
     /// 开启时计划课时统计按课程匹配回收站课程，不比较行政班
     /// </summary>
-    public static bool ZhuanshuSolvora = false;
+    public static bool PlanCountIgnoresAdminClass = false;
 
     /// <summary>
     /// 当课表有忙课列改变时，当前鼠标所在的是本地课程课表

@@ -306,11 +306,11 @@ namespace RenbeZo
 
             Messenger.Default.Register<string>(this, MessengerTokenEnum.OpenAboutYNView, M =>
             {
-                AboutYNView dumpy = new AboutYNView();
-                AboutYNViewModel dpu = new AboutYNViewModel();
-                dumpy.DataContext = dpu;
-                SetWindowOwner(dumpy);
-                dumpy.ShowDialog();
+                AboutYNView aboutView = new AboutYNView();
+                AboutYNViewModel aboutViewModel = new AboutYNViewModel();
+                aboutView.DataContext = aboutViewModel;
+                SetWindowOwner(aboutView);
+                aboutView.ShowDialog();
             });
         }
 
