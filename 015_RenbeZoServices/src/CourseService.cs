@@ -72,16 +72,15 @@ namespace RenbeZo.Services
                 assign.Remark = new List<string>();
                 if (reasons!=null&&reasons.Count()>0)
                 {
-                    bool canArrange = false;
+                    bool isBlocked = false;
                     foreach (var reason in reasons)
                     {
                         // A reason blocks the course when it sits exactly on the target weekday,
                         // section and time type. It also blocks when its first conflict is
-                        // NotLeisure, whatever its position. Despite its name, canArrange being
-                        // true means "cannot arrange".
+                        // NotLeisure, whatever its position.
                         if ((reason.WeekDay == cc.WeekDay && reason.Knob == cc.Section && reason.TimeType == cc.TimeType) || reason.Confilicts != null &&( reason.Confilicts.Count > 0 && reason.Confilicts.FirstOrDefault().ConflictType == Enum_ConflictType.NotLeisure))
                         {
-                            canArrange = true;
+                            isBlocked = true;
                             assign.AnalyseResult = Models.Enums.AnalyseResult.No;
                             if (reason.Reasons != null && reason.Reasons.Count >= 1)
                             {
@@ -98,7 +97,7 @@ namespace RenbeZo.Services
                     }
                     // Reasons were found, but none hit this slot and none was NotLeisure, so the
                     // course still counts as schedulable.
-                    if (!canArrange)
+                    if (!isBlocked)
                     {
 
                         assign.Remark.Add("可排");

@@ -11,7 +11,6 @@ using RenbeZo.IServices;
 using RenbeZo.Models;
 using RenbeZo.Models.Enums;
 using RenbeZo.Models.View;
-using TimerTypeEnum = RenbeZo.Models.Enums.TimeTypeEnum;
 
 namespace RenbeZo.Services
 {
@@ -156,9 +155,9 @@ namespace RenbeZo.Services
                     #region 二、查找并且过滤
 
                     List<CourseInfo> latticeOne = colCourses.Where(c => (c.WeekDay == day1) && (c.Knob == knob1)
-                                                                        && (c.TimeType == (TimerTypeEnum)timeType1) && c.Week == week).ToList();
+                                                                        && (c.TimeType == (TimeTypeEnum)timeType1) && c.Week == week).ToList();
                     List<CourseInfo> latticeTwo = colCourses.Where(c => (c.WeekDay == day2) && (c.Knob == knob2)
-                                                                        && (c.TimeType == (TimerTypeEnum)timeType2) && c.Week == week).ToList();
+                                                                        && (c.TimeType == (TimeTypeEnum)timeType2) && c.Week == week).ToList();
 
                     // A cell counts as locked when any entry with a teach-class id has a LockType
                     // other than 1. Such a week is skipped entirely and the other weeks still go

@@ -9,7 +9,6 @@ using RenbeZo.IServices;
 using RenbeZo.Models;
 using RenbeZo.Models.Enums;
 using RenbeZo.Models.View;
-using TCLockEnumerator = RenbeZo.Models.Enums.LockTypeEnum;
 
 namespace RenbeZo.Services
 {
@@ -123,7 +122,7 @@ namespace RenbeZo.Services
                 for (int i = 0; i < lstdragitem.Count; i++)
                 {
                     var v = lstdragitem[i];
-                    var a = v.lockType == (int)TCLockEnumerator.LOCK_USER &&
+                    var a = v.lockType == (int)LockTypeEnum.LOCK_USER &&
                                string.IsNullOrEmpty(v.subsectionId) &&
                                v.userId == user;
                     if (a)
@@ -519,7 +518,7 @@ namespace RenbeZo.Services
                     // Drops user-locked placeholder rows that have no subsection or teach class.
                     // Only those linked to the dragged lesson's resources and owned by the current
                     // user are dropped.
-                    var temp = courses.Where(c => c != null && c.LockType == (int)TCLockEnumerator.LOCK_USER && string.IsNullOrEmpty(c.SubSectionId) && string.IsNullOrEmpty(c.TeachClassId) && ((c.AdminClassIds != null && c.AdminClassIds.Intersect(ids).Count() > 0) || (c.TeacherId != null && c.TeacherId.Intersect(ids).Count() > 0) || (c.ClassRoomId != null && c.ClassRoomId.Intersect(ids).Count() > 0))).Where(c => c.ScheduleUserId == CommonConst.UserId);
+                    var temp = courses.Where(c => c != null && c.LockType == (int)LockTypeEnum.LOCK_USER && string.IsNullOrEmpty(c.SubSectionId) && string.IsNullOrEmpty(c.TeachClassId) && ((c.AdminClassIds != null && c.AdminClassIds.Intersect(ids).Count() > 0) || (c.TeacherId != null && c.TeacherId.Intersect(ids).Count() > 0) || (c.ClassRoomId != null && c.ClassRoomId.Intersect(ids).Count() > 0))).Where(c => c.ScheduleUserId == CommonConst.UserId);
                     List<string> dels = temp.Select(c => c.ScheduleResultId).ToList();
                     if (dels != null)
                     {

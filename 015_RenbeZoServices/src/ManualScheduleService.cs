@@ -11,7 +11,6 @@ using RenbeZo.Models.Enums;
 using System.Data;
 using RenbeZo.Global;
 using LinqKit;
-using DynamicLinqExtention = LinqKit.PredicateBuilder;
 namespace RenbeZo.Services
 {
     /// <summary>
@@ -246,7 +245,7 @@ namespace RenbeZo.Services
         /// </summary>
         private void QitaSchedule(CourseInfo chunkCourse, int week, ref int planCount)
         {
-            var predicate = DynamicLinqExtention.True<CourseInfo>();
+            var predicate = PredicateBuilder.True<CourseInfo>();
             if (CommonConst.PlanCountIgnoresAdminClass)
             {
                 predicate = predicate.And(n => n.TeachClassType == chunkCourse.TeachClassType

@@ -348,12 +348,10 @@ namespace RenbeZo.Services
             List<string> intersectOnes = new List<string>();
             List<string> intersecOthers = new List<string>();
 
-            string courseName = string.Empty;
+            string classNames = string.Empty;
             string teaName = string.Empty;
-            string courseName2 = string.Empty;
-            // Despite the name, roomName2 holds the other lesson's course name. The room-clash
-            // messages below use it as the course.
-            string roomName2 = CommonDataHelper.GetCourseName(other.CourseId);
+            string adminClassName = string.Empty;
+            string otherCourseName = CommonDataHelper.GetCourseName(other.CourseId);
             string teaName2 = string.Empty;
             string classRoomStr = "无需教室";
             //先判断教室是否安排，如果是在判断时间节点是否冲突
@@ -401,15 +399,15 @@ namespace RenbeZo.Services
 
                     // The class names of `one` are concatenated with no separator. A null class
                     // string on `one` throws here.
-                    string[] academys = one.adminClassIdStr.Split(',');
-                    if (academys != null && academys.Count() > 0)
+                    string[] adminClassIds = one.adminClassIdStr.Split(',');
+                    if (adminClassIds != null && adminClassIds.Count() > 0)
                     {
-                        foreach (var id in academys)
+                        foreach (var id in adminClassIds)
                         {
-                            ClassInfo academy = CommonDataHelper.GetAdminClass(id);
-                            if (academy != null)
+                            ClassInfo adminClass = CommonDataHelper.GetAdminClass(id);
+                            if (adminClass != null)
                             {
-                                courseName += academy.Name;
+                                classNames += adminClass.Name;
                             }
 
                         }
@@ -422,7 +420,7 @@ namespace RenbeZo.Services
                     {
 
                         string format = "\" {0}\"已安排\"{1}\"的\"{2}\"({3})";
-                        desc = string.Format(format, at, courseName, other.CourseName, classRoomStr);
+                        desc = string.Format(format, at, classNames, other.CourseName, classRoomStr);
                     }
                     else
                     {
@@ -438,8 +436,8 @@ namespace RenbeZo.Services
                     at = "班级";
                     foreach (var admClassId in intersecs)
                     {
-                        courseName2 = GetAdminClassName(admClassId);
-                        intersectNames.Add(courseName2);
+                        adminClassName = GetAdminClassName(admClassId);
+                        intersectNames.Add(adminClassName);
                     }
                     List<string> teas = new List<string>();
 
@@ -482,18 +480,18 @@ namespace RenbeZo.Services
                     }
                     #region 场景：A课程1节，有1个班级，B课程占用1节，1节3个班级。班级和教室一起计算冲突
                     // For a room clash, the other lesson's class names are concatenated into
-                    // courseName and shown as the owner of the clash.
+                    // classNames and shown as the owner of the clash.
                     if (!string.IsNullOrEmpty(other.adminClassIdStr))
                     {
-                        string[] otherAcademys = other.adminClassIdStr.Split(',');
-                        if (otherAcademys != null && otherAcademys.Count() > 0)
+                        string[] otherAdminClassIds = other.adminClassIdStr.Split(',');
+                        if (otherAdminClassIds != null && otherAdminClassIds.Count() > 0)
                         {
-                            foreach (var id in otherAcademys)
+                            foreach (var id in otherAdminClassIds)
                             {
-                                ClassInfo academy = CommonDataHelper.GetAdminClass(id);
-                                if (academy != null)
+                                ClassInfo adminClass = CommonDataHelper.GetAdminClass(id);
+                                if (adminClass != null)
                                 {
-                                    courseName += academy.Name;
+                                    classNames += adminClass.Name;
                                 }
 
                             }
@@ -528,12 +526,12 @@ namespace RenbeZo.Services
                     if (other.courseType != ElectiveTypeEnum.AnyElective)
                     {
                         string format = "\"{0}\"已安排\"{1}\"的\"{2}\"({3})";
-                        desc = string.Format(format, string.Join(",", intersectNames), courseName, roomName2, string.Join(",", teas2));
+                        desc = string.Format(format, string.Join(",", intersectNames), classNames, otherCourseName, string.Join(",", teas2));
                     }
                     else
                     {
                         string format = "\"{0}\"已安排\"{1}\"({2})";
-                        desc = string.Format(format, string.Join(",", intersectNames), roomName2, string.Join(",", teas2));
+                        desc = string.Format(format, string.Join(",", intersectNames), otherCourseName, string.Join(",", teas2));
                     }
                     break;
             }
