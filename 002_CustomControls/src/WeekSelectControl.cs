@@ -419,8 +419,8 @@ namespace CustomControls
             {
                 // The combos start out spanning the whole filtered range, so the default selection
                 // is every listed week.
-                startWeekComboBox.SelectedValue = (int) lstWeek.First().Id;
-                endWeekComboBox.SelectedValue = (int) lstWeek.Last().Id;
+                startWeekComboBox.SelectedValue = lstWeek.First().Id;
+                endWeekComboBox.SelectedValue = lstWeek.Last().Id;
             }
             // Handlers are attached again only after the initial selection is set, so those
             // assignments do not write back to the properties.

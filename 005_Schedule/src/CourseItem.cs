@@ -567,7 +567,7 @@ namespace Schedule
             mContainer = GetChildObject<Border>(this, "Container").Child as Grid;
             mInvalid = GetChildObject<Grid>(this, "Invalid");
             mLockImage = GetChildObject<Image>(this, "Lock");
-            mPopResaon = GetChildObject<Popup>(this, "popReason") as Popup;
+            mPopResaon = GetChildObject<Popup>(this, "popReason");
             mTKBorder = GetChildObject<Border>(this, "bor_tkDom");
             // In the relation-schedule layout the lock, flag and reserve icons shrink to 8x8. This
             // runs only at template time, so changing IsRelationSchedule later does not resize
@@ -578,7 +578,7 @@ namespace Schedule
                 mLockImage.Height = 8;
                 mLockImage.Margin = new Thickness(2, 2, 0, 0);
             }
-            StackPanel right = GetChildObject<StackPanel>(this, "rightContainer") as StackPanel;
+            StackPanel right = GetChildObject<StackPanel>(this, "rightContainer");
             mFlagImage = GetChildObject<Image>(this, "Flag");
             if (mFlagImage != null && IsRelationSchedule)
             {
@@ -593,7 +593,7 @@ namespace Schedule
                 mReserveImage.Height = 8;
                 mReserveImage.Margin = new Thickness(0);
             }
-            mPastSelect = GetChildObject<Image>(this, "Pastselected") as Image;
+            mPastSelect = GetChildObject<Image>(this, "Pastselected");
             mCourses = GetChildObject<Image>(this, "imgCoursesLogo");
         }
 

@@ -776,7 +776,7 @@ GROUP BY p.ID;";
                                     // columns must be filled on every group's first row.
                                     electiveType = int.Parse(item1["ELECTIVE_TYPE"].ToString());
                                     iWeekType = int.Parse(item1["WeekType"].ToString());
-                                    if (iWeekType == 4 && StartArrangeWeek == 0)
+                                    if (iWeekType == (int)WeekTypeEnum.ScheduledNumber && StartArrangeWeek == 0)
                                     {
                                         // For week type 4, the start week is the earliest
                                         // scheduled week in the group, or 0 when nothing is
@@ -796,15 +796,15 @@ GROUP BY p.ID;";
                                     // keeps weeks with the same parity as the start week. Example:
                                     // start week 3 keeps 5, 7, 9. With start week 0, only even
                                     // weeks pass.
-                                    if (iWeekType == 2 && iWeekIndex % 2 == 0)
+                                    if (iWeekType == (int)WeekTypeEnum.Odd && iWeekIndex % 2 == 0)
                                     {
                                         continue;
                                     }
-                                    else if (iWeekType == 3 && iWeekIndex % 2 == 1)
+                                    else if (iWeekType == (int)WeekTypeEnum.Even && iWeekIndex % 2 == 1)
                                     {
                                         continue;
                                     }
-                                    else if (iWeekType == 4 && (iWeekIndex % 2) != (StartArrangeWeek % 2))
+                                    else if (iWeekType == (int)WeekTypeEnum.ScheduledNumber && (iWeekIndex % 2) != (StartArrangeWeek % 2))
                                     {
                                         continue;
                                     }

@@ -909,8 +909,8 @@ namespace RenbeZo.Services
             
             // Splits the whole term span into blocks of LoopDays days, rounding up. Example: a
             // 100-day span with LoopDays 7 gives 14 full blocks and 2 days left over, so 15 weeks.
-            int weeks = (int)((endDate.Value - beginDate.Value).Days / weekindex);
-            int reminder = (int)(endDate.Value - beginDate.Value).Days % weekindex;
+            int weeks = (endDate.Value - beginDate.Value).Days / weekindex;
+            int reminder = (endDate.Value - beginDate.Value).Days % weekindex;
             if (reminder > 0)
             {
                 weeks++;

@@ -280,7 +280,7 @@ namespace RenbeZo.Services
             if (dropItem != null)
             {
                 //目标课程信息都为拖动课程信息，只有objIds和teahcclassIds
-                dropcinfo = (CourseInfo)dropItem.Clone();//目标课程信息都为拖动课程信息
+                dropcinfo = dropItem.Clone();//目标课程信息都为拖动课程信息
                 // The target copy takes the dragged lesson's time. It is later filtered on its own
                 // fields, which now hold that time.
                 dropcinfo.WeekDay = dragitem.WeekDay;

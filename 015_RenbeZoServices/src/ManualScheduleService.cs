@@ -26,7 +26,7 @@ namespace RenbeZo.Services
         /// The instance is fetched from ServiceConflicts every time this property is read; no copy
         /// is kept here.
         /// </summary>
-        private PkWeekcourseDetectingService wcds { get { PkWeekcourseDetectingService pws = null; pws = ServiceConflicts.PkWeekcourseDetectingInstance; return pws; } }
+        private PkWeekcourseDetectingService wcds { get { return ServiceConflicts.PkWeekcourseDetectingInstance; } }
         private ServiceMiddleCourseGridDao daoServiceMiddleCourseGrid = new ServiceMiddleCourseGridDao();
         private ServiceMiddleToolDao daoMiddleTool = new ServiceMiddleToolDao();
         private LoadDataService lds = new LoadDataService();

@@ -78,7 +78,7 @@ namespace RenbeZo.Services
         {
             IPkResultService pkService = new PKResultService2();
             pkService.Clear();
-            var courses = pkService.GetItemData(CommonConst.TermId, TreeItemType.TeachClass, include_pktotal: true, teachClassId: CommonConst.AdminDomainTeachClassId) as IEnumerable<PkResultItemModel>;
+            var courses = pkService.GetItemData(CommonConst.TermId, TreeItemType.TeachClass, include_pktotal: true, teachClassId: CommonConst.AdminDomainTeachClassId);
             if (courses != null && courses.Count() > 0)
             {
                 return true;

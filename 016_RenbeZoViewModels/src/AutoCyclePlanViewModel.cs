@@ -274,7 +274,7 @@ namespace RenbeZo.ViewModels
                 return;
             }
 
-            var time = techPlanRational as TechPlanRational;
+            var time = techPlanRational;
             // Scheduling goes ahead only when no class, classroom or teacher is over its weekly
             // hour limit. For example, counts 0/0/0 continue, while 2/0/1 stops and shows the
             // limit message.

@@ -826,7 +826,7 @@ namespace RenbeZo.ViewModels
 
                         // Marks the slot matching the last selected day and knob, so the selection
                         // shows in each related timetable.
-                        var aa = forItemCourseItemEntitys.FirstOrDefault(n => n.WeekDay == mSelectedWeekDay && mSelectedKnob == (int)n.ViewSection);
+                        var aa = forItemCourseItemEntitys.FirstOrDefault(n => n.WeekDay == mSelectedWeekDay && mSelectedKnob == n.ViewSection);
                         if (aa != null)
                         {
                             aa.IsSync = true;
@@ -920,7 +920,7 @@ namespace RenbeZo.ViewModels
                         ScheduleHelper.CourseItemEntityRefresh(forItemCourseItemEntitys, ReasonInfoCollection, true);
 
                         // Same selected-slot marking as for teachers.
-                        var aa = forItemCourseItemEntitys.FirstOrDefault(n => n.WeekDay == mSelectedWeekDay && mSelectedKnob == (int)n.ViewSection);
+                        var aa = forItemCourseItemEntitys.FirstOrDefault(n => n.WeekDay == mSelectedWeekDay && mSelectedKnob == n.ViewSection);
                         if (aa != null)
                         {
                             aa.IsSync = true;
@@ -1010,7 +1010,7 @@ namespace RenbeZo.ViewModels
                         ScheduleHelper.CourseItemEntityRefresh(forItemCourseItemEntitys, ReasonInfoCollection, true);
 
                         // Same selected-slot marking as for teachers.
-                        var aa = forItemCourseItemEntitys.FirstOrDefault(n => n.WeekDay == mSelectedWeekDay && mSelectedKnob == (int)n.ViewSection);
+                        var aa = forItemCourseItemEntitys.FirstOrDefault(n => n.WeekDay == mSelectedWeekDay && mSelectedKnob == n.ViewSection);
                         if (aa != null)
                         {
                             aa.IsSync = true;

@@ -21,7 +21,7 @@ namespace RenbeZo.Views
         {
             foreach (Window win in Application.Current.Windows)
             {
-                (win as Window).Close();
+                win.Close();
             }
         }
 
