@@ -1,6 +1,6 @@
-// Stand-in for the school platform server at CommonConst.Url that RenbeZo (014 ServiceV8), V8PKLoginTool (008 ServiceV8)
-// and 006 UpdateDetection call: oauth/token.htm, third/pkClient/*.htm, third/version/*.htm, two browser pages and the update
-// service's update/*.htm. School, terms, base data, teaching plan and the program's versions with their packages come from
+// Stand-in for the school platform server at CommonConst.Url that RenbeZo (RenbeZo.ServiceClient's ServiceV8),
+// V8PKLoginTool (V8PKLoginTool.ServiceClient's ServiceV8) and UpdateDetection call: oauth/token.htm,
+// third/pkClient/*.htm, third/version/*.htm, two browser pages and the update service's update/*.htm. School, terms, base data, teaching plan and the program's versions with their packages come from
 // data.json; everything users send is kept in memory.
 using System;
 using System.Collections.Generic;

@@ -46,8 +46,8 @@ namespace RenbeZo.Tests
             // The program reads it from its App.config (milliseconds).
             new ConfigService().AddSetting("AutoPlanCouseTime", "60000");
             string shipped = AppDomain.CurrentDomain.BaseDirectory;
-            while (!Directory.Exists(Path.Combine(shipped, "010_RenbeZo"))) shipped = Path.GetDirectoryName(shipped);
-            shipped = Path.Combine(shipped, "010_RenbeZo", "src", "RenbeZo", "AutoPkJar");
+            while (!Directory.Exists(Path.Combine(shipped, "RenbeZo", "AutoPkJar"))) shipped = Path.GetDirectoryName(shipped);
+            shipped = Path.Combine(shipped, "RenbeZo", "AutoPkJar");
             Directory.CreateDirectory(Jar);
             foreach (string file in Directory.GetFiles(shipped))
             {

@@ -10,7 +10,7 @@ using Xunit;
 namespace RenbeZo.Tests
 {
     /// <summary>
-    /// 004's download helper fetching the update package that the stand-in offers. The update check itself
+    /// UpdateDepend.Common's download helper fetching the update package that the stand-in offers. The update check itself
     /// (UpdateDetectionHelper) can't be loaded under Mono: its field updateWindow is a WPF Window.
     /// </summary>
     [Collection("server")]
