@@ -122,7 +122,7 @@ namespace RenbeZo.Dao
             // counts as complete, because 0 <= already.
             int totalWeekHour = int.MaxValue;
             int alreadyWeekHour = 0;
-            var dictfFailedCheck = new Dictionary<string, bool>();
+            var completeById = new Dictionary<string, bool>();
             dictFailedIds.Clear();
 
             foreach (DataRow dr in alldata.Rows)
@@ -140,18 +140,18 @@ namespace RenbeZo.Dao
                         var adminIds = DataHelper.SpliteData(dr["adminIds"]);
                         if (adminIds != null)
                         {
-                            Check(adminIds, isComplete, ref dictfFailedCheck);
+                            Check(adminIds, isComplete, ref completeById);
                         }
                         break;
                     case ViewLevelEnum.Teacher:
                         var teacherIds = DataHelper.TeacherSpliteData(dr["MajorTeacher"], dr["AdjuvantTeacher"]);
-                        Check(teacherIds, isComplete, ref dictfFailedCheck);
+                        Check(teacherIds, isComplete, ref completeById);
                         break;
                     case ViewLevelEnum.Room:
                         var roomIds = DataHelper.SpliteData(dr["ClassRoomID"]);
                         if (roomIds != null)
                         {
-                            Check(roomIds, isComplete, ref dictfFailedCheck);
+                            Check(roomIds, isComplete, ref completeById);
                         }
                         break;
                     // Course level collects nothing, so it always returns an empty map.
@@ -160,7 +160,7 @@ namespace RenbeZo.Dao
                 }
             }
 
-            return dictfFailedCheck;
+            return completeById;
         }
 
         /// <summary>

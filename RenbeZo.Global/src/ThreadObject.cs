@@ -137,11 +137,11 @@ namespace RenbeZo.Global
             {
                 if (delList != null && delList.Count > 0)
                 {
-                    var Spredel = delList.Find(c => c.id == item.id);
-                    if (Spredel != null && Spredel.userId != item.userId)
+                    var storedRow = delList.Find(c => c.id == item.id);
+                    if (storedRow != null && storedRow.userId != item.userId)
                     {
-                        Log.SaveAs(typeof(GlobalModule), "#84# UpdateSchedule 非法# id=" + item.id + " , 源User=" + Spredel.userId + "，更改后User=" + item.userId);
-                        item.userId = Spredel.userId;
+                        Log.SaveAs(typeof(GlobalModule), "#84# UpdateSchedule 非法# id=" + item.id + " , 源User=" + storedRow.userId + "，更改后User=" + item.userId);
+                        item.userId = storedRow.userId;
                     }
                 }
 

@@ -1002,15 +1002,15 @@ namespace RenbeZo.Services
                 {
                     // Each child is copied into a new ScheduleResult, so the returned entries are
                     // separate objects from the model's children.
-                    ScheduleResult sule = new ScheduleResult();
-                    sule.CourseId = cs.CourseId;
-                    sule.adminClassIdStr = cs.AdminClassId;
-                    sule.majorTeaIdStr = cs.MajorTeacherIds;
-                    sule.adjuvantTeaIdStr = cs.AdjuvantTeacherIds;
-                    sule.classRoomIdStr = cs.ClassRoomIds;
-                    sule.courseType = cs.ELECTIVE_TYPE;
-                    sule.teachclassId = cs.TeachClassId;
-                    sule.isAdjust = cs.isAdjust;
+                    ScheduleResult childResult = new ScheduleResult();
+                    childResult.CourseId = cs.CourseId;
+                    childResult.adminClassIdStr = cs.AdminClassId;
+                    childResult.majorTeaIdStr = cs.MajorTeacherIds;
+                    childResult.adjuvantTeaIdStr = cs.AdjuvantTeacherIds;
+                    childResult.classRoomIdStr = cs.ClassRoomIds;
+                    childResult.courseType = cs.ELECTIVE_TYPE;
+                    childResult.teachclassId = cs.TeachClassId;
+                    childResult.isAdjust = cs.isAdjust;
                     switch (type)
                     {
                         case CourseCollisionType.AdminClass:
@@ -1021,7 +1021,7 @@ namespace RenbeZo.Services
                                 {
                                     if (objIds.Contains(id))
                                     {
-                                        list.Add(sule);
+                                        list.Add(childResult);
                                     }
                                 }
                             }
@@ -1030,7 +1030,7 @@ namespace RenbeZo.Services
                         case CourseCollisionType.Room:
                             if (!string.IsNullOrEmpty(cs.ClassRoomIds) && cs.ClassRoomIds.Split(',').Any(id => objIds.Contains(id)))
                             {
-                                list.Add(sule);
+                                list.Add(childResult);
                             }
                             break;
 
@@ -1042,7 +1042,7 @@ namespace RenbeZo.Services
                                 {
                                     if (objIds.Contains(id))
                                     {
-                                        list.Add(sule);
+                                        list.Add(childResult);
                                     }
                                 }
                             }
