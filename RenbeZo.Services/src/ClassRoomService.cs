@@ -88,11 +88,10 @@ namespace RenbeZo.Services
                 if (RemovalTcIds == null)
                     RemovalTcIds = new List<string>();
 
-                // Conflicts are checked one room at a time. The first call fills Courses with the
-                // cell's rows, and the later calls reuse it as their cache.
+                // Conflicts are checked one room at a time, each with the same excluded teaching
+                // classes. The first call fills Courses with the cell's rows, and the later calls
+                // reuse it as their cache.
                 reasons = ManualScheduleService.Instance.SearchReasonsByOneLattice(courseItemEntity, dropitem, week, new List<string>() { item.KeyId}, RemovalTcIds, ref Courses);
-
-                RemovalTcIds.Clear();
 
                 if (reasons != null && reasons.Count() > 0)
                 {
@@ -103,7 +102,7 @@ namespace RenbeZo.Services
                         {
                             // Only classroom-related conflict types go into the remark. Teacher or
                             // class conflicts leave a room marked as available.
-                            if (conlic.ConflictType == Enum_ConflictType.ClassRoomSize || conlic.ConflictType == Enum_ConflictType.ClassRoomType ||
+                            if (conlic.ConflictType == Enum_ConflictType.ClassRoom || conlic.ConflictType == Enum_ConflictType.ClassRoomSize || conlic.ConflictType == Enum_ConflictType.ClassRoomType ||
                                 conlic.ConflictType == Enum_ConflictType.ClassRoomBan ||
                                 conlic.ConflictType == Enum_ConflictType.ClassRoomMutually || conlic.ConflictType == Enum_ConflictType.ClassRoomConflict ||
                                 conlic.ConflictType == Enum_ConflictType.ClassRoomLimit
@@ -123,6 +122,8 @@ namespace RenbeZo.Services
                 }
                 list.Add(crs);
             }
+            if (RemovalTcIds != null)
+                RemovalTcIds.Clear();
             if (Courses != null) {
                 // Clears the list returned by the service. If that list is shared with
                 // ManualScheduleService, the clear affects it as well.

@@ -79,5 +79,21 @@ namespace RenbeZo.Tests
             Assert.Equal(1L, System.Convert.ToInt64(SQLiteDBHelper.Instance.ExecuteScalar("select count(*) from PK_SCHEDULE_RESULTS_CLIENT_OPERATE_RECORD where PK_SCHEDULE_RESULTS_CLIENT_ID=@id",
                 new[] { new System.Data.SQLite.SQLiteParameter("@id", id) })));
         }
+
+        /// <summary>
+        /// 高一(2)班语文 also has Monday's 3rd section, in room 102; the room choice leaves that teaching class out.
+        /// </summary>
+        [Fact]
+        public void RoomChoiceLeavesTheExcludedTeachingClassOutInEveryRoom()
+        {
+            ServiceWorld.Lesson("tc4", 3, 1, 3, "ac2", "t3", "r102");
+            string id = ServiceWorld.Lesson("tc2", 3, 1, 4, "ac1", "t2", "r101");
+            var lesson = ServiceWorld.Week(3).Single(c => c.ScheduleResultId == id);
+
+            var rooms = new ClassRoomService { RemovalTcIds = new List<string> { "tc4" } }.GetClassRoomByCourseInfo(Monday3(lesson), lesson);
+
+            Assert.Equal(AnalyseResult.InUse, rooms.Single(r => r.KeyId == "r101").AnalyseResult);
+            Assert.Equal(AnalyseResult.Normal, rooms.Single(r => r.KeyId == "r102").AnalyseResult);
+        }
     }
 }
