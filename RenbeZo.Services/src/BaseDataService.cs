@@ -158,6 +158,11 @@ namespace RenbeZo.Services
             IEnumerable<PlatformSysClassRoom> lstClassRoom = baseDao.QueryAllClassRoom();
             this.ClassRoomData = this.ConvertToDictionay<PlatformSysClassRoom>(lstClassRoom);
             this.lstClassRoomData = lstClassRoom;
+
+            //行政班关联教学班信息
+            IEnumerable<CoursePlanTeachingAdminClass> lstAdminClass = baseDao.GetPlatformSysAdminClass(CommonConst.TermId);
+            this.AdminClassData = this.ConvertToDictionay<CoursePlanTeachingAdminClass>(lstAdminClass);
+            this.lstAdminClassData = lstAdminClass;
         }
 
 
@@ -196,11 +201,11 @@ namespace RenbeZo.Services
             }
         }
 
-        public PkSubsection GetTeachClass(string id)
+        public PkTeachClass GetTeachClass(string id)
         {
             if (this.PkTeachClassData.ContainsKey(id))
             {
-                return this.PkSubsectionData[id];
+                return this.PkTeachClassData[id];
             }
             return null;
         }

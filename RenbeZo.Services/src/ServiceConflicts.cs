@@ -1969,9 +1969,9 @@ namespace RenbeZo.Services
                     return courseInfo.ClassRoomId.Contains(objectId);
                 case ViewLevelEnum.ByTeacher:
                     return courseInfo.TeacherId.Contains(objectId);
-                // The course view matches on teacher ids, the same as the teacher view.
+                // The course view's objects are teaching classes, as in the course tab's tree.
                 case ViewLevelEnum.ByCourse:
-                    return courseInfo.TeacherId.Contains(objectId);
+                    return courseInfo.TeachClassIds.Contains(objectId);
                 // Unknown view levels match nothing, so their courses are left out of every check.
                 default:
                     return false;

@@ -46,6 +46,7 @@ namespace RenbeZo.Tests
         {
             ServiceWorld.Select(ViewLevelEnum.teachTaskLevel, "tc3", 11);
             ServiceWorld.Lesson("tc3", 11, 2, 2, "ac1", "t3", "r101");
+            ServiceWorld.Lesson("tc4", 11, 2, 2, "ac2", "t3", "r102");
             var tree = new TreeViewModel(ViewLevelEnum.teachTaskLevel, "courseTab");
             tree.SearchTree();
             var tab = tree.TreeViewObject;
@@ -60,7 +61,17 @@ namespace RenbeZo.Tests
             vm.ViewObject.ObjectId = "tc3";
             vm.ViewObject.SelectedWeeklyInfo = ScheduleHelper.ToWeekly(18).Single(w => w.KeyId == 11);
             vm.Search();
-            Assert.Equal("tc3", vm.ViewObject.CourseSource.Items.Single(c => c.WeekDay == 2 && c.Section == 2 && c.TimeType == TimeTypeEnum.AM).Courses.Single().TeachClassId);
+            var cell = vm.ViewObject.CourseSource.Items.Single(c => c.WeekDay == 2 && c.Section == 2 && c.TimeType == TimeTypeEnum.AM);
+            Assert.Equal("tc3", cell.Courses.Single().TeachClassId);
+            // 王芳 t3 teaches 高一(2)班 then too.
+            Assert.True(cell.IsClash);
+        }
+
+        [Fact]
+        public void BaseDataFindsTeachingAndAdminClassesById()
+        {
+            Assert.Equal("高一(1)班语文", BaseDataService.Instance.GetTeachClass("tc1").TEACH_CLASS_NAME);
+            Assert.Equal("ac1", BaseDataService.Instance.GetAdminClass("ac1").ID);
         }
     }
 
