@@ -481,7 +481,7 @@ namespace RenbeZo.Models
 
     /// <summary>
     /// Dictionary entry. Only the four DataMember fields come from the reply. STATUS always returns
-    /// 1 and IS_DEL always false, whatever the reply holds.
+    /// 0 (normal) and IS_DEL always false, whatever the reply holds.
     /// </summary>
     [DataContract, System.ComponentModel.Description("PLATFORM_COMMON_DICTIONARY")]
     public class DictionaryVO
@@ -520,7 +520,7 @@ namespace RenbeZo.Models
         /// 字典状态 0正常1关闭
         /// </summary>
         [System.ComponentModel.Description("STATUS")]
-        public int STATUS { get { return 1; } }
+        public int STATUS { get { return 0; } }
 
         /// <summary>
         /// 是否有效

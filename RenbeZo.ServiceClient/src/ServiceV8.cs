@@ -513,7 +513,16 @@ namespace RenbeZo.ServiceClient
             hash["access_token"] = accessToken == null ? "" : accessToken.ToString();
             string url = "third/pkClient/getCurTime.htm";
             string responseVal = "";
-            result = SerializeHelper.JsonDeserialize<Json_GetNowDateTime>(WebRequestHelper.QueryStrGetWebService(GetServerUrlPrefix(), url,out responseVal, hash,false,true));
+            try
+            {
+                result = SerializeHelper.JsonDeserialize<Json_GetNowDateTime>(WebRequestHelper.QueryStrGetWebService(GetServerUrlPrefix(), url,out responseVal, hash,false,true));
+            }
+            catch (Exception ex)
+            {
+                // An unreachable server gives the local time, as a reply that can't be read does.
+                Log.SaveAs(GetType(), "获取服务器的当前时间失败", ex);
+                return dateTime;
+            }
             if (result == null)
             {
                 Log.SaveLogAndUpload(GetType(), "数据异常(获取服务器的当前时间)", new Exception("获取服务器的当前时间数据序列化失败!"), url);

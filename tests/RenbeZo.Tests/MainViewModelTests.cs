@@ -44,6 +44,8 @@ namespace RenbeZo.Tests
                 Assert.Equal(Enumerable.Range(1, 20), vm.ViewObject.Weeklys.Select(w => w.KeyId));
                 Assert.Equal(20, global::CommonConst.TotalWeek);
                 Assert.Equal((global::CommonConst.DtTimeNow.Date - term.M_TeachingPeriodBeginDate.Date).Days / 7 + 1, vm.ViewObject.SelectedWeeklyInfo.KeyId);
+                // The loaded dictionary entries are normal (STATUS 0), not closed.
+                Assert.Equal(0L, System.Convert.ToInt64(SQLiteDBHelper.Instance.ExecuteScalar("select max(STATUS) from PLATFORM_COMMON_DICTIONARY where DICT_TYPE_KEY is not null")));
             }
             finally
             {
@@ -67,6 +69,42 @@ namespace RenbeZo.Tests
             var count = new ManualScheduleService().SearchNotCount("ac1", ViewLevelEnum.Class);
 
             Assert.True(count["planCount"] > 0);
+        }
+
+        /// <summary>
+        /// The term picker asks the server's time after the term list, also when the server can't be reached.
+        /// </summary>
+        [Fact]
+        public void ServerTimeIsTheLocalTimeWhenTheServerCantBeReached()
+        {
+            var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            string url = global::CommonConst.Url;
+            try
+            {
+                global::CommonConst.Url = "http://127.0.0.1:" + port;
+                var before = System.DateTime.Now;
+                Assert.InRange(new LoadDataService().GetServerTime(), before, System.DateTime.Now);
+            }
+            finally
+            {
+                global::CommonConst.Url = url;
+            }
+        }
+
+        [Fact]
+        public void GridWithoutAViewLevelShowsEveryLesson()
+        {
+            ServiceWorld.Lesson("tc4", 3, 2, 3, "ac2", "t1", "r102");
+            var service = new ManualScheduleService();
+            var courses = service.SearchCourse(ServiceWorld.Term, 3, "ac1", ViewLevelEnum.Class);
+
+            var cells = ScheduleHelper.ToCourseItemEntity(courses, service.SearchWeekCalendarBan(ServiceWorld.Term), service.SearchWeekCalendar(ServiceWorld.Term),
+                global::CommonConst.UserId, new System.Collections.Generic.List<RenbeZo.Models.View.ScheduleLimitBan>());
+
+            Assert.Equal("tc4", cells.Single(c => c.WeekDay == 2 && c.Section == 3 && c.TimeType == TimeTypeEnum.AM).Courses.Single().TeachClassId);
         }
 
         [Fact]

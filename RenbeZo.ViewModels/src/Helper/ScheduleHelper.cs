@@ -22,9 +22,9 @@ namespace RenbeZo.ViewModels.Helper
         {
             List<CourseItemEntity> courseItemEntities = new List<CourseItemEntity>();
 
-            // viewLevel must have a value here, because .Value is read unconditionally. Only
-            // courses that ViewLevelObject matches to objectId reach the grid.
-            var cs = courses.ToList().FindAll( n => { return ViewLevelObject(viewLevel.Value, objectId, n); } );
+            // With a view level, only courses that ViewLevelObject matches to objectId reach the
+            // grid; without one, every course does.
+            var cs = courses.ToList().FindAll( n => { return !viewLevel.HasValue || ViewLevelObject(viewLevel.Value, objectId, n); } );
             
             for (int wk = 1; wk < calendar.LoopDays + 1; wk++)
             {
