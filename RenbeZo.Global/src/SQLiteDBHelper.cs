@@ -178,14 +178,13 @@ namespace RenbeZo.Global
         /// <returns></returns>
         public SQLiteDataReader ExecuteReader(string sql, SQLiteParameter[] parameters = null)
         {
-            // This takes no lock. CloseConnection makes disposing the reader close the shared
-            // connection, which must then be reopened before further use.
+            // This takes no lock. Disposing the reader leaves the shared connection open.
             SQLiteCommand command = new SQLiteCommand(sql, connection);
             if (parameters != null)
             {
                 command.Parameters.AddRange(parameters);
             }
-            return command.ExecuteReader(CommandBehavior.CloseConnection);
+            return command.ExecuteReader();
         }
 
         /// <summary>

@@ -98,6 +98,17 @@ namespace RenbeZo.Tests
         }
 
         [Fact]
+        public void ClosingAReaderLeavesTheLocalDatabaseOpen()
+        {
+            using (var reader = SQLiteDBHelper.Instance.ExecuteReader("select 1"))
+            {
+                Assert.True(reader.Read());
+            }
+
+            Assert.Equal(1L, System.Convert.ToInt64(SQLiteDBHelper.Instance.ExecuteScalar("select 1")));
+        }
+
+        [Fact]
         public void CourseFromTheRecycleBinGoesIntoAFreeCell()
         {
             service.SearchCourse(ServiceWorld.Term, 3, "t2", ViewLevelEnum.Teacher);
