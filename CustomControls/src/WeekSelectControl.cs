@@ -239,9 +239,8 @@ namespace CustomControls
         #region EventHandler
 
         /// <summary>
-        /// Writing StartWeek fires OnStartWeekChanged, which calls LoadWeek and rebuilds both lists
-        /// from the new start. A DependencyProperty callback runs only when the value actually
-        /// changes, so picking the week already stored does not rebuild.
+        /// The picked start only changes the selection. StartWeek and TotalWeek stay the offered
+        /// bounds, so every week remains in both lists.
         /// </summary>
         private void StartWeekComboBoxOnSelectionChanged(object sender, SelectionChangedEventArgs e)
         {
@@ -252,19 +251,17 @@ namespace CustomControls
             if (startWeek > endWeek)
             {
                 // The end combo handler is detached while the end is pulled up to match the start.
-                // Otherwise it would run, compare against the start and write TotalWeek as well.
-                // Example: start 6 and end 4 gives end 6, and StartWeek becomes 6.
+                // Otherwise it would run and compare against the start as well.
+                // Example: start 6 and end 4 gives end 6.
                 endWeekComboBox.SelectionChanged -= EndWeekComboBoxOnSelectionChanged;
                 endWeekComboBox.SelectedValue = startWeek;
                 endWeekComboBox.SelectionChanged += EndWeekComboBoxOnSelectionChanged;
             }
-            StartWeek = startWeek;
             GetCurSelectWeek();
         }
 
         /// <summary>
-        /// The end week is stored in TotalWeek, so TotalWeek is the last week of the range, not a
-        /// count. Writing it triggers OnTotalWeekChanged and a full LoadWeek.
+        /// The picked end only changes the selection, like the start.
         /// </summary>
         private void EndWeekComboBoxOnSelectionChanged(object sender, SelectionChangedEventArgs e)
         {
@@ -280,7 +277,6 @@ namespace CustomControls
                 startWeekComboBox.SelectedValue = endWeek;
                 startWeekComboBox.SelectionChanged += StartWeekComboBoxOnSelectionChanged;
             }
-            TotalWeek = endWeek;
             GetCurSelectWeek();
         }
 
@@ -370,8 +366,7 @@ namespace CustomControls
             if (SelectedWeekCollection == null)
                 SelectedWeekCollection = new List<int>();
             // Both combo handlers are detached while the list is rebuilt. Otherwise clearing and
-            // reselecting would run them, and they would write StartWeek or TotalWeek and re-enter
-            // LoadWeek.
+            // reselecting would run them on a half-built list.
             endWeekComboBox.SelectionChanged -= EndWeekComboBoxOnSelectionChanged;
             startWeekComboBox.SelectionChanged -= StartWeekComboBoxOnSelectionChanged;
             lstWeek.Clear();
