@@ -1017,7 +1017,7 @@ GROUP BY p.ID;";
             bool isAll = false;
             switch (state)
             {
-                case TreeItemState.TreeNode_All:
+                case TreeItemState.TreeNode_OnGoing:
                     isFinish = true;
                     isAll = false;
                     break;
@@ -1025,7 +1025,7 @@ GROUP BY p.ID;";
                     isFinish = false;
                     isAll = false;
                     break;
-                case TreeItemState.TreeNode_OnGoing:
+                case TreeItemState.TreeNode_All:
                     isAll = true;
                     break;
             }
