@@ -515,9 +515,8 @@ namespace RenbeZo.Services
                 }
             }
 
-            // These Clear calls empty the lists owned by headCourse, because AdminClassIds,
-            // TeachClassIds and the cast lists are the course's own references. After this check,
-            // headCourse has empty id lists.
+            // These Clear calls empty only copies: headCourse builds a new list on each read of
+            // AdminClassIds, TeachClassIds, ClassRoomId and TeacherId.
             if (adminClassHead != null)
             {
                 adminClassHead.Clear(); adminClassHead = null;
