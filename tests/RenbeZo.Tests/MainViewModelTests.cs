@@ -77,14 +77,10 @@ namespace RenbeZo.Tests
         [Fact]
         public void ServerTimeIsTheLocalTimeWhenTheServerCantBeReached()
         {
-            var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
             string url = global::CommonConst.Url;
             try
             {
-                global::CommonConst.Url = "http://127.0.0.1:" + port;
+                global::CommonConst.Url = "http://127.0.0.1:" + ServerFixture.FreePort();
                 var before = System.DateTime.Now;
                 Assert.InRange(new LoadDataService().GetServerTime(), before, System.DateTime.Now);
             }

@@ -20,12 +20,21 @@ namespace RenbeZo.Tests
 
         public ServerFixture()
         {
+            int port = FreePort();
+            Server = new PlatformServer.Server(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data.json"), port);
+            Url = "http://127.0.0.1:" + port;
+        }
+
+        /// <summary>
+        /// A 127.0.0.1 port nothing listens on.
+        /// </summary>
+        public static int FreePort()
+        {
             var probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
             int port = ((IPEndPoint)probe.LocalEndpoint).Port;
             probe.Stop();
-            Server = new PlatformServer.Server(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data.json"), port);
-            Url = "http://127.0.0.1:" + port;
+            return port;
         }
 
         public void Dispose()
